@@ -1,0 +1,91 @@
+/*
+ * Confirms placement of a newly chosen store item. It shows the item's name, price and icon,
+ * mirrors the icon to match the item on the grid, and enables Buy only while the grid's selected
+ * item sits on a valid position. Buy charges the player, plays a construction effect, counts the
+ * item toward tasks and its store card, fixes it to its grid cell and saves. Cancel destroys the
+ * unbought item, and closing the frame saves the city.
+ */
+using I2.Loc;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class frameBuyItem : MonoBehaviour
+{
+    [Header("Editor")]
+    public Image OperationImage;
+    public RectTransform btBuyItem;
+    public TextMeshProUGUI labelPrice;
+    public TextMeshProUGUI labelItemName;
+    [Header("Runtime")]
+    private CityStoreItem CityStoreItem;
+    public void Show(CityStoreItem cityStoreItem)
+    {
+        CityStoreItem = cityStoreItem;
+        labelItemName.text = LocalizationManager.GetTermTranslation($"Store/{cityStoreItem.ItemName}");
+        GameUtils.CoinGemPrice(labelPrice, CityStoreItem.PriceCoin, CityStoreItem.PriceGem);
+        OperationImage.sprite = CityInterface.instance.CityGrid.GetSprite(CityStoreItem.Sprite.name);
+        UpdateFlip();
+        CityInterface.instance.Animator.SetTrigger("BuyItem");
+    }
+
+    public void Cancel()
+    {
+        if (CityInterface.instance.CityGrid.SelectedCityItem) Destroy(CityInterface.instance.CityGrid.SelectedCityItem.gameObject);
+        CityInterface.instance.CityGrid.SelectedCityItem = null;
+        CityInterface.instance.ShowInterface();
+    }
+
+    private void Update()
+    {
+        // Polled every frame. With no selected item, the null-coalescing leaves the button
+        // disabled.
+        btBuyItem.GetComponent<Button>().interactable = CityInterface.instance.CityGrid.SelectedCityItem?.IsOnValidPosition() ?? false;
+    }
+
+    public void Flip()
+    {
+        CityInterface.instance.CityGrid.SelectedCityItem.Flip();
+        UpdateFlip();
+    }
+
+    private void UpdateFlip()
+    {
+        // A negative x scale mirrors the icon so it matches a flipped building.
+        OperationImage.transform.localScale = CityInterface.instance.CityGrid.SelectedCityItem.Flipped ? new Vector3(-1, 1, 1) : Vector3.one;
+    }
+
+    public void Buy()
+    {
+        var v = CityInterface.instance.CityGrid.SelectedCityItem;
+
+        // If the purchase fails, nothing else runs, so the item stays selected and unplaced.
+        if (!Main.main.player.Buy(btBuyItem, CityInterface.instance.CityGrid.SelectedCityItem.transform.position, v.CityStoreItem.PriceCoin, v.CityStoreItem.PriceGem, true))
+            return;
+
+        CityInterface.instance.ShowInterface();
+        // The effect's offset and scale come from the store item's flipped or normal construction
+        // settings.
+        if (CityInterface.instance.CityGrid.SelectedCityItem.Flipped)
+            ConstructionEffect.Spawn(v, v.SpriteRenderer, GameUtils.Translate(v.transform.position, v.CityStoreItem.ConstructFlippedPos), v.CityStoreItem.ConstructFlippedScale);
+        else
+            ConstructionEffect.Spawn(v, v.SpriteRenderer, GameUtils.Translate(v.transform.position, v.CityStoreItem.ConstructNormalPos), v.CityStoreItem.ConstructNormalScale);
+
+        Main.main.player.SaveData.CheckTask(v.CityStoreItem.ItemName, 1);
+        v.StoreCard.TotalThisItem += 1;
+
+        // Links the cell to the bought item before the item is placed and its grid position is
+        // saved.
+        v.GridSnap.GridCell.BoughtCityItem = v;
+        v.GridSnap.Place();
+        v.GridSnap.SavePosOnGrid();
+        v.DeSelect(true);
+        Main.main.Save();
+    }
+
+    private void OnDisable()
+    {
+        CityInterface.instance.CityGrid.SaveCity();
+        Main.main.Save();
+    }
+}

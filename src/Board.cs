@@ -1650,7 +1650,7 @@ public class Board : MonoBehaviour
     {
         return boardTokenInColunaLinha != null && boardTokenInColunaLinha
                && boardTokenInColunaLinha.Info.PodeCair
-               && boardTokenInColunaLinha.PresoPattern == TabConsolePattern.None
+               && boardTokenInColunaLinha.PresoPattern == TabObstacle.None
                && !boardTokenInColunaLinha.Info.NaoPodeSelecionar;
     }
 
@@ -1904,7 +1904,7 @@ public class Board : MonoBehaviour
         var ok = true;
         foreach (var t in board.TokenList)
         {
-            if (t == null || !t.Info.PodeCair || t.PresoPattern != TabConsolePattern.None ||
+            if (t == null || !t.Info.PodeCair || t.PresoPattern != TabObstacle.None ||
                 t.PodeCair() != false)
             {
                 continue;

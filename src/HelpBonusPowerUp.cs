@@ -25,9 +25,9 @@ public class HelpBonusPowerUp : MonoBehaviour
     {
         foreach (Token token in Board.board.TokenList)
         {
-            // Every token type whose value is at least TokenType.PowerUps counts as a booster, so
+            // Every token type whose value is at least TipoToken.BombPowerUp counts as a booster, so
             // the enum order decides which tokens get highlighted.
-            if ((int)token.Info.TipoToken >= (int)TokenType.PowerUps)
+            if ((int)token.Info.TipoToken >= (int)TipoToken.BombPowerUp)
             {
                 token.gameObject.layer = LayerMask.NameToLayer("UIGlobal");
 
@@ -50,7 +50,7 @@ public class HelpBonusPowerUp : MonoBehaviour
     {
         foreach (Token token in Board.board.TokenList)
         {
-            if ((int)token.Info.TipoToken >= (int)TokenType.PowerUps)
+            if ((int)token.Info.TipoToken >= (int)TipoToken.BombPowerUp)
             {
                 token.gameObject.layer = LayerMask.NameToLayer("Board");
 

@@ -74,10 +74,10 @@ public class LevelPowerUpBar : MonoBehaviour
                     TokensAfetados.Add(TokenEmFoco);
                 break;
             case PowerUpType.AllOfaKind:
-                // AllOfaKind needs a hovered token of type Token whose PresoPattern is Nao. It
+                // AllOfaKind needs a hovered token of type Token whose PresoPattern is None. It
                 // then collects the token of every visible tab that is of type Token with the same
                 // TokenId, scanning both dimensions of Tabs up to their inclusive upper bounds.
-                if (TokenEmFoco.Info.TipoToken == TipoToken.Token && TokenEmFoco.PresoPattern == PresoPattern.Nao)
+                if (TokenEmFoco.Info.TipoToken == TipoToken.Token && TokenEmFoco.PresoPattern == TabObstacle.None)
                 {
                     var tabs = Board.board.Tabs;
                     var bound = tabs.GetUpperBound(0);

@@ -32,6 +32,53 @@ public static class PublisherAndLanguageExternsions
         return mobilePublishers.Contains(pub);
     }
 
+    /// <summary>
+    /// The file name, without .txt, of the language's external translation in StreamingAssets.
+    /// </summary>
+    public static string AsLanguageCode(this GameLanguage language)
+    {
+        switch (language.Detected())
+        {
+            case GameLanguage.French: return "fr";
+            case GameLanguage.German: return "de";
+            case GameLanguage.Spanish: return "es";
+            case GameLanguage.Dutch: return "nl";
+            case GameLanguage.Italian: return "it";
+            case GameLanguage.Portuguese: return "pt";
+        }
+        return "en";
+    }
+
+    /// <summary>
+    /// The I2 language name that the options screen switches to for this language.
+    /// </summary>
+    public static string AsLanguageName(this GameLanguage language)
+    {
+        switch (language.Detected())
+        {
+            case GameLanguage.French: return "French";
+            case GameLanguage.German: return "German";
+            case GameLanguage.Spanish: return "Spanish";
+            case GameLanguage.Dutch: return "Dutch";
+            case GameLanguage.Italian: return "Italian";
+            case GameLanguage.Portuguese: return "Portuguese (Brazil)";
+        }
+        return "English (United States)";
+    }
+
+    /// <summary>
+    /// AutoDetect becomes the system language, or English when that is not one of the list.
+    /// </summary>
+    private static GameLanguage Detected(this GameLanguage language)
+    {
+        if (language == GameLanguage.AutoDetect
+            && !Enum.TryParse(Application.systemLanguage.ToString(), out language))
+        {
+            language = GameLanguage.English;
+        }
+        return language;
+    }
+
     public static List<GameLanguage>    ListLanguages   = new List<GameLanguage>{	    GameLanguage.AutoDetect,
                                                                                         GameLanguage.English,
                                                                                         GameLanguage.French, 

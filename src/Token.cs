@@ -1229,7 +1229,7 @@ public class Token : MonoBehaviour
         // out before it is removed.
         if (Anexadoem && Anexadoem.KillBuldingIfFallHere && IsBulding)
         {
-            Pool pool;
+            SpawnPool pool;
             PoolManager.Pools.TryGetValue("BoardItems", out pool);
             pool.Spawn("BuldingExplosion", Anexadoem.CachedTransform.position, Quaternion.identity);
             MasterAudio.PlaySound("sfx_explosion");
@@ -1372,7 +1372,7 @@ public class Token : MonoBehaviour
         {
             Despawn();
             MasterAudio.PlaySound("sfx_ice_break");
-            Pool pool;
+            SpawnPool pool;
             PoolManager.Pools.TryGetValue("BoardItems", out pool);
             pool.Spawn("ice_break", transform.position, Quaternion.identity);
         }
@@ -2092,7 +2092,7 @@ public class Token : MonoBehaviour
             case TabObstacle.Ice:
                 ObstacleFront.sprite = Obstacle.sprite;
                 MasterAudio.PlaySound("sfx_ice_break");
-                Pool pool;
+                SpawnPool pool;
                 PoolManager.Pools.TryGetValue("BoardItems", out pool);
                 pool.Spawn("ice_break", transform.position, Quaternion.identity);
 
@@ -2764,7 +2764,7 @@ public class Token : MonoBehaviour
             {
                 MasterAudio.PlaySound("sfx_sign_break");
 
-                Pool pool;
+                SpawnPool pool;
                 PoolManager.Pools.TryGetValue("BoardItems", out pool);
 
                 BlockedReason = TokenBlockedReason.None;
@@ -2838,7 +2838,7 @@ public class Token : MonoBehaviour
 
         yield return new WaitUntil(Board.board.IsReadyToPlay);
         
-        Pool pool;
+        SpawnPool pool;
         PoolManager.Pools.TryGetValue("BoardItems", out pool);
         pool.Despawn(pool.Spawn("ice_smoke_create", transform.position, Quaternion.identity), 3);
         
@@ -3130,7 +3130,7 @@ public class Token : MonoBehaviour
     {
         yield return new WaitForSeconds(distance * 0.1f);
 
-        Pool pool;
+        SpawnPool pool;
         PoolManager.Pools.TryGetValue("BoardItems", out pool);
         pool.Spawn("BuldingExplosion", Anexadoem.CachedTransform.position, Quaternion.identity);
 

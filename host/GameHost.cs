@@ -1,0 +1,94 @@
+// Runs the game the way the engine would: loads a scene, runs the frame loop and turns one typed
+// command at a time into the player's input. Tests drive it in process exactly as Program does.
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using TMPro;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public class GameHost
+{
+    public void Start(string scene)
+    {
+        Engine.Clear();
+        Engine.Scenes = Scenes.Names;
+        Engine.BuildScene = Scenes.Build;
+        Engine.LoadPrefab = Scenes.LoadPrefab;
+        SceneManager.LoadScene(scene);
+        Wait(0.1f);
+    }
+
+    public void Stop()
+    {
+        Engine.Clear();
+    }
+
+    public void Wait(float seconds)
+    {
+        for (int i = 0; i < Math.Max(1, (int)Math.Round(seconds / Engine.FrameTime)); i++)
+            Engine.Frame();
+    }
+
+    /// <summary>Carries out one typed command and lets 0.1 s pass; false once the run should end.</summary>
+    public bool Run(string line)
+    {
+        var parts = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+        if (parts.Length == 0)
+            return true;
+        var arg = parts.Length > 1 ? parts[1] : "";
+        switch (parts[0])
+        {
+            case "key": Input.PressKey(Key(arg)); break;
+            case "hold": Input.HoldKey(Key(arg)); break;
+            case "release": Input.ReleaseKey(Key(arg)); break;
+            case "mouse":
+                var xy = arg.Split(' ').Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToArray();
+                Input.SetMousePosition(new Vector3(xy[0], xy[1], 0));
+                break;
+            case "click": Input.Click(); break;
+            case "type": TMP_InputField.focused.text = arg; break;
+            case "press": Press(arg); break;
+            case "wait": Wait(float.Parse(arg, CultureInfo.InvariantCulture)); return true;
+            case "screen": Screen(); return true;
+            case "quit": return false;
+            default: Console.WriteLine("Unknown command: " + parts[0]); return true;
+        }
+        Wait(0.1f);
+        return true;
+    }
+
+    static KeyCode Key(string name) => (KeyCode)Enum.Parse(typeof(KeyCode), name, true);
+
+    // "press Type.Method [value]" or "press Type#object.Method [value]": calls the handler that the
+    // scene wires to a button, toggle or slider, on the active object of that type.
+    static void Press(string arg)
+    {
+        var words = arg.Split(' ', 2);
+        var dot = words[0].LastIndexOf('.');
+        var target = words[0].Substring(0, dot).Split('#');
+        var type = typeof(Main).Assembly.GetType(target[0]) ?? throw new ArgumentException("No type " + target[0]);
+        var component = UnityEngine.Object.FindObjectsOfType(type).Cast<Component>()
+            .FirstOrDefault(c => target.Length == 1 || c.gameObject.name == target[1]);
+        var method = type.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
+            .First(m => m.Name == words[0].Substring(dot + 1) && m.GetParameters().Length == (words.Length > 1 ? 1 : 0));
+        if (component == null && !method.IsStatic)
+        {
+            Console.WriteLine("Nothing active of type " + target[0]);
+            return;
+        }
+        var value = words.Length > 1
+            ? new[] { Convert.ChangeType(words[1], method.GetParameters()[0].ParameterType, CultureInfo.InvariantCulture) }
+            : null;
+        method.Invoke(method.IsStatic ? null : component, value);
+    }
+
+    static void Screen()
+    {
+        Console.WriteLine("scene: " + SceneManager.GetActiveScene().name);
+        Console.WriteLine("dialogs: " + string.Join(", ", Dialogs.Modals.Where(d => d).Select(d => d.name)));
+        foreach (var text in UnityEngine.Object.FindObjectsOfType<TMP_Text>().Where(t => !string.IsNullOrEmpty(t.text)))
+            Console.WriteLine("text " + text.name + ": " + text.text);
+    }
+}

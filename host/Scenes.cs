@@ -1,0 +1,203 @@
+// The scenes and prefabs, as short lists of the objects and components that the jobs need, since
+// no scene files are written. The inspector's part (Inspector.Fill) supplies every other field.
+using System;
+using System.Collections.Generic;
+using PathologicalGames;
+using TMPro;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+public static class Scenes
+{
+    public const string First = "publisher";
+    public static readonly List<string> Names = new List<string>
+    {
+        First, "splash", "mainmenu", "credits", "demo", "paywall", "loading", "city", "level", "levelftp", "editor", "village"
+    };
+
+    static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
+
+    public static void Build(string scene)
+    {
+        var b = new Builder();
+        if (!Main.main)
+            MainObject(b);
+        switch (scene)
+        {
+            case First:
+                b.Obj("PublisherSplash", typeof(PublisherSplash));
+                break;
+            case "splash":
+                b.Obj("Splash", typeof(Splash));
+                break;
+            case "mainmenu":
+                MainMenuScene(b);
+                break;
+            case "credits":
+                var credits = b.Obj("Credits", typeof(Credits)).GetComponent<Credits>();
+                credits.CreditsTime = 20;
+                credits.MaxY = 3000;
+                break;
+            case "demo":
+                b.Obj("BuyNow", typeof(BuyNow));
+                break;
+        }
+        b.End();
+    }
+
+    public static UnityEngine.Object LoadPrefab(string path)
+    {
+        if (prefabs.TryGetValue(path, out var cached) && cached)
+            return cached;
+        var b = new Builder();
+        GameObject root;
+        switch (path)
+        {
+            case "Prefabs/GlobalSpawnPool":
+                root = b.Obj("GlobalSpawnPool", typeof(SpawnPool));
+                root.GetComponent<SpawnPool>().poolName = "Global";
+                break;
+            case "Prefabs/formOptions":
+                root = OptionsDialog(b);
+                break;
+            case "Prefabs/formQuitGame":
+                root = b.Dialog("formQuitGame", typeof(formQuitGame));
+                var quit = root.GetComponent<formQuitGame>();
+                b.Buttons(root, quit.CloseQuitGame, quit.QuitGame);
+                break;
+            case "Prefabs/formGameMode":
+                root = GameModeDialog(b);
+                break;
+            case "Prefabs/formExtras":
+                root = b.Dialog("formExtras", typeof(formExtras));
+                break;
+            default:
+                return null;
+        }
+        b.End();
+        prefabs[path] = root;
+        return root;
+    }
+
+    // The persistent Main: config from the settings file that ships in Resources, the canvas with
+    // the build label, the loading screen and the rate prompt.
+    static void MainObject(Builder b)
+    {
+        var main = b.Obj("Main", typeof(Main), typeof(GameSpriteAtlas), typeof(RateControl), typeof(EventSystem));
+        main.GetComponent<Main>().Config = JsonUtility.FromJson<GameConfig>(Resources.Load<TextAsset>("GameConfig").text);
+        var canvas = b.Child(main, "Canvas", typeof(Canvas));
+        var info = b.Child(canvas, "BuildInfo");
+        main.GetComponent<Main>().BuildVersion = b.Child(info, "BuildVersion", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+        main.GetComponent<Main>().BuildFPS = b.Child(info, "BuildFPS", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+        b.Child(canvas, "Loading", typeof(Loading));
+        var rate = b.Child(canvas, "formRate", typeof(Dialog), typeof(formRate));
+        rate.SetActive(false);
+        var form = rate.GetComponent<formRate>();
+        b.Buttons(rate, form.RemindLater, form.RateNow);
+        main.GetComponent<RateControl>().formRate = form;
+    }
+
+    static void MainMenuScene(Builder b)
+    {
+        var menu = b.Obj("MainMenu", typeof(MainMenu)).GetComponent<MainMenu>();
+        menu.btExtras = b.Obj("btExtras", typeof(CanvasGroup)).GetComponent<RectTransform>();
+
+        var create = b.Dialog("formCreatePlayer", typeof(interfaceCreatePlayer));
+        var createForm = create.GetComponent<interfaceCreatePlayer>();
+        createForm.btCancel = b.Buttons(create, createForm.CloseNewPlayer, createForm.NewPlayerOk);
+        menu.formCreatePlayer = create.GetComponent<Dialog>();
+
+        var error = b.Dialog("formError", typeof(formError));
+        b.Buttons(error, null, error.GetComponent<formError>().CloseError);
+
+        menu.formPlayers = b.Dialog("formPlayers", typeof(MainMenu_Players)).GetComponent<RectTransform>();
+        var delete = b.Dialog("formDeletePlayer", typeof(formDeletePlayer));
+        var deleteForm = delete.GetComponent<formDeletePlayer>();
+        b.Buttons(delete, deleteForm.DeletePlayerCancel, deleteForm.DeletePlayerOk);
+    }
+
+    static GameObject OptionsDialog(Builder b)
+    {
+        var root = b.Dialog("formOptions", typeof(interfaceOptions));
+        var options = root.GetComponent<interfaceOptions>();
+        b.Buttons(root, options.Cancel, options.Ok);
+        var panel = b.Child(root, "LanguageGameObject", typeof(Image));
+        panel.SetActive(false);
+        options.LanguageGameObject = panel.GetComponent<RectTransform>();
+        foreach (var language in new UnityAction<bool>[] { options.English, options.Polish, options.German, options.Czech, options.Russian })
+        {
+            var toggle = b.Child(panel, language.Method.Name, typeof(Toggle)).GetComponent<Toggle>();
+            toggle.onValueChanged.AddPersistentListener(language);
+            options.LanguageToggles.Add(toggle);
+        }
+        return root;
+    }
+
+    static GameObject GameModeDialog(Builder b)
+    {
+        var root = b.Dialog("formGameMode", typeof(formGameMode));
+        var form = root.GetComponent<formGameMode>();
+        b.Buttons(root, null, form.Ok);
+        Toggle Difficulty(string name)
+        {
+            var toggle = b.Child(root, name, typeof(Toggle), typeof(CanvasGroup));
+            b.Child(toggle, "Label", typeof(TextMeshProUGUI));
+            return toggle.GetComponent<Toggle>();
+        }
+        form.ToggleCasual = Difficulty("ToggleCasual");
+        form.ToggleAdvanced = Difficulty("ToggleAdvanced");
+        form.ToggleExpert = Difficulty("ToggleExpert");
+        return root;
+    }
+
+    // Builds a scene's or a prefab's objects; nothing in them wakes before the build returns, so
+    // End fills the fields first, as loading a scene file would.
+    class Builder
+    {
+        readonly List<GameObject> roots = new List<GameObject>();
+
+        public GameObject Obj(string name, params Type[] components)
+        {
+            var go = Child(null, name, components);
+            roots.Add(go);
+            return go;
+        }
+
+        public GameObject Child(GameObject parent, string name, params Type[] components)
+        {
+            var go = new GameObject(name, typeof(RectTransform));
+            if (parent != null)
+                go.transform.SetParent(parent.transform, false);
+            foreach (var type in components)
+                go.AddComponent(type);
+            return go;
+        }
+
+        public GameObject Dialog(string name, Type form)
+        {
+            var go = Obj(name, typeof(global::Dialog), form);
+            go.SetActive(false);
+            return go;
+        }
+
+        // The dialog's Escape and Ok buttons, wired in the scene to their handlers; returns Escape.
+        public Button Buttons(GameObject dialog, UnityAction escape, UnityAction ok)
+        {
+            var d = dialog.GetComponent<global::Dialog>();
+            d.EscapeButton = Child(dialog, "btEscape", typeof(Button)).GetComponent<Button>();
+            d.OkButton = Child(dialog, "btOk", typeof(Button)).GetComponent<Button>();
+            if (escape != null)
+                d.EscapeButton.onClick.AddPersistentListener(escape);
+            if (ok != null)
+                d.OkButton.onClick.AddPersistentListener(ok);
+            return d.EscapeButton;
+        }
+
+        public void End()
+        {
+            Inspector.Fill(roots);
+        }
+    }
+}

@@ -1,0 +1,41 @@
+/*
+ * The tool picked in the level editor, set by its buttons; CreateTab is the editor's first tool.
+ */
+public enum LevelEditorOperation
+{
+    CreateTab,
+    SpecialToken,
+    SpecialToken2,
+    Earth,
+    EarthGem,
+    Bomb,
+    BlockageLeft,
+    BlockageRight,
+    BlockageUp,
+    BlockageDown,
+    FireCrack,
+    BeltBomb,
+    WarpIN,
+    WarpOut,
+    broke_window0,
+    broke_window1,
+    broke_window2,
+    building_nowindow,
+    building_window,
+    BeltTNT,
+    SpecialBomb,
+    SnowFlake,
+    Smoke,
+    Ice,
+    Cancela,
+    Bar1,
+    Bar2,
+    Bar3,
+    Brick,
+    RollingRock,
+    Sign,
+    NoSpawn,
+    EmptyAtStart,
+    Cone,
+    Token
+}

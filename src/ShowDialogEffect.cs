@@ -1,0 +1,7 @@
+/*
+ * How a dialog appears when it is shown.
+ */
+public enum ShowDialogEffect
+{
+    Fade
+}

@@ -1,0 +1,8 @@
+/*
+ * The gem frame held by Main; it has no behaviour of its own.
+ */
+using UnityEngine;
+
+public class frameGems : MonoBehaviour
+{
+}

@@ -1,7 +1,8 @@
 // The inspector's part: fills the serialized fields that a built scene or prefab leaves null, the
 // way the scene files would. A component field gets the one instance of its type in the scene or
-// prefab, else a new child named after the field; a GameObject field gets a new child, a
-// [Serializable] plain class a new instance, a list or array an empty one and a string "".
+// prefab, else a new child named after the field; a Transform or GameObject field always names an
+// object of its own, so it gets a new child. A [Serializable] plain class gets a new instance, a
+// list or array an empty one and a string "".
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -26,7 +27,7 @@ public static class Inspector
                 if (typeof(Component).IsAssignableFrom(type))
                 {
                     var same = found.Where(type.IsInstanceOfType).ToList();
-                    if (same.Count == 1)
+                    if (same.Count == 1 && !typeof(Transform).IsAssignableFrom(type))
                     {
                         field.SetValue(component, same[0]);
                     }

@@ -70,6 +70,10 @@ public static class Scenes
             case "Prefabs/formGameMode":
                 root = GameModeDialog(b);
                 break;
+            case "PlayerItem":
+                root = b.Obj("PlayerItem", typeof(Button));
+                b.Child(root, "Name", typeof(TextMeshProUGUI));
+                break;
             case "Prefabs/formExtras":
                 root = b.Dialog("formExtras", typeof(formExtras));
                 break;
@@ -97,6 +101,7 @@ public static class Scenes
         var form = rate.GetComponent<formRate>();
         b.Buttons(rate, form.RemindLater, form.RateNow);
         main.GetComponent<RateControl>().formRate = form;
+        main.GetComponent<RateControl>().LevelsToIgnore.AddRange(new[] { First, "splash" });
     }
 
     static void MainMenuScene(Builder b)
@@ -112,10 +117,15 @@ public static class Scenes
         var error = b.Dialog("formError", typeof(formError));
         b.Buttons(error, null, error.GetComponent<formError>().CloseError);
 
-        menu.formPlayers = b.Dialog("formPlayers", typeof(MainMenu_Players)).GetComponent<RectTransform>();
+        var players = b.Dialog("formPlayers", typeof(MainMenu_Players));
+        var list = players.GetComponent<MainMenu_Players>();
+        b.Buttons(players, list.Close, null);
+        list.PlayerItemPrefab = ((GameObject)Engine.LoadPrefab("PlayerItem")).GetComponent<Button>();
+        menu.formPlayers = players.GetComponent<RectTransform>();
         var delete = b.Dialog("formDeletePlayer", typeof(formDeletePlayer));
         var deleteForm = delete.GetComponent<formDeletePlayer>();
         b.Buttons(delete, deleteForm.DeletePlayerCancel, deleteForm.DeletePlayerOk);
+        list.formDeletePlayer = delete.GetComponent<Dialog>();
     }
 
     static GameObject OptionsDialog(Builder b)

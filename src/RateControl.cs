@@ -68,7 +68,14 @@ public class RateControl : MonoBehaviour
 
     void Awake()
     {
-
+        // The counters that Save wrote in earlier runs are read back, so starts and events add up
+        // across sessions.
+        instance = this;
+        EventCount = PlayerPrefs.GetInt("EventCount");
+        StartCount = PlayerPrefs.GetInt("StartCount");
+        DontAsk = PlayerPrefs.GetInt("DontAsk") == 1;
+        ShowCount = PlayerPrefs.GetInt("ShowCount");
+        LastVersionRated = PlayerPrefs.GetString("LastVersionRated");
     }
 
     IEnumerator CheckRateScreen()
@@ -100,7 +107,8 @@ public class RateControl : MonoBehaviour
     // Use this for initialization
     void Start()
     {
-
+        StartCoroutine(CheckRateScreen());
+        LogStart();
     }
 
     // Update is called once per frame

@@ -66,6 +66,8 @@ namespace UnityEngine
 
         public static int GetInt(string key, int defaultValue = 0) => Values.TryGetValue(key, out var v) && v is long l ? (int)l : defaultValue;
 
+        public static string GetString(string key, string defaultValue = "") => Values.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
+
         public static void SetInt(string key, int value) => Set(key, value);
 
         public static void SetString(string key, string value) => Set(key, value);

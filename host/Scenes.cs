@@ -27,7 +27,8 @@ public static class Scenes
         switch (scene)
         {
             case First:
-                b.Obj("PublisherSplash", typeof(PublisherSplash));
+                // The inspector's splash image, a blank placeholder: art is not drawn here.
+                b.Obj("PublisherSplash", typeof(PublisherSplash)).GetComponent<PublisherSplash>().Splash1 = new Sprite { name = "splash1" };
                 break;
             case "splash":
                 b.Obj("Splash", typeof(Splash));

@@ -61,6 +61,6 @@ public class CityCardBuy : MonoBehaviour
 
         // Removing the name from the new list hides the badge the next time the card is enabled.
         Main.main.player.SaveData.StoreItemUnlockedNew.Remove(CityStoreItem.ItemName);
-        CityInterface.instance.BuyItem(CityStoreItem);
+        CityInterface.instance.BuyItem(CityStoreItem, null);
     }
 }

@@ -173,7 +173,7 @@ public class CityInterface : MonoBehaviour {
   /// flip. If cell is null, the free cell nearest to closerOf is used, or else the cell nearest the
   /// screen centre. Returns null, after showing a not-enough-space dialog, when no cell fits.
   /// </summary>
-  public CityItem BuyItem(CityStoreItem cityStoreItem, CityGridCell cell = null, bool instantly = false, bool select = false,
+  public CityItem BuyItem(CityStoreItem cityStoreItem, CityGridCell cell, bool instantly = false, bool select = false,
     CityGridCell closerOf = null) {
     var item = Instantiate(cityStoreItem.Prefab, Vector3.zero, Quaternion.identity, CityGrid.RectGfGrid.transform)
       .GetComponent<CityItem>();

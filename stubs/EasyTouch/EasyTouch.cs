@@ -18,7 +18,6 @@ namespace HedgehogTeam.EasyTouch
     {
         public static event Action<Gesture> On_TouchStart, On_Drag, On_Swipe, On_PinchIn, On_PinchOut, On_PinchEnd;
         static Vector3 lastMouse;
-        static bool pinching;
 
         static EasyTouch()
         {
@@ -26,12 +25,11 @@ namespace HedgehogTeam.EasyTouch
             Engine.Cleared += () =>
             {
                 On_TouchStart = On_Drag = On_Swipe = On_PinchIn = On_PinchOut = On_PinchEnd = null;
-                pinching = false;
             };
         }
 
-        // Left button down starts a touch, moving while it is held drags, and the wheel pinches in the
-        // direction that CameraZoom's own wheel handling zooms (up = PinchIn = smaller view).
+        // Left button down starts a touch and moving while it is held drags. Pinches and swipes need
+        // two fingers or a flick, which a mouse does not give.
         static void RaiseGestures()
         {
             Vector3 mouse = Input.mousePosition;
@@ -44,21 +42,6 @@ namespace HedgehogTeam.EasyTouch
                 On_Drag?.Invoke(new Gesture { deltaPosition = mouse - lastMouse, swipeVector = mouse - lastMouse });
             }
             lastMouse = mouse;
-
-            float wheel = Input.GetAxis("Mouse ScrollWheel");
-            if (wheel > 0)
-            {
-                On_PinchIn?.Invoke(new Gesture());
-            }
-            else if (wheel < 0)
-            {
-                On_PinchOut?.Invoke(new Gesture());
-            }
-            else if (pinching)
-            {
-                On_PinchEnd?.Invoke(new Gesture());
-            }
-            pinching = wheel != 0;
         }
     }
 }

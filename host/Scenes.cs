@@ -14,7 +14,7 @@ public static class Scenes
     public const string First = "publisher";
     public static readonly List<string> Names = new List<string>
     {
-        First, "splash", "mainmenu", "credits", "demo", "paywall", "loading", "city", "level", "levelftp", "editor", "village"
+        First, "splash", "mainmenu", "credits", "demo", "paywall"
     };
 
     static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();

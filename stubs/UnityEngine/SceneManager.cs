@@ -34,6 +34,11 @@ namespace UnityEngine.SceneManagement
         // The switch happens at the start of a later frame, once allowSceneActivation is true; until then progress stays at 0.9.
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
         {
+            if (!Engine.Scenes.Contains(sceneName))
+            {
+                Debug.LogError($"Scene '{sceneName}' couldn't be loaded because it has not been added to the build settings");
+                return null;
+            }
             var op = new AsyncOperation();
             pending.Add((op, sceneName));
             return op;

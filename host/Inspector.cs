@@ -69,7 +69,7 @@ public static class Inspector
         if (typeof(IList).IsAssignableFrom(type) && type.IsGenericType)
             return Activator.CreateInstance(type);
         if (depth > 4 || type.IsAbstract || typeof(UnityEngine.Object).IsAssignableFrom(type) || typeof(Delegate).IsAssignableFrom(type)
-            || !type.IsClass || !type.IsSerializable || type.GetConstructor(Type.EmptyTypes) == null)
+            || !type.IsClass || !type.IsDefined(typeof(SerializableAttribute), false) || type.GetConstructor(Type.EmptyTypes) == null)
             return null;
         var value = Activator.CreateInstance(type);
         foreach (var field in Serialized(type))
@@ -88,7 +88,7 @@ public static class Inspector
         {
             foreach (var field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             {
-                if ((field.IsPublic || field.IsDefined(typeof(SerializeField))) && !field.IsNotSerialized && !field.IsInitOnly)
+                if ((field.IsPublic || field.IsDefined(typeof(SerializeField))) && !field.IsDefined(typeof(NonSerializedAttribute)) && !field.IsInitOnly)
                     yield return field;
             }
         }

@@ -63,13 +63,10 @@ namespace DG.Tweening
         public static Tweener DOFade(this CanvasGroup target, float endValue, float duration) =>
             DOTween.Float(target, () => target.alpha, a => target.alpha = a, endValue, duration);
 
-        public static Tweener DOFade(this Image target, float endValue, float duration) =>
+        public static Tweener DOFade(this Graphic target, float endValue, float duration) =>
             DOTween.Fade(target, () => target.color, c => target.color = c, endValue, duration);
 
         public static Tweener DOFade(this SpriteRenderer target, float endValue, float duration) =>
-            DOTween.Fade(target, () => target.color, c => target.color = c, endValue, duration);
-
-        public static Tweener DOFade(this TMP_Text target, float endValue, float duration) =>
             DOTween.Fade(target, () => target.color, c => target.color = c, endValue, duration);
 
         public static Tweener DOColor(this SpriteRenderer target, Color endValue, float duration) =>

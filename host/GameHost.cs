@@ -67,12 +67,17 @@ public class GameHost
     {
         var words = arg.Split(' ', 2);
         var dot = words[0].LastIndexOf('.');
-        var target = words[0].Substring(0, dot).Split('#');
-        var type = typeof(Main).Assembly.GetType(target[0]) ?? throw new ArgumentException("No type " + target[0]);
+        var target = words[0].Substring(0, Math.Max(0, dot)).Split('#');
+        var type = typeof(Main).Assembly.GetType(target[0]);
+        var method = type?.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
+            .FirstOrDefault(m => m.Name == words[0].Substring(dot + 1) && m.GetParameters().Length == (words.Length > 1 ? 1 : 0));
+        if (method == null)
+        {
+            Console.WriteLine("No handler " + words[0]);
+            return;
+        }
         var component = UnityEngine.Object.FindObjectsOfType(type).Cast<Component>()
             .FirstOrDefault(c => target.Length == 1 || c.gameObject.name == target[1]);
-        var method = type.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
-            .First(m => m.Name == words[0].Substring(dot + 1) && m.GetParameters().Length == (words.Length > 1 ? 1 : 0));
         if (component == null && !method.IsStatic)
         {
             Console.WriteLine("Nothing active of type " + target[0]);

@@ -77,6 +77,7 @@ public static class Scenes
                 break;
             case "Prefabs/formExtras":
                 root = b.Dialog("formExtras", typeof(formExtras));
+                b.Buttons(root, root.GetComponent<Dialog>().Close, null);
                 break;
             default:
                 return null;

@@ -122,11 +122,17 @@ public class MainMenuTests
         Assert.Contains("OpenURL: macappstore://", links);
         Assert.False(Main.main.formExtras.GetComponent<formExtras>().btRate.gameObject.activeSelf);
 
-        Assert.Contains("scene: credits", play.Run("press formExtras.Credits", "wait 1", "screen"));
+        Assert.Contains("dialogs: \n", play.Run("key Escape", "screen"));
+        Assert.Empty(Dialogs.Modals);
+        Assert.Contains("No handler formExtras.Nothing", play.Run("press formExtras.Nothing", "press Nowhere.Credits"));
+
+        Assert.Contains("scene: credits", play.Run("press MainMenu.Extras", "press formExtras.Credits", "wait 1", "key Escape", "screen"));
         Assert.Contains("scene: credits", play.Run("wait 18", "screen"));
-        Assert.Contains("scene: mainmenu", play.Run("wait 4", "screen"));
+        var back = play.Run("wait 4", "screen");
+        Assert.Contains("scene: mainmenu", back);
+        Assert.Contains("dialogs: \n", back);
         LoadingScreen.NeedBackTo = "demo";
-        Assert.Contains("scene: demo", play.Run("press formExtras.Credits", "wait 3", "click", "wait 1", "screen"));
+        Assert.Contains("scene: demo", play.Run("press MainMenu.Extras", "press formExtras.Credits", "wait 3", "click", "wait 1", "screen"));
         Assert.Equal("", LoadingScreen.NeedBackTo);
     }
 

@@ -142,7 +142,8 @@ namespace UnityEngine.Networking
                 return Task.FromResult(Failed("Cannot resolve destination host"));
             }
             var target = "http://" + host + new Uri(url).PathAndQuery;
-            return Task.Run(() => Fetch(target, form));
+            // The reply is awaited here, so a request takes no game time and a run is repeatable.
+            return Task.FromResult(Task.Run(() => Fetch(target, form)).Result);
         }
 
         static async Task<WebResult> Fetch(string url, HttpContent form)

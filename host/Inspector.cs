@@ -12,6 +12,9 @@ using UnityEngine;
 
 public static class Inspector
 {
+    /// <summary>Fields that the scenes leave empty (null), for the code to fill at run time.</summary>
+    public static readonly HashSet<FieldInfo> Unassigned = new HashSet<FieldInfo>();
+
     public static void Fill(List<GameObject> roots)
     {
         var found = roots.SelectMany(r => r.GetComponentsInChildren<Component>(true)).ToList();
@@ -21,7 +24,7 @@ public static class Inspector
             var component = queue.Dequeue();
             foreach (var field in Serialized(component.GetType()))
             {
-                if (field.GetValue(component) != null)
+                if (field.GetValue(component) != null || Unassigned.Contains(field))
                     continue;
                 var type = field.FieldType;
                 if (typeof(Component).IsAssignableFrom(type))

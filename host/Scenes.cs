@@ -14,7 +14,8 @@ public static partial class Scenes
     public const string First = "publisher";
     public static readonly List<string> Names = new List<string>
     {
-        First, "splash", "mainmenu", "credits", "demo", "paywall"
+        First, "splash", "mainmenu", "credits", "demo", "paywall",
+        "crosspromotion",
     };
 
     static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
@@ -44,6 +45,7 @@ public static partial class Scenes
             case "demo":
                 b.Obj("BuyNow", typeof(BuyNow));
                 break;
+            case "crosspromotion": CrossPromotionScene(b); break;
         }
         b.End();
     }
@@ -79,6 +81,7 @@ public static partial class Scenes
                 root = b.Dialog("formExtras", typeof(formExtras));
                 b.Buttons(root, root.GetComponent<Dialog>().Close, null);
                 break;
+            case "Avatar": root = AvatarPrefab(b); break;
             default:
                 return null;
         }

@@ -1,0 +1,29 @@
+// The cross-promotion scene (J42) and its Avatar prefab: the screen's three scripts with their
+// addresses, the strip the avatars go in, and the avatar's title and discount badge.
+using TMPro;
+using UnityEngine;
+
+public static partial class Scenes
+{
+    static void CrossPromotionScene(Builder b)
+    {
+        var root = b.Obj("crosspromotion", typeof(crosspromotion), typeof(crosspromotion_games));
+        var screen = root.GetComponent<crosspromotion>();
+        screen.Email = "contact@studio.example";
+        screen.FacebookURL = "https://www.facebook.com/examplestudiogames/";
+        screen.TwitterURL = "https://twitter.com/examplestudiogames";
+        root.GetComponent<crosspromotion_games>().GamesArea = b.Child(root, "GamesArea").transform;
+        // No avatar is chosen until the first banner loads.
+        Inspector.Unassigned.Add(typeof(crosspromotion_games).GetField(nameof(crosspromotion_games.CurrentAvatar)));
+    }
+
+    // OffPorcentage's parent is the badge that Configure hides when there is no discount.
+    static GameObject AvatarPrefab(Builder b)
+    {
+        var root = b.Obj("Avatar", typeof(crosspromotion_avatar));
+        var avatar = root.GetComponent<crosspromotion_avatar>();
+        avatar.LabelTitle = b.Child(root, "LabelTitle", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+        avatar.OffPorcentage = b.Child(b.Child(root, "Discount"), "OffPorcentage", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+        return root;
+    }
+}

@@ -2,16 +2,20 @@
 // way the scene files would. A component field gets the one instance of its type in the scene or
 // prefab, else a new child named after the field; a Transform or GameObject field always names an
 // object of its own, so it gets a new child. A [Serializable] plain class gets a new instance, a
-// list or array an empty one and a string "".
+// list or array an empty one and a string "". A field of a type that the game finds or makes at run
+// time (FoundAtRunTime) gets the one instance of its type, or stays empty, as in the scene file.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 
 public static class Inspector
 {
+    public static readonly HashSet<Type> FoundAtRunTime = new HashSet<Type>();
+
     public static void Fill(List<GameObject> roots)
     {
         var found = roots.SelectMany(r => r.GetComponentsInChildren<Component>(true)).ToList();
@@ -31,7 +35,7 @@ public static class Inspector
                     {
                         field.SetValue(component, same[0]);
                     }
-                    else if (!type.IsAbstract && type != typeof(MonoBehaviour))
+                    else if (!FoundAtRunTime.Contains(type) && !type.IsAbstract && type != typeof(MonoBehaviour))
                     {
                         var child = NewChild(component, field.Name, type);
                         field.SetValue(component, child.GetComponent(type));
@@ -69,9 +73,10 @@ public static class Inspector
         if (typeof(IList).IsAssignableFrom(type) && type.IsGenericType)
             return Activator.CreateInstance(type);
         if (depth > 4 || type.IsAbstract || typeof(UnityEngine.Object).IsAssignableFrom(type) || typeof(Delegate).IsAssignableFrom(type)
-            || !type.IsClass || !type.IsDefined(typeof(SerializableAttribute), false) || type.GetConstructor(Type.EmptyTypes) == null)
+            || !type.IsClass || !type.IsDefined(typeof(SerializableAttribute), false))
             return null;
-        var value = Activator.CreateInstance(type);
+        // As Unity does, a class with no parameterless constructor is made without running one.
+        var value = type.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(type) : RuntimeHelpers.GetUninitializedObject(type);
         foreach (var field in Serialized(type))
         {
             if (field.GetValue(value) == null)
@@ -81,14 +86,16 @@ public static class Inspector
     }
 
     // The serialized fields that the game's own classes declare: public or [SerializeField],
-    // neither static nor [NonSerialized]. The stand-ins set up their own fields.
+    // neither static nor [NonSerialized], and not a multidimensional array, which Unity does not
+    // serialize. The stand-ins set up their own fields.
     static IEnumerable<FieldInfo> Serialized(Type type)
     {
         for (var t = type; t != null && t.Assembly != typeof(Component).Assembly; t = t.BaseType)
         {
             foreach (var field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             {
-                if ((field.IsPublic || field.IsDefined(typeof(SerializeField))) && !field.IsDefined(typeof(NonSerializedAttribute)) && !field.IsInitOnly)
+                if ((field.IsPublic || field.IsDefined(typeof(SerializeField))) && !field.IsDefined(typeof(NonSerializedAttribute)) && !field.IsInitOnly
+                    && !(field.FieldType.IsArray && field.FieldType.GetArrayRank() > 1))
                     yield return field;
             }
         }

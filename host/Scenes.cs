@@ -14,7 +14,9 @@ public static partial class Scenes
     public const string First = "publisher";
     public static readonly List<string> Names = new List<string>
     {
-        First, "splash", "mainmenu", "credits", "demo", "paywall"
+        First, "splash", "mainmenu", "credits", "demo", "paywall",
+        "city",
+        "level"
     };
 
     static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
@@ -44,6 +46,9 @@ public static partial class Scenes
             case "demo":
                 b.Obj("BuyNow", typeof(BuyNow));
                 break;
+            case "city":
+                CityScene(b);
+                break;
         }
         b.End();
     }
@@ -59,6 +64,7 @@ public static partial class Scenes
             case "Prefabs/GlobalSpawnPool":
                 root = b.Obj("GlobalSpawnPool", typeof(SpawnPool));
                 root.GetComponent<SpawnPool>().poolName = "Global";
+                root.GetComponent<SpawnPool>().prefabs.Add(((GameObject)Engine.LoadPrefab("Prefabs/prefab_coingemuse")).transform);
                 break;
             case "Prefabs/formOptions":
                 root = OptionsDialog(b);
@@ -78,6 +84,10 @@ public static partial class Scenes
             case "Prefabs/formExtras":
                 root = b.Dialog("formExtras", typeof(formExtras));
                 b.Buttons(root, root.GetComponent<Dialog>().Close, null);
+                break;
+            case "Prefabs/prefab_coingemuse":
+            case string city when city.StartsWith("City/"):
+                root = CityPrefab(b, path);
                 break;
             default:
                 return null;

@@ -3,7 +3,7 @@
  * CityGrid.GetCell and groups them into the lists that the road auto-tiling in CityGridCellRoads
  * reads. Mouse enter, down and exit events are passed to CityGrid, which keeps the hovered and
  * selected cells, and Update redraws the focus marker from that state every frame. Load reapplies
- * the saved road sprite and buys the saved building again. The buy flow edits roads through
+ * the saved road sprite and places the saved building again. The buy flow edits roads through
  * CityGridCellRoads, then calls either CancelBuy to restore them or ConfirmBuy to keep them.
  */
 using System.Collections.Generic;
@@ -128,7 +128,7 @@ public class CityGridCell : MonoBehaviour
 
         CityCardBuy item = CityInterface.instance.GetStoreCard(Info.BuiltItem);
         // If no store card matches the saved name, the building is silently skipped.
-        if (item) CityInterface.instance.BuyItem(item.CityStoreItem, this);
+        if (item) CityInterface.instance.BuyItem(item.CityStoreItem, this, true);
     }
 
     public void OnMouseEnter()

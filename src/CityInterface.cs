@@ -190,6 +190,8 @@ public class CityInterface : MonoBehaviour {
         new List<CityDialogInfo> {
           new CityDialogInfo("notenoughspace", CityDialogPos.Left, CityCharacters.Engineer)
         });
+      // The item was taken off its card above; its OnDisable takes it off again.
+      item.StoreCard.TotalThisItem++;
       Destroy(item.gameObject);
       return null;
     }

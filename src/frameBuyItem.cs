@@ -31,6 +31,8 @@ public class frameBuyItem : MonoBehaviour
 
     public void Cancel()
     {
+        // BuyItem took the unbought item off its card; its OnDisable takes it off again.
+        if (CityInterface.instance.CityGrid.SelectedCityItem) CityInterface.instance.CityGrid.SelectedCityItem.StoreCard.TotalThisItem++;
         if (CityInterface.instance.CityGrid.SelectedCityItem) Destroy(CityInterface.instance.CityGrid.SelectedCityItem.gameObject);
         CityInterface.instance.CityGrid.SelectedCityItem = null;
         CityInterface.instance.ShowInterface();

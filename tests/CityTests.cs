@@ -1,0 +1,112 @@
+// The city's jobs (J12-J22) and its cheats (J44), from the main menu's Play.
+using System.Globalization;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class CityTests
+{
+    // Alice, a new player, enters the city and reads the introduction to its end.
+    internal static Play City()
+    {
+        var play = new Play();
+        play.ToMainMenu();
+        play.Run("type Alice", "press interfaceCreatePlayer.NewPlayerOk", "press formGameMode.Ok", "press MainMenu.Play", "wait 3",
+            "press formCityDialog.Continue", "wait 1", "press formCityDialog.Continue", "wait 1", "press formCityDialog.Continue", "wait 1.5");
+        return play;
+    }
+
+    // Points at a cell, where it shows on the screen.
+    internal static string At(int col, int row)
+    {
+        var cell = CityInterface.instance.CityGrid.GetCell(col, row);
+        var p = CityInterface.instance.CityGrid.CityGridCamera.WorldToScreenPoint(cell.transform.position + new Vector3(64, 0, 64));
+        return string.Format(CultureInfo.InvariantCulture, "mouse {0} {1}", p.x, p.y);
+    }
+
+    [Fact]
+    public void A_new_player_enters_the_default_city_reads_the_introduction_and_gets_the_first_task()
+    {
+        using var play = new Play();
+        play.ToMainMenu();
+        var first = play.Run("type Alice", "press interfaceCreatePlayer.NewPlayerOk", "press formGameMode.Ok", "press MainMenu.Play", "wait 0.5", "screen");
+        Assert.Contains("scene: city", first);
+        Assert.Contains("dialogs: formCityDialog\n", first);
+        Assert.Contains("text LeftText: Welcome to your city, Alice! I am your chief of staff.", first);
+        var text = CityInterface.instance.formCityDialog.LeftText;
+        Assert.True(text.maxVisibleCharacters < text.text.Length);
+        play.Run("wait 2");
+        Assert.Equal(text.text.Length, text.maxVisibleCharacters);
+        Assert.Contains("text LeftText: Our town is small", play.Run("press formCityDialog.Continue", "wait 1", "screen"));
+        play.Run("press formCityDialog.Continue", "wait 1");
+        Assert.Empty(Main.main.player.SaveData.Tasks);
+        play.Run("press formCityDialog.Continue", "wait 1.5");
+        var task = Assert.Single(Main.main.player.SaveData.Tasks);
+        Assert.Equal(("house01", 1, "road", 6, 100), (task.TaskItems[0].Itemname, task.TaskItems[0].Qtde, task.TaskItems[1].Itemname, task.TaskItems[1].Qtde, task.CoinReward));
+        Assert.Contains("\"Dialogs\":[\"IntroDialog\"]", play.Save);
+
+        var grid = CityInterface.instance.CityGrid;
+        Assert.Equal("s05", grid.GetCell(4, 4).Info.RoadSpriteName);
+        Assert.Equal("s03", grid.GetCell(9, 9).Info.RoadSpriteName);
+        Assert.Equal("s05", grid.GetCell(4, 4).GridSprite.sprite.name);
+        var house = grid.GetCell(6, 6).BoughtCityItem;
+        Assert.Equal("house01", house.CityStoreItem.ItemName);
+        Assert.Same(house, grid.GetCell(7, 7).BoughtCityItem);
+        Assert.Equal(GridMode.None, grid.CurrentGridOperation);
+        var cars = Object.FindObjectsOfType<MovePathGridItem>();
+        Assert.Equal(4, cars.Length);
+        var at = cars.Select(c => c.transform.position).ToArray();
+        play.Run("wait 1");
+        Assert.All(cars, car => Assert.True(car.MovePathGrid.CTileNow.IsRoad));
+        Assert.NotEqual(at, cars.Select(c => c.transform.position).ToArray());
+        Assert.Equal(Main.main.player.CameraPosition, grid.CityGridCamera.transform.localPosition);
+        Assert.Equal(768, grid.CityGridCamera.orthographicSize);
+    }
+
+    [Fact]
+    public void A_bought_house_is_charged_placed_and_stands_where_it_was_when_the_city_is_entered_again()
+    {
+        using var play = City();
+        Main.main.player.SaveData.Coin = 500;
+        Main.main.player.SaveData.XP = 1;
+        var store = play.Run("press CityInterface.Store", "mouse 480 540", "click", "screen");
+        Assert.Contains("dialogs: CityStore\n", store);
+        Assert.Contains("text labelItemItame: Cottage\ntext labelItemItame: Townhouse\n", store);
+        Assert.Contains("text labelPrice: <sprite name=coin> 100\ntext labelYouHave: x1\ntext labelUnlock: Unlock with 1 XP\n", store);
+        var townhouse = CityInterface.instance.GetStoreCard("house02");
+        Assert.True(townhouse.Locked);
+        Assert.False(CityInterface.instance.House1Store.Locked);
+        play.Run("press CityCardBuy#Card_house02.Buy");
+        Assert.True(townhouse.Animator.GetBool("LockedClick"));
+        Assert.Contains("dialogs: CityStore\n", play.Run("screen"));
+
+        var buying = play.Run("press CityCardBuy#Card_house01.Buy", "screen");
+        Assert.Contains("dialogs: \n", buying);
+        Assert.Contains("text labelItemName: Cottage", buying);
+        var grid = CityInterface.instance.CityGrid;
+        var house = grid.SelectedCityItem;
+        Assert.Equal(GridMode.BuyingStoreItem, grid.CurrentGridOperation);
+        play.Run(At(house.GridSnap.GridCell.Info.Col, house.GridSnap.GridCell.Info.Row), "hold Mouse0", At(2, 3), At(2, 2), "release Mouse0");
+        Assert.Same(grid.GetCell(2, 2), house.GridSnap.GridCell);
+        play.Run("press frameBuyItem.Flip");
+        Assert.True(house.Flipped);
+        Assert.True(CityInterface.instance.frameBuyItem.btBuyItem.GetComponent<UnityEngine.UI.Button>().interactable);
+        play.Run("press frameBuyItem.Buy", "wait 0.5");
+        Assert.Equal(400, Main.main.player.SaveData.Coin);
+        Assert.True(Main.main.player.SaveData.Tasks[0].TaskItems[0].Completed);
+        Assert.Equal(2, CityInterface.instance.House1Store.TotalThisItem);
+        Assert.False(CityInterface.instance.frameBuyItem.gameObject.activeSelf);
+        Assert.Same(house, grid.GetCell(3, 3).BoughtCityItem);
+        Assert.Contains("{\"Col\":2,\"Row\":2,\"BuildItemFlipped\":true,\"RoadType\":\"\",\"RoadSpriteName\":\"\",\"BuiltItem\":\"house01\"}", play.Save);
+
+        play.Run("press CityInterface.MainMenu", "wait 1");
+        Assert.Contains("scene: mainmenu", play.Run("screen"));
+        play.Run("press MainMenu.Play", "wait 3");
+        grid = CityInterface.instance.CityGrid;
+        Assert.Equal("house01", grid.GetCell(2, 2).BoughtCityItem.CityStoreItem.ItemName);
+        Assert.True(grid.GetCell(2, 2).BoughtCityItem.Flipped);
+        Assert.Same(grid.GetCell(6, 6).BoughtCityItem, grid.GetCell(7, 7).BoughtCityItem);
+        Assert.Equal(2, CityInterface.instance.House1Store.TotalThisItem);
+        Assert.Equal(400, Main.main.player.SaveData.Coin);
+    }
+}

@@ -292,13 +292,12 @@ public class CityGridCell : MonoBehaviour
     {
         get
         {
-            // Both flags also require IsEmpty, so a cell with a road, water or a building is never
-            // added, whatever the mode.
+            // A new road needs an empty cell (no road, water or building); removal needs a road.
             bool countsAsVerifiedRoad = CityInterface.instance.CityGrid.CurrentGridOperation ==
                                         GridMode.CreatingRoad && this.Info.RoadType != "s";
             bool removingGridCellToRoad = CityInterface.instance.CityGrid.CurrentGridOperation ==
                                           GridMode.RemovingRoad && this.Info.RoadType != "";
-            return this.IsEmpty && (countsAsVerifiedRoad || removingGridCellToRoad);
+            return this.IsEmpty && countsAsVerifiedRoad || removingGridCellToRoad;
         }
     }
 

@@ -52,8 +52,8 @@ public static class CityGridCellRoads
         //salva o tipo de rua anterior
         if (cityGridCell.InfoEditing.RoadType == "NoOldValue")
         {
-            cityGridCell.InfoEditing.RoadType = cityGridCell.InfoEditing.RoadType;
-            cityGridCell.InfoEditing.RoadSpriteName = cityGridCell.InfoEditing.RoadSpriteName;
+            cityGridCell.InfoEditing.RoadType = cityGridCell.Info.RoadType;
+            cityGridCell.InfoEditing.RoadSpriteName = cityGridCell.Info.RoadSpriteName;
         }
 
         // The incoming type is written to Info before any matching, because every helper compares

@@ -105,10 +105,10 @@ public class frameRoads : MonoBehaviour
             // CancelBuy.
             CityInterface.instance.CityGrid.MultipleSelection.Clear();
             CityInterface.instance.ShowInterface();
+            Main.main.player.SaveData.CheckTask("road", selectedCountRoad);
         }
 
         MasterAudio.PlaySound("sfx_roadbuy");
-        Main.main.player.SaveData.CheckTask("road", selectedCountRoad);
         Main.main.Save();
     }
 

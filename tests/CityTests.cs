@@ -109,4 +109,65 @@ public class CityTests
         Assert.Equal(2, CityInterface.instance.House1Store.TotalThisItem);
         Assert.Equal(400, Main.main.player.SaveData.Coin);
     }
+
+    [Fact]
+    public void Roads_are_painted_cell_by_cell_Confirm_charges_them_and_advances_the_road_task_and_roads_are_removed()
+    {
+        using var play = City();
+        Main.main.player.SaveData.Coin = 500;
+        var grid = CityInterface.instance.CityGrid;
+        var roads = play.Run("press CityInterface.Road", "mouse 200 700", "click", "screen");
+        Assert.Contains("text labelClickArea: Click or drag to edit.", roads);
+        Assert.Equal(GridMode.CreatingRoad, grid.CurrentGridOperation);
+        var painted = play.Run(At(10, 2), "hold Mouse0", At(10, 3), At(10, 4), At(10, 5), "release Mouse0", "screen");
+        Assert.Contains("text labelPrice: <sprite name=coin> 40\ntext labelQtde: x4\n", painted);
+        Assert.Equal(new[] { "s12", "s02", "s09", "s03" }, Enumerable.Range(2, 4).Select(row => grid.GetCell(10, row).Info.RoadSpriteName));
+        Assert.Equal("s08", grid.GetCell(9, 4).GridSprite.sprite.name);
+        play.Run("press frameRoads.ConfirmBuy", "wait 0.5");
+        Assert.Equal(460, Main.main.player.SaveData.Coin);
+        Assert.Equal(4, Main.main.player.SaveData.Tasks[0].TaskItems[1].QtdeCompleted);
+        Assert.False(CityInterface.instance.frameRoads.gameObject.activeSelf);
+        Assert.Contains("{\"Col\":10,\"Row\":2,\"BuildItemFlipped\":false,\"RoadType\":\"s\",\"RoadSpriteName\":\"s12\"", play.Save);
+
+        Assert.Contains("text labelClickArea: Click a road to remove it.", play.Run("press CityInterface.Road", "mouse 200 400", "click", "screen"));
+        play.Run(At(10, 2), "click", "press frameRoads.ConfirmBuy", "wait 0.5");
+        Assert.False(grid.GetCell(10, 2).IsRoad);
+        Assert.Equal("s12", grid.GetCell(10, 3).Info.RoadSpriteName);
+        Assert.Contains("{\"Col\":10,\"Row\":2,\"BuildItemFlipped\":false,\"RoadType\":\"\",\"RoadSpriteName\":\"\"", play.Save);
+    }
+
+    [Fact]
+    public void Cancel_takes_back_painted_roads_and_brings_back_removed_ones()
+    {
+        using var play = City();
+        Main.main.player.SaveData.Coin = 500;
+        var grid = CityInterface.instance.CityGrid;
+        play.Run("press CityInterface.Road", "mouse 200 700", "click", At(10, 3), "hold Mouse0", At(10, 4), "release Mouse0");
+        Assert.Equal("s08", grid.GetCell(9, 4).Info.RoadSpriteName);
+        play.Run("press frameRoads.CancelBuy");
+        Assert.False(grid.GetCell(10, 3).IsRoad || grid.GetCell(10, 4).IsRoad);
+        Assert.Equal("s04", grid.GetCell(9, 4).Info.RoadSpriteName);
+        Assert.Empty(grid.MultipleSelection);
+
+        play.Run("mouse 200 400", "click", At(6, 4), "hold Mouse0", At(7, 4), "release Mouse0");
+        Assert.Equal(2, grid.MultipleSelection.Count);
+        Assert.False(grid.GetCell(6, 4).IsRoad || grid.GetCell(7, 4).IsRoad);
+        Assert.Equal("s15", grid.GetCell(5, 4).Info.RoadSpriteName);
+        play.Run("press frameRoads.CancelBuy");
+        Assert.Equal(new[] { "s01", "s01", "s01" }, Enumerable.Range(5, 3).Select(col => grid.GetCell(col, 4).Info.RoadSpriteName));
+        Assert.Equal(500, Main.main.player.SaveData.Coin);
+        Assert.Equal(0, Main.main.player.SaveData.Tasks[0].TaskItems[1].QtdeCompleted);
+    }
+
+    [Fact]
+    public void Too_few_coins_show_how_many_are_missing_and_buy_nothing()
+    {
+        using var play = City();
+        Main.main.player.SaveData.Coin = 30;
+        play.Run("press CityInterface.Road", "mouse 200 700", "click", At(10, 2), "hold Mouse0", At(10, 3), At(10, 4), At(10, 5), "release Mouse0");
+        Assert.Contains("text labelMessage: You need 10 more coins.", play.Run("press frameRoads.ConfirmBuy", "screen"));
+        Assert.Equal(30, Main.main.player.SaveData.Coin);
+        Assert.Equal(0, Main.main.player.SaveData.Tasks[0].TaskItems[1].QtdeCompleted);
+        Assert.Equal(4, CityInterface.instance.CityGrid.MultipleSelection.Count);
+    }
 }

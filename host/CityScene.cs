@@ -134,6 +134,8 @@ public static partial class Scenes
         var tasks = Form(b, ui, "CityTasks", typeof(CityTasks));
         b.Buttons(tasks, tasks.GetComponent<Dialog>().Close, null);
         tasks.GetComponent<CityTasks>().CityTaskPrefab = (GameObject)Engine.LoadPrefab("City/CityTask");
+        tasks.GetComponent<CityTasks>().TasksGroup = b.Child(tasks, "TasksGroup").GetComponent<RectTransform>();
+        tasks.GetComponent<CityTasks>().TasksGroup.position = new Vector3(600, 500, 0);
 
         var talk = Form(b, ui, "formCityDialog", typeof(formCityDialog));
         var dialog = talk.GetComponent<formCityDialog>();
@@ -306,7 +308,7 @@ public static partial class Scenes
     static CityTaskItem TaskItem(Builder b, GameObject task, int index)
     {
         var item = b.Child(task, "CityTaskItem" + (index + 1), typeof(Image), typeof(CityTaskItem)).GetComponent<CityTaskItem>();
-        item.transform.localPosition = new Vector3(300 * index, 0, 0);
+        item.transform.localPosition = new Vector3(400 * index - 200, 0, 0);
         item.labelTask1Qtde = b.Child(b.Child(item.gameObject, "Badge"), "labelTask1Qtde", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
         return item;
     }

@@ -170,4 +170,71 @@ public class CityTests
         Assert.Equal(0, Main.main.player.SaveData.Tasks[0].TaskItems[1].QtdeCompleted);
         Assert.Equal(4, CityInterface.instance.CityGrid.MultipleSelection.Count);
     }
+
+    [Fact]
+    public void Pending_XP_unlocks_the_items_up_to_it_which_show_as_new_and_bring_a_dialog_and_a_task()
+    {
+        using var play = City();
+        Main.main.player.SaveData.XPToReceive = 3;
+        play.Run("press CityInterface.MainMenu", "wait 1", "press MainMenu.Play", "wait 2.5");
+        Assert.Equal(0, Main.main.player.SaveData.XP);
+        var unlocked = play.Run("wait 2", "screen");
+        Assert.Equal((3, 0), (Main.main.player.SaveData.XP, Main.main.player.SaveData.XPToReceive));
+        Assert.Contains("dialogs: formNewItemUnlocked\n", unlocked);
+        Assert.Contains("text labelTitle: New items unlocked!", unlocked);
+        Assert.Contains("text labelName: Cottage\ntext labelName: Townhouse\ntext labelName: Grocery\n", unlocked);
+        Assert.Equal(new[] { "house01", "house02", "shop01" }, Main.main.player.SaveData.StoreItemUnlocked);
+        Assert.Contains("\"StoreItemUnlocked\":[\"house01\",\"house02\",\"shop01\"],\"StoreItemUnlockedNew\":[\"house01\",\"house02\",\"shop01\"]", play.Save);
+
+        var dialog = play.Run("press formNewItemUnlocked.Close", "wait 1", "screen");
+        Assert.Contains("dialogs: formCityDialog\n", dialog);
+        Assert.Contains("text LeftText: Cottages are ready to build, Alice!", dialog);
+        Assert.Contains("text labelStoreNew: 3", dialog);
+        play.Run("press formCityDialog.Continue", "wait 1.5");
+        var task = Main.main.player.SaveData.Tasks[1];
+        Assert.Equal(200, task.CoinReward);
+        Assert.Equal(new[] { "house01", "house02", "shop01" }, task.TaskItems.Select(item => item.Itemname));
+
+        var store = play.Run("press CityInterface.Store", "screen");
+        Assert.Contains("text labelNew: 2\ntext labelNew: 1\n", store);
+        play.Run("mouse 480 540", "click");
+        Assert.True(CityInterface.instance.House1Store.New.gameObject.activeSelf);
+        Assert.False(CityInterface.instance.GetStoreCard("house02").Locked);
+        Assert.True(CityInterface.instance.GetStoreCard("house03").Locked);
+    }
+
+    [Fact]
+    public void A_task_item_leads_to_its_tool_and_the_completed_task_pays_its_reward_when_claimed()
+    {
+        using var play = City();
+        Main.main.player.SaveData.Coin = 500;
+        Main.main.player.SaveData.XP = 1;
+        Main.main.player.SaveData.CityDialogs.Dialogs.Add("dialogtasks");
+        var tasks = play.Run("press CityInterface.ShowTasks", "screen");
+        Assert.Contains("text labelReward: <sprite name=coin> x 100", tasks);
+        Assert.Contains("text labelTask1Qtde: 0/1\n", tasks);
+        Assert.Contains("text labelTask1Qtde: 0/6\n", tasks);
+        Assert.Contains("dialogs: \n", play.Run("mouse 800 500", "click", "click", "screen"));
+        Assert.True(CityInterface.instance.frameRoads.gameObject.activeSelf);
+        play.Run("mouse 200 700", "click", At(10, 2), "hold Mouse0", At(10, 3), At(10, 4), At(10, 5), At(10, 6), At(10, 7), "release Mouse0",
+            "press frameRoads.ConfirmBuy", "press CityInterface.ShowTasks", "mouse 400 500", "click", "click", "mouse 480 540", "click",
+            "press CityCardBuy#Card_house01.Buy", "press frameBuyItem.Buy", "wait 0.5");
+        Assert.Equal(340, Main.main.player.SaveData.Coin);
+        var task = Main.main.player.SaveData.Tasks[0];
+        Assert.True(task.Completed);
+
+        play.Run("press CityInterface.ShowTasks");
+        var card = Object.FindObjectOfType<CityTask>();
+        Assert.True(card.TaskCompleted.gameObject.activeSelf);
+        play.Run("press CityTask.Claim", "wait 0.3");
+        Assert.Equal(340, Main.main.player.SaveData.Coin);
+        play.Run("wait 0.2");
+        Assert.Equal(440, Main.main.player.SaveData.Coin);
+        Assert.True(task.Claimed);
+        Assert.Contains("\"Claimed\":true", play.Save);
+        play.Run("wait 0.5");
+        Assert.False(card.gameObject.activeSelf);
+        Assert.True(CityInterface.instance.CityTasks.NoTasks.gameObject.activeSelf);
+        Assert.DoesNotContain("text labelXPLevel", play.Run("key Escape", "screen"));
+    }
 }

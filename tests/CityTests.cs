@@ -1,17 +1,22 @@
 // The city's jobs (J12-J22) and its cheats (J44), from the main menu's Play.
+using System;
 using System.Globalization;
 using System.Linq;
 using UnityEngine;
+using Object = UnityEngine.Object;
 using Xunit;
 
 public class CityTests
 {
     // Alice, a new player, enters the city and reads the introduction to its end.
-    internal static Play City()
+    // Her save may first hold what earlier levels left in it.
+    internal static Play City(Action<PlayerSaveData> earlier = null)
     {
         var play = new Play();
         play.ToMainMenu();
-        play.Run("type Alice", "press interfaceCreatePlayer.NewPlayerOk", "press formGameMode.Ok", "press MainMenu.Play", "wait 3",
+        play.Run("type Alice", "press interfaceCreatePlayer.NewPlayerOk", "press formGameMode.Ok");
+        earlier?.Invoke(Main.main.player.SaveData);
+        play.Run("press MainMenu.Play", "wait 3",
             "press formCityDialog.Continue", "wait 1", "press formCityDialog.Continue", "wait 1", "press formCityDialog.Continue", "wait 1.5");
         return play;
     }
@@ -236,5 +241,47 @@ public class CityTests
         Assert.False(card.gameObject.activeSelf);
         Assert.True(CityInterface.instance.CityTasks.NoTasks.gameObject.activeSelf);
         Assert.DoesNotContain("text labelXPLevel", play.Run("key Escape", "screen"));
+    }
+
+    [Fact]
+    public void Play_saves_the_city_and_lists_the_levels_whose_unlocked_ones_start_and_locked_ones_do_not()
+    {
+        using var play = City(save =>
+        {
+            (save.UnlockedLevel, save.Level) = (5, 3);
+            save.LevelInfo(2).Played = true;
+            save.LevelInfo(2).Stars = 2;
+        });
+        Assert.Equal(21, Main.main.player.SaveData.Cities[0].GridCells.Count);
+        Assert.Contains("dialogs: formCityLevels\n", play.Run("press CityInterface.Play", "wait 0.3", "screen"));
+        Assert.Equal(144, Main.main.player.SaveData.Cities[0].GridCells.Count);
+        var levels = CityInterface.instance.FormCityLevels;
+        Assert.Equal(130, levels.LevelsGroup.childCount);
+        Assert.Equal(3, levels.ButtonToShow.Level);
+        var second = levels.LevelsGroup.GetChild(1).GetComponent<LevelButton>();
+        Assert.Equal((true, true, false, true), (second.Star1.gameObject.activeSelf, second.Star2.gameObject.activeSelf, second.Star3.gameObject.activeSelf, second.StarBase.gameObject.activeSelf));
+        Assert.Contains("text LabelLevel: Level 2 - Casual", play.Run("press LevelButton#Level2.ShowInfo", "screen"));
+        Assert.True(levels.LevelButtonInfo.Info.gameObject.activeSelf);
+        play.Run("press LevelButton#Level6.ShowInfo");
+        Assert.True(levels.LevelButtonInfo.Locked.gameObject.activeSelf);
+        play.Run("press LevelButton#Level6.HideInfo", "press LevelButton#Level6.Play", "wait 1");
+        Assert.Contains("scene: city", play.Run("screen"));
+        Assert.Equal(3, Main.main.player.SaveData.Level);
+        Assert.Contains("scene: level", play.Run("press LevelButton#Level4.Play", "wait 1", "screen"));
+        Assert.Equal(4, Main.main.player.SaveData.Level);
+    }
+
+    [Fact]
+    public void The_demo_ends_Play_once_a_level_above_15_is_unlocked()
+    {
+        using var play = City(save => save.UnlockedLevel = 16);
+        var ended = play.Run("press CityInterface.Play", "screen");
+        Assert.Contains("dialogs: formDemoEnded\n", ended);
+        Assert.Equal(21, Main.main.player.SaveData.Cities[0].GridCells.Count);
+        var link = play.Run("key Return", "screen");
+        Assert.Contains("http://www.studio.example", link);
+        Assert.Contains("dialogs: \n", link);
+        Main.main.player.SaveData.UnlockedLevel = 15;
+        Assert.Contains("dialogs: formCityLevels\n", play.Run("press CityInterface.Play", "screen"));
     }
 }

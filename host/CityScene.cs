@@ -18,14 +18,15 @@ public static partial class Scenes
     const int CitySize = 12;
     static readonly Vector3 CityOrigin = new Vector3(2176, 0, 2048);
 
-    // What the clips of the city's animators do: the interface's triggers show its frames, and
-    // a task card's Claim clip raises its two events.
+    // What the clips of the city's animators do, and when: the interface's triggers bring in its
+    // frames at once and Show takes them out at the end of its clip, unless the trigger was reset
+    // meanwhile; a task card's Claim clip raises its two events.
     static readonly (string trigger, float time, Action<Animator> clip)[] Clips =
     {
         ("BuyRoad", 0, a => Frames(a, typeof(frameRoads))),
         ("BuyItem", 0, a => Frames(a, typeof(frameBuyItem))),
         ("EditItem", 0, a => Frames(a, typeof(frameEditItem))),
-        ("Show", 0, a => Frames(a, null)),
+        ("Show", 0.25f, a => Frames(a, null)),
         ("Claim", 0.5f, a => a.gameObject.SendMessage("ClaimBonus")),
         ("Claim", 1, a => a.gameObject.SendMessage("ClaimCompleted")),
     };
@@ -39,7 +40,7 @@ public static partial class Scenes
             foreach (var clip in Clips.Where(c => c.trigger == trigger))
                 DOVirtual.DelayedCall(clip.time, () =>
                 {
-                    if (animator && (clip.time > 0 || animator.GetBool(trigger)))
+                    if (animator && animator.GetBool(trigger))
                         clip.clip(animator);
                 });
         };
@@ -234,7 +235,6 @@ public static partial class Scenes
         var city = animator.GetComponent<CityInterface>();
         if (!city)
             return;
-        animator.ResetTrigger("Show");
         foreach (var frame in new Component[] { city.frameRoads, city.frameBuyItem, city.frameEditItem })
             frame.gameObject.SetActive(frame.GetType() == shown);
     }

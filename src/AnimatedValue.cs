@@ -21,7 +21,7 @@ public class AnimatedValue : MonoBehaviour
     public Tweener AnimationTweener;
     public bool Started = false;
 
-    void OnEnabled()
+    void OnEnable()
     {
         if (TypeValue == AnimatedValueType.Gem)
             CurrentValue = Main.main.player.SaveData.Gem;

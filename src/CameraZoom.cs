@@ -315,7 +315,7 @@ public class CameraZoom : MonoBehaviour
             // Speed reset, so the next edge-scroll starts slowly again.
             if (!runNext)
             {
-                if (CTileToPointTo != CityInterface.instance.CityGrid?.DraggingCityItem?.GridSnap?.CityGrid)
+                if (CTileToPointTo != CityInterface.instance.CityGrid?.DraggingCityItem?.GridSnap?.GridCell)
                 {
                     CTileToPointTo = null;
                     Speed = 0;

@@ -103,6 +103,7 @@ public class CityTests
         Assert.False(CityInterface.instance.frameBuyItem.gameObject.activeSelf);
         Assert.Same(house, grid.GetCell(3, 3).BoughtCityItem);
         Assert.Contains("{\"Col\":2,\"Row\":2,\"BuildItemFlipped\":true,\"RoadType\":\"\",\"RoadSpriteName\":\"\",\"BuiltItem\":\"house01\"}", play.Save);
+        Assert.Contains("text label: 400\n", play.Run("press CityInterface.Store", "screen", "key Escape"));
 
         play.Run("press CityInterface.MainMenu", "wait 1");
         Assert.Contains("scene: mainmenu", play.Run("screen"));
@@ -283,5 +284,46 @@ public class CityTests
         Assert.Contains("dialogs: \n", link);
         Main.main.player.SaveData.UnlockedLevel = 15;
         Assert.Contains("dialogs: formCityLevels\n", play.Run("press CityInterface.Play", "screen"));
+    }
+
+    [Fact]
+    public void A_building_goes_only_where_it_fits_and_a_placed_one_is_moved_flipped_bought_again_and_removed()
+    {
+        using var play = City(save => (save.Coin, save.XP) = (500, 1));
+        var grid = CityInterface.instance.CityGrid;
+        play.Run("press CityInterface.Store", "mouse 480 540", "click", "press CityCardBuy#Card_house01.Buy");
+        var bought = grid.SelectedCityItem;
+        var start = bought.GridSnap.GridCell;
+        var buy = CityInterface.instance.frameBuyItem.btBuyItem.GetComponent<UnityEngine.UI.Button>();
+        play.Run(At(start.Info.Col, start.Info.Row), "hold Mouse0", At(9, 9));
+        Assert.False(buy.interactable);
+        play.Run("release Mouse0");
+        Assert.Same(start, bought.GridSnap.GridCell);
+        Assert.True(buy.interactable);
+        play.Run("press frameBuyItem.Cancel", "wait 0.1");
+        Assert.False(bought);
+        Assert.Equal(1, CityInterface.instance.House1Store.TotalThisItem);
+        Assert.Equal(500, Main.main.player.SaveData.Coin);
+
+        var house = grid.GetCell(6, 6).BoughtCityItem;
+        Assert.Contains("text labelItemName: Cottage", play.Run(At(6, 6), "click", "screen"));
+        Assert.Same(house, grid.SelectedCityItem);
+        play.Run(At(6, 6), "hold Mouse0", At(4, 3), At(3, 2));
+        Assert.Same(grid.GetCell(3, 2), grid.CameraZoom.CTileToPointTo);
+        play.Run("release Mouse0", At(3, 2), "hold Mouse0", At(4, 4), "release Mouse0");
+        Assert.Same(house, grid.GetCell(4, 3).BoughtCityItem);
+        Assert.True(grid.GetCell(6, 6).IsEmpty);
+        play.Run("press frameEditItem.Flip", "press frameEditItem.Close", "wait 0.3");
+        Assert.False(CityInterface.instance.frameEditItem.gameObject.activeSelf);
+        Assert.Contains("{\"Col\":3,\"Row\":2,\"BuildItemFlipped\":true,\"RoadType\":\"\",\"RoadSpriteName\":\"\",\"BuiltItem\":\"house01\"}", play.Save);
+
+        play.Run(At(3, 2), "click", "press frameEditItem.BuyAnother");
+        Assert.NotSame(house, grid.SelectedCityItem);
+        Assert.True(grid.SelectedCityItem.GridSnap.GridCell.IsNeighbourOf(grid.GetCell(3, 2)) || grid.SelectedCityItem.GridSnap.GridCell.Info.Col == 1);
+        play.Run("press frameBuyItem.Cancel", At(3, 2), "click", "press frameEditItem.RemoveFromCity", "wait 0.3");
+        Assert.False(house);
+        Assert.True(grid.GetCell(3, 2).IsEmpty);
+        Assert.Equal(0, CityInterface.instance.House1Store.TotalThisItem);
+        Assert.Contains("{\"Col\":3,\"Row\":2,\"BuildItemFlipped\":true,\"RoadType\":\"\",\"RoadSpriteName\":\"\",\"BuiltItem\":\"\"}", play.Save);
     }
 }

@@ -48,6 +48,7 @@ public class GameHost
                 Input.SetMousePosition(new Vector3(xy[0], xy[1], 0));
                 break;
             case "click": Input.Click(); break;
+            case "wheel": Input.ScrollWheel(float.Parse(arg, CultureInfo.InvariantCulture)); break;
             case "type": TMP_InputField.focused.text = arg; break;
             case "press": Press(arg); break;
             case "wait": Wait(float.Parse(arg, CultureInfo.InvariantCulture)); return true;

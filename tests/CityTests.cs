@@ -55,7 +55,7 @@ public class CityTests
         Assert.Equal("s03", grid.GetCell(9, 9).Info.RoadSpriteName);
         Assert.Equal("s05", grid.GetCell(4, 4).GridSprite.sprite.name);
         var house = grid.GetCell(6, 6).BoughtCityItem;
-        Assert.Equal("house01", house.CityStoreItem.ItemName);
+        Assert.Equal("house02", house.CityStoreItem.ItemName);
         Assert.Same(house, grid.GetCell(7, 7).BoughtCityItem);
         Assert.Equal(GridMode.None, grid.CurrentGridOperation);
         var cars = Object.FindObjectsOfType<MovePathGridItem>();
@@ -66,6 +66,8 @@ public class CityTests
         Assert.NotEqual(at, cars.Select(c => c.transform.position).ToArray());
         Assert.Equal(Main.main.player.CameraPosition, grid.CityGridCamera.transform.localPosition);
         Assert.Equal(768, grid.CityGridCamera.orthographicSize);
+        play.Run("key U", "key F1");
+        Assert.Equal((0, 1536f), (Main.main.player.SaveData.XP, grid.CameraZoom.distMax));
     }
 
     [Fact]
@@ -77,7 +79,7 @@ public class CityTests
         var store = play.Run("press CityInterface.Store", "mouse 480 540", "click", "screen");
         Assert.Contains("dialogs: CityStore\n", store);
         Assert.Contains("text labelItemItame: Cottage\ntext labelItemItame: Townhouse\n", store);
-        Assert.Contains("text labelPrice: <sprite name=coin> 100\ntext labelYouHave: x1\ntext labelUnlock: Unlock with 1 XP\n", store);
+        Assert.Contains("text labelPrice: <sprite name=coin> 100\ntext labelYouHave: x0\ntext labelUnlock: Unlock with 1 XP\n", store);
         var townhouse = CityInterface.instance.GetStoreCard("house02");
         Assert.True(townhouse.Locked);
         Assert.False(CityInterface.instance.House1Store.Locked);
@@ -99,7 +101,7 @@ public class CityTests
         play.Run("press frameBuyItem.Buy", "wait 0.5");
         Assert.Equal(400, Main.main.player.SaveData.Coin);
         Assert.True(Main.main.player.SaveData.Tasks[0].TaskItems[0].Completed);
-        Assert.Equal(2, CityInterface.instance.House1Store.TotalThisItem);
+        Assert.Equal(1, CityInterface.instance.House1Store.TotalThisItem);
         Assert.False(CityInterface.instance.frameBuyItem.gameObject.activeSelf);
         Assert.Same(house, grid.GetCell(3, 3).BoughtCityItem);
         Assert.Contains("{\"Col\":2,\"Row\":2,\"BuildItemFlipped\":true,\"RoadType\":\"\",\"RoadSpriteName\":\"\",\"BuiltItem\":\"house01\"}", play.Save);
@@ -112,7 +114,7 @@ public class CityTests
         Assert.Equal("house01", grid.GetCell(2, 2).BoughtCityItem.CityStoreItem.ItemName);
         Assert.True(grid.GetCell(2, 2).BoughtCityItem.Flipped);
         Assert.Same(grid.GetCell(6, 6).BoughtCityItem, grid.GetCell(7, 7).BoughtCityItem);
-        Assert.Equal(2, CityInterface.instance.House1Store.TotalThisItem);
+        Assert.Equal(1, CityInterface.instance.House1Store.TotalThisItem);
         Assert.Equal(400, Main.main.player.SaveData.Coin);
     }
 
@@ -289,7 +291,7 @@ public class CityTests
     [Fact]
     public void A_building_goes_only_where_it_fits_and_a_placed_one_is_moved_flipped_bought_again_and_removed()
     {
-        using var play = City(save => (save.Coin, save.XP) = (500, 1));
+        using var play = City(save => (save.Coin, save.XP) = (500, 2));
         var grid = CityInterface.instance.CityGrid;
         play.Run("press CityInterface.Store", "mouse 480 540", "click", "press CityCardBuy#Card_house01.Buy");
         var bought = grid.SelectedCityItem;
@@ -302,11 +304,11 @@ public class CityTests
         Assert.True(buy.interactable);
         play.Run("press frameBuyItem.Cancel", "wait 0.1");
         Assert.False(bought);
-        Assert.Equal(1, CityInterface.instance.House1Store.TotalThisItem);
+        Assert.Equal(0, CityInterface.instance.House1Store.TotalThisItem);
         Assert.Equal(500, Main.main.player.SaveData.Coin);
 
         var house = grid.GetCell(6, 6).BoughtCityItem;
-        Assert.Contains("text labelItemName: Cottage", play.Run(At(6, 6), "click", "screen"));
+        Assert.Contains("text labelItemName: Townhouse", play.Run(At(6, 6), "click", "screen"));
         Assert.Same(house, grid.SelectedCityItem);
         play.Run(At(6, 6), "hold Mouse0", At(4, 3), At(3, 2));
         Assert.Same(grid.GetCell(3, 2), grid.CameraZoom.CTileToPointTo);
@@ -315,15 +317,75 @@ public class CityTests
         Assert.True(grid.GetCell(6, 6).IsEmpty);
         play.Run("press frameEditItem.Flip", "press frameEditItem.Close", "wait 0.3");
         Assert.False(CityInterface.instance.frameEditItem.gameObject.activeSelf);
-        Assert.Contains("{\"Col\":3,\"Row\":2,\"BuildItemFlipped\":true,\"RoadType\":\"\",\"RoadSpriteName\":\"\",\"BuiltItem\":\"house01\"}", play.Save);
+        Assert.Contains("{\"Col\":3,\"Row\":2,\"BuildItemFlipped\":true,\"RoadType\":\"\",\"RoadSpriteName\":\"\",\"BuiltItem\":\"house02\"}", play.Save);
 
-        play.Run(At(3, 2), "click", "press frameEditItem.BuyAnother");
+        play.Run(At(3, 2), "click");
+        Assert.True(CityInterface.instance.frameEditItem.btBuyAnother.GetComponent<UnityEngine.UI.Button>().interactable);
+        play.Run("press frameEditItem.BuyAnother");
         Assert.NotSame(house, grid.SelectedCityItem);
         Assert.True(grid.SelectedCityItem.GridSnap.GridCell.IsNeighbourOf(grid.GetCell(3, 2)) || grid.SelectedCityItem.GridSnap.GridCell.Info.Col == 1);
         play.Run("press frameBuyItem.Cancel", At(3, 2), "click", "press frameEditItem.RemoveFromCity", "wait 0.3");
         Assert.False(house);
         Assert.True(grid.GetCell(3, 2).IsEmpty);
-        Assert.Equal(0, CityInterface.instance.House1Store.TotalThisItem);
+        Assert.Equal(0, CityInterface.instance.GetStoreCard("house02").TotalThisItem);
         Assert.Contains("{\"Col\":3,\"Row\":2,\"BuildItemFlipped\":true,\"RoadType\":\"\",\"RoadSpriteName\":\"\",\"BuiltItem\":\"\"}", play.Save);
+    }
+
+    [Fact]
+    public void The_camera_pans_and_zooms_within_its_range_which_F1_widens_in_a_development_player_where_U_gives_200_XP()
+    {
+        Environment.SetEnvironmentVariable("UNITY_DEVELOPMENT_BUILD", "1");
+        try
+        {
+            using var play = City();
+            var zoom = CityInterface.instance.CityGrid.CameraZoom;
+            var camera = CityInterface.instance.CityGrid.CityGridCamera;
+            var pivot = zoom.ISOCamObject.transform.position;
+            play.Run("mouse 100 1000", "hold Mouse0", "mouse 150 1000", "mouse 200 1000", "release Mouse0");
+            Assert.True(zoom.ISOCamObject.transform.position.x < pivot.x - 100);
+            play.Run("press CameraZoom.ZoomPlus", "wait 0.1");
+            Assert.Equal(738, camera.orthographicSize);
+            play.Run("press CameraZoom.CameraZoomControl 0", "press CameraZoom.ZoomPlus", "wait 0.1");
+            Assert.Equal((384f, 0f), (camera.orthographicSize, zoom.ZoomScroll.value));
+            play.Run("press CameraZoom.CameraZoomControl 1", "press CameraZoom.ZoomMinus", "wait 0.1");
+            Assert.Equal((1536f, 1f), (camera.orthographicSize, zoom.ZoomScroll.value));
+            play.Run("key F1", "press CameraZoom.ZoomMinus", "wait 0.1");
+            Assert.Equal(1566, camera.orthographicSize);
+
+            play.Run("press CityInterface.Options", "press interfaceOptions.SetMouseWheel False", "press interfaceOptions.Ok", "wheel 0.1", "wait 0.5");
+            Assert.Equal(1566, camera.orthographicSize);
+            play.Run("press CityInterface.Options", "press interfaceOptions.SetMouseWheel True", "press interfaceOptions.Ok", "wheel 0.1", "wait 0.5");
+            Assert.True(camera.orthographicSize < 1565);
+
+            play.Run("key U");
+            Assert.Equal(200, Main.main.player.SaveData.XP);
+            play.Run("press CityInterface.Play");
+            var saved = JsonUtility.FromJson<SaveData>(play.Save).playerList[0];
+            Assert.Equal((Main.main.player.CameraZoom, Main.main.player.CameraPosition), (saved.CameraZoom, saved.CameraPosition));
+            Assert.Equal(camera.orthographicSize, saved.CameraZoom);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("UNITY_DEVELOPMENT_BUILD", null);
+        }
+    }
+
+    [Fact]
+    public void The_menu_help_options_and_quit_open_from_the_city_and_Escape_closes_them()
+    {
+        using var play = City();
+        Assert.Contains("dialogs: formCityMenu\n", play.Run("press CityInterface.Menu", "screen"));
+        Assert.Contains("dialogs: \n", play.Run("key Escape", "screen"));
+        var help = play.Run("press CityInterface.GameHelp", "press formGameHelp.Next", "screen");
+        Assert.Contains("dialogs: formGameHelp\n", help);
+        var pages = Object.FindObjectOfType<formGameHelp>().Pages;
+        Assert.Equal(new[] { false, true, false }, pages.Select(page => page.gameObject.activeSelf));
+        play.Run("press formGameHelp.Prior", "press formGameHelp.Prior");
+        Assert.Equal(new[] { false, false, true }, pages.Select(page => page.gameObject.activeSelf));
+        Assert.Contains("dialogs: formOptions(Clone)\n", play.Run("key Escape", "press CityInterface.Options", "screen"));
+        var quit = play.Run("key Escape", "press CityInterface.QuitGame", "screen");
+        Assert.Contains("dialogs: formQuitGame(Clone)\n", quit);
+        Assert.Equal(144, Main.main.player.SaveData.Cities[0].GridCells.Count);
+        Assert.Contains("dialogs: \n", play.Run("key Escape", "screen"));
     }
 }

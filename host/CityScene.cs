@@ -89,7 +89,11 @@ public static partial class Scenes
         city.Animator = ui.GetComponent<Animator>();
         city.btStore = b.Child(ui, "btStore").GetComponent<RectTransform>();
         city.labelStoreNew = b.Child(b.Child(city.btStore.gameObject, "New"), "labelStoreNew", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
-        city.btTasks = b.Child(ui, "btTasks", typeof(CityTaskButton)).GetComponent<RectTransform>();
+        // The tasks button also takes down the tutorial arrow that points at it.
+        city.btTasks = b.Child(ui, "btTasks", typeof(Image), typeof(Button), typeof(CityTaskButton)).GetComponent<RectTransform>();
+        city.btTasks.position = new Vector3(Screen.width - 100, 100, 0);
+        city.btTasks.GetComponent<Button>().onClick.AddPersistentListener(city.ShowTasks);
+        city.btTasks.GetComponent<Button>().onClick.AddPersistentListener(() => city.ArrowTasks.Hide());
         city.btTasks.GetComponent<CityTaskButton>().labelXPLevel = b.Child(b.Child(city.btTasks.gameObject, "Badge"), "labelXPLevel", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
         foreach (var field in typeof(CityInterface).GetFields().Where(f => f.FieldType == typeof(ArrowHelp)))
         {
@@ -144,6 +148,8 @@ public static partial class Scenes
         foreach (var side in new[] { "Left", "Right" })
         {
             var animator = b.Child(talk, side + "Animator", typeof(Animator));
+            typeof(formCityDialog).GetField(side + "Animator").SetValue(dialog, animator.GetComponent<Animator>());
+            typeof(formCityDialog).GetField(side + "Text").SetValue(dialog, b.Child(animator, side + "Text", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>());
             var characters = side == "Left" ? dialog.LeftCharacters : dialog.RightCharacters;
             foreach (var character in new[] { CityCharacters.ChiefOfStaff, CityCharacters.Engineer, CityCharacters.Achitect })
                 characters.Add(b.Child(animator, character.ToString()).GetComponent<RectTransform>());

@@ -170,13 +170,18 @@ public class CityTests
     [Fact]
     public void Too_few_coins_show_how_many_are_missing_and_buy_nothing()
     {
-        using var play = City();
-        Main.main.player.SaveData.Coin = 30;
+        using var play = City(save => (save.Coin, save.XP) = (30, 1));
         play.Run("press CityInterface.Road", "mouse 200 700", "click", At(10, 2), "hold Mouse0", At(10, 3), At(10, 4), At(10, 5), "release Mouse0");
         Assert.Contains("text labelMessage: You need 10 more coins.", play.Run("press frameRoads.ConfirmBuy", "screen"));
         Assert.Equal(30, Main.main.player.SaveData.Coin);
         Assert.Equal(0, Main.main.player.SaveData.Tasks[0].TaskItems[1].QtdeCompleted);
         Assert.Equal(4, CityInterface.instance.CityGrid.MultipleSelection.Count);
+
+        play.Run("press frameRoads.CancelBuy", "press CityInterface.Store", "mouse 480 540", "click", "press CityCardBuy#Card_house01.Buy");
+        Assert.Contains("text labelMessage: You need 70 more coins.", play.Run("wait 2", "press frameBuyItem.Buy", "screen"));
+        Assert.Equal(GridMode.BuyingStoreItem, CityInterface.instance.CityGrid.CurrentGridOperation);
+        Assert.Equal((30, 0), (Main.main.player.SaveData.Coin, CityInterface.instance.House1Store.TotalThisItem));
+        Assert.False(Main.main.player.SaveData.Tasks[0].TaskItems[0].Completed);
     }
 
     [Fact]

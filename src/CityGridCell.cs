@@ -297,7 +297,7 @@ public class CityGridCell : MonoBehaviour
                                         GridMode.CreatingRoad && this.Info.RoadType != "s";
             bool removingGridCellToRoad = CityInterface.instance.CityGrid.CurrentGridOperation ==
                                           GridMode.RemovingRoad && this.Info.RoadType != "";
-            return this.IsEmpty && countsAsVerifiedRoad || removingGridCellToRoad;
+            return (this.IsEmpty && countsAsVerifiedRoad) || removingGridCellToRoad;
         }
     }
 

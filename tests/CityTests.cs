@@ -10,7 +10,7 @@ public class CityTests
 {
     // Alice, a new player, enters the city and reads the introduction to its end.
     // Her save may first hold what earlier levels left in it.
-    internal static Play City(Action<PlayerSaveData> earlier = null)
+    static Play City(Action<PlayerSaveData> earlier = null)
     {
         var play = new Play();
         play.ToMainMenu();
@@ -22,7 +22,7 @@ public class CityTests
     }
 
     // Points at a cell, where it shows on the screen.
-    internal static string At(int col, int row)
+    static string At(int col, int row)
     {
         var cell = CityInterface.instance.CityGrid.GetCell(col, row);
         var p = CityInterface.instance.CityGrid.CityGridCamera.WorldToScreenPoint(cell.transform.position + new Vector3(64, 0, 64));

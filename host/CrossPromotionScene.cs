@@ -14,7 +14,7 @@ public static partial class Scenes
         screen.TwitterURL = "https://twitter.com/examplestudiogames";
         root.GetComponent<crosspromotion_games>().GamesArea = b.Child(root, "GamesArea").transform;
         // No avatar is chosen until the first banner loads.
-        Inspector.Unassigned.Add(typeof(crosspromotion_games).GetField(nameof(crosspromotion_games.CurrentAvatar)));
+        Inspector.FoundAtRunTime.Add(typeof(crosspromotion_avatar));
     }
 
     // OffPorcentage's parent is the badge that Configure hides when there is no discount.

@@ -16,6 +16,8 @@ public static partial class Scenes
     {
         First, "splash", "mainmenu", "credits", "demo", "paywall",
         "crosspromotion",
+        "city",
+        "level"
     };
 
     static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
@@ -45,7 +47,12 @@ public static partial class Scenes
             case "demo":
                 b.Obj("BuyNow", typeof(BuyNow));
                 break;
-            case "crosspromotion": CrossPromotionScene(b); break;
+            case "crosspromotion":
+                CrossPromotionScene(b);
+                break;
+            case "city":
+                CityScene(b);
+                break;
         }
         b.End();
     }
@@ -61,6 +68,7 @@ public static partial class Scenes
             case "Prefabs/GlobalSpawnPool":
                 root = b.Obj("GlobalSpawnPool", typeof(SpawnPool));
                 root.GetComponent<SpawnPool>().poolName = "Global";
+                root.GetComponent<SpawnPool>().prefabs.Add(((GameObject)Engine.LoadPrefab("Prefabs/prefab_coingemuse")).transform);
                 break;
             case "Prefabs/formOptions":
                 root = OptionsDialog(b);
@@ -81,7 +89,13 @@ public static partial class Scenes
                 root = b.Dialog("formExtras", typeof(formExtras));
                 b.Buttons(root, root.GetComponent<Dialog>().Close, null);
                 break;
-            case "Avatar": root = AvatarPrefab(b); break;
+            case "Avatar":
+                root = AvatarPrefab(b);
+                break;
+            case "Prefabs/prefab_coingemuse":
+            case string city when city.StartsWith("City/"):
+                root = CityPrefab(b, path);
+                break;
             default:
                 return null;
         }

@@ -95,5 +95,7 @@ public class GameHost
         Console.WriteLine("dialogs: " + string.Join(", ", Dialogs.Modals.Where(d => d).Select(d => d.name)));
         foreach (var text in UnityEngine.Object.FindObjectsOfType<TMP_Text>().Where(t => !string.IsNullOrEmpty(t.text)))
             Console.WriteLine("text " + text.name + ": " + text.text);
+        if (LevelInterface.instance)
+            Scenes.LevelScreen();
     }
 }

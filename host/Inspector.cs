@@ -2,16 +2,25 @@
 // way the scene files would. A component field gets the one instance of its type in the scene or
 // prefab, else a new child named after the field; a Transform or GameObject field always names an
 // object of its own, so it gets a new child. A [Serializable] plain class gets a new instance, a
-// list or array an empty one and a string "".
+// list or array an empty one and a string "". LeaveEmpty keeps a field at None, as a scene does
+// for the links that the game sets at run time.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 
 public static class Inspector
 {
+    static readonly ConditionalWeakTable<Component, HashSet<string>> empty = new ConditionalWeakTable<Component, HashSet<string>>();
+
+    public static void LeaveEmpty(Component component, params string[] fields)
+    {
+        empty.GetOrCreateValue(component).UnionWith(fields);
+    }
+
     public static void Fill(List<GameObject> roots)
     {
         var found = roots.SelectMany(r => r.GetComponentsInChildren<Component>(true)).ToList();
@@ -21,7 +30,7 @@ public static class Inspector
             var component = queue.Dequeue();
             foreach (var field in Serialized(component.GetType()))
             {
-                if (field.GetValue(component) != null)
+                if (field.GetValue(component) != null || empty.TryGetValue(component, out var none) && none.Contains(field.Name))
                     continue;
                 var type = field.FieldType;
                 if (typeof(Component).IsAssignableFrom(type))
@@ -65,7 +74,7 @@ public static class Inspector
         if (type == typeof(string))
             return "";
         if (type.IsArray)
-            return Array.CreateInstance(type.GetElementType(), 0);
+            return type.GetArrayRank() == 1 ? Array.CreateInstance(type.GetElementType(), 0) : null;
         if (typeof(IList).IsAssignableFrom(type) && type.IsGenericType)
             return Activator.CreateInstance(type);
         if (depth > 4 || type.IsAbstract || typeof(UnityEngine.Object).IsAssignableFrom(type) || typeof(Delegate).IsAssignableFrom(type)

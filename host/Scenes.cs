@@ -14,7 +14,8 @@ public static partial class Scenes
     public const string First = "publisher";
     public static readonly List<string> Names = new List<string>
     {
-        First, "splash", "mainmenu", "credits", "demo", "paywall"
+        First, "splash", "mainmenu", "credits", "demo", "paywall",
+        "level", "levelftp", "village", "city"
     };
 
     static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
@@ -44,6 +45,7 @@ public static partial class Scenes
             case "demo":
                 b.Obj("BuyNow", typeof(BuyNow));
                 break;
+            case "level": case "levelftp": LevelScene(b); break;
         }
         b.End();
     }
@@ -59,6 +61,7 @@ public static partial class Scenes
             case "Prefabs/GlobalSpawnPool":
                 root = b.Obj("GlobalSpawnPool", typeof(SpawnPool));
                 root.GetComponent<SpawnPool>().poolName = "Global";
+                root.GetComponent<SpawnPool>().prefabs.Add(((GameObject)Engine.LoadPrefab("prefab_coingemuse")).transform);
                 break;
             case "Prefabs/formOptions":
                 root = OptionsDialog(b);
@@ -79,6 +82,7 @@ public static partial class Scenes
                 root = b.Dialog("formExtras", typeof(formExtras));
                 b.Buttons(root, root.GetComponent<Dialog>().Close, null);
                 break;
+            case var level when IsLevelPrefab(level): root = LevelPrefab(b, level); break;
             default:
                 return null;
         }

@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.EventSystems.EventSystem: each frame sends the mouse's pointer events to the UI object under it.
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine.UI;
 
 namespace UnityEngine.EventSystems
@@ -88,10 +89,10 @@ namespace UnityEngine.EventSystems
         static GameObject Raycast(Vector2 point)
         {
             Graphic top = null;
-            foreach (var graphic in FindObjectsOfType<Graphic>())
+            foreach (var graphic in Physics.Live<Canvas>().SelectMany(canvas => canvas.GetComponentsInChildren<Graphic>()).Distinct())
             {
                 var rt = graphic.rectTransform;
-                if (!graphic.raycastTarget || !graphic.isActiveAndEnabled || rt == null || graphic.GetComponentInParent<Canvas>() == null)
+                if (!graphic.raycastTarget || !graphic.isActiveAndEnabled || rt == null)
                     continue;
                 Rect rect = rt.rect;
                 Vector3 position = rt.position, scale = rt.lossyScale;

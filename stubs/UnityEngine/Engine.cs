@@ -143,7 +143,7 @@ namespace UnityEngine
         {
             foreach (var b in list)
             {
-                if (Ready(b))
+                if (FindMethod(b.GetType(), message) != null && Ready(b))
                 {
                     Call(b, message);
                 }

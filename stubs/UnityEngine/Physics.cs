@@ -163,19 +163,49 @@ namespace UnityEngine
         static GameObject mouseOver;
         static GameObject mouseDown;
 
+        // A root, or a child of a live object, is live by its own flags.
+        static void Gather(GameObject go)
+        {
+            if (go.activeSelf && !go.asset && !go.pending && !go.destroyed)
+            {
+                foreach (var c in go.components)
+                {
+                    if (c is Behaviour b)
+                    {
+                        live.Add(b);
+                    }
+                }
+                foreach (var child in go.transform.children)
+                {
+                    Gather(child.gameObject);
+                }
+            }
+        }
+
+        static int gathered = -1;
+        static readonly List<Behaviour> live = new List<Behaviour>();
+
+        // The enabled behaviours of live objects. They are gathered once a frame (an object woken later in
+        // the frame joins at the next one) and each is checked again when asked for.
         internal static IEnumerable<T> Live<T>() where T : Behaviour
         {
-            foreach (var go in Engine.objects.ToArray())
+            if (gathered != Time.frameCount)
             {
-                if (go.live)
+                gathered = Time.frameCount;
+                live.Clear();
+                foreach (var go in Engine.objects)
                 {
-                    foreach (var c in go.components)
+                    if (go.transform.parent is null)
                     {
-                        if (c is T t && t.isEnabled)
-                        {
-                            yield return t;
-                        }
+                        Gather(go);
                     }
+                }
+            }
+            foreach (var b in live.ToArray())
+            {
+                if (b is T t && t.isEnabled && t.go.live)
+                {
+                    yield return t;
                 }
             }
         }
@@ -253,6 +283,7 @@ namespace UnityEngine
         internal static void Reset()
         {
             mouseOver = mouseDown = null;
+            gathered = -1;
             Physics2D.touching.Clear();
         }
     }

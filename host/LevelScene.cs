@@ -192,6 +192,11 @@ public static partial class Scenes
                 token.tag = "Token";
                 token.GetComponent<BoxCollider2D>().size = new Vector2(60, 60);
                 Inspector.LeaveEmpty(token, "BeltTNT", "_anexadoem", "_lastanexasdoem", "FazendoShuffleCom", "FazendoSwapCom", "TokenForCheckHint");
+                // Ice forms and melts through a liquify effect; smoke grows through a distortion and its particles.
+                token.IceEffect = b.Child(token.gameObject, "IceEffect", typeof(SpriteRenderer), typeof(_2dxFX_Liquify)).GetComponent<SpriteRenderer>();
+                token.IceHideEffect = b.Child(token.gameObject, "IceHideEffect", typeof(SpriteRenderer), typeof(_2dxFX_Liquify)).GetComponent<SpriteRenderer>();
+                token.Smoke = b.Child(token.gameObject, "Smoke", typeof(SpriteRenderer), typeof(_2dxFX_Distortion)).GetComponent<SpriteRenderer>();
+                b.Child(token.Smoke.gameObject, "Particles", typeof(ParticleSystem));
                 return token.gameObject;
             case "CoinGemBonus":
                 var bonus = b.Obj(name, typeof(CoinGemBonus)).GetComponent<CoinGemBonus>();
@@ -217,7 +222,10 @@ public static partial class Scenes
             case "LetterPowerUp": return Item("Token", typeof(LetterPowerUp));
             case "BonusPowerUp": return Item("TokenToTurn", typeof(BonusPowerUp), typeof(SpriteRenderer));
             case "LevelObjectiveCompleted": return Item("LevelObjective", typeof(LevelObjectiveCompleted));
-            case "snowflake_explode": return Item("Tab", typeof(SnowFlakeExplode));
+            case "snowflake_explode":
+                var snow = Item("Tab", typeof(SnowFlakeExplode));
+                snow.GetComponent<SnowFlakeExplode>().SpriteAnimation.Add(new Sprite { name = "snowflake_explode" });
+                return snow;
             case "LevelStartObjective": return Item("LevelObjective", typeof(LevelStartObjective));
             case "AllOfAKind": return b.Obj(name, typeof(AllOfAKind));
             case "FallSprite": return b.Obj(name, typeof(FallSprite));
@@ -228,7 +236,7 @@ public static partial class Scenes
 
     // The board row by row, with the screen pixel of each column and row: a plain token by its
     // sprite, anything else by its kind, "+" the obstacle over it, "$" a gold tile, "#" a gated
-    // cell, "_" an empty cell and "." no cell.
+    // cell, "|L", "|R", "|U", "|D" a wall on that side, "_" an empty cell and "." no cell.
     public static void LevelScreen()
     {
         var board = Board.board;
@@ -258,6 +266,7 @@ public static partial class Scenes
         var cell = !token ? "_" : token.Info.TipoToken == TipoToken.Token ? token.Info.TokenSprite : token.Info.TipoToken.ToString();
         if (token && token.PresoPattern != TabObstacle.None)
             cell += "+" + token.PresoPattern;
-        return cell + new string('$', (tab.SpecialToken ? 1 : 0) + (tab.SpecialToken2 ? 1 : 0)) + (tab.Cancela > 0 ? "#" : "");
+        return cell + new string('$', (tab.SpecialToken ? 1 : 0) + (tab.SpecialToken2 ? 1 : 0)) + (tab.Cancela > 0 ? "#" : "")
+            + (tab.BlockLeft ? "|L" : "") + (tab.BlockRight ? "|R" : "") + (tab.BlockUp ? "|U" : "") + (tab.BlockDown ? "|D" : "");
     }
 }

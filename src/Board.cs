@@ -1954,8 +1954,7 @@ public class Board : MonoBehaviour
             GameMode.Expert => board.Info.MovementsLimitExpert,
             _ => board.Info.MovementsLimitAdvanced
         };
-        // Writes the field of the current mode; a mode other than the three named leaves every
-        // field unchanged, although the getter reads the Advanced value for it.
+        // Writes the field of the current mode.
         set
         {
             if (Main.main.player.SaveData.GameMode == GameMode.Normal)
@@ -1985,7 +1984,7 @@ public class Board : MonoBehaviour
             GameMode.Expert => board.Info.TimeLimitExpert,
             _ => board.Info.TimeLimitAdvanced
         };
-        // Writes the matching mode's field, and any other mode writes nothing.
+        // Writes the matching mode's field.
         set
         {
             if (Main.main.player.SaveData.GameMode == GameMode.Normal)

@@ -1,11 +1,11 @@
 /*
- * The difficulty the player picked, saved per player; Casual is the default. Normal is a separate
- * difficulty that the board's limits, smoke and mode bonus test for.
+ * The difficulty the player picked, saved per player; Casual is the default. Normal is Casual's
+ * other name, the one that the board's limits, smoke and mode bonus test for.
  */
 public enum GameMode
 {
     Casual,
-    Normal,
+    Normal = Casual,
     Advanced,
     Expert
 }

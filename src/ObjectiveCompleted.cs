@@ -24,7 +24,7 @@ public class ObjectiveCompleted : MonoBehaviour
         // delay plus 0.2 s. Total and the label are set right away.
         transform.DOScale(Vector3.one, 0.2f).SetDelay(delay).SetEase(Ease.InOutBack).OnComplete(() =>
         {
-            CoinGemBonus.Spawn(coin, 0, transform.position, LevelInterface.instance.formLevelCompleted.GetComponent<formLevelCompleted>().lbTotalCoins.transform.position);
+            CoinGemBonus.Spawn(coin, 0, transform.position, LevelInterface.instance.formLevelCompleted.GetComponent<formLevelCompleted>().lbTotalCoins.transform.position, false, true);
             MasterAudio.PlaySound("sfx-coins");
 
         });

@@ -100,7 +100,7 @@ public class formLevelCompleted : MonoBehaviour {
 		labelTitle.SetText(LocalizationManager.GetTranslation("Global/levelcompleted"), Main.main.player.SaveData.Level);
 		StartCoroutine(AnimateLevelCoinsGens());
 		// Started by name; DoTheMagic waits two seconds before it computes any results.
-		StartCoroutine("DoTheMagic", .5f);
+		StartCoroutine("DoTheMagic");
 
 		lbRemainingMovements.text = "0";
 		lbRemainingTime.text = "0:00";

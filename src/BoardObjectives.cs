@@ -56,7 +56,7 @@ public class BoardObjectives {
     /// </summary>
     public int TotalCoinReward => Token1.ObjectiveCoinValue() + Token2.ObjectiveCoinValue() + Token3.ObjectiveCoinValue() + Token4.ObjectiveCoinValue() + Token5.ObjectiveCoinValue() +
             SpecialToken.ObjectiveCoinValue() + SpecialToken2.ObjectiveCoinValue() + Brick.ObjectiveCoinValue() + Sign.ObjectiveCoinValue() + RollingRock.ObjectiveCoinValue() +
-            Box.ObjectiveCoinValue() + EarthGoldNugget.ObjectiveCoinValue() + EarthGoldNugget.ObjectiveCoinValue() + Earth.ObjectiveCoinValue() + Chain.ObjectiveCoinValue() +
+            Box.ObjectiveCoinValue() + EarthGoldNugget.ObjectiveCoinValue() + Earth.ObjectiveCoinValue() + Chain.ObjectiveCoinValue() +
             Bar.ObjectiveCoinValue() + Rock.ObjectiveCoinValue();
 
     /// <summary>

@@ -31,7 +31,6 @@ public class formOutOfMoves : MonoBehaviour {
         if (Main.main.player.SaveData.Coin >= 5000)        
         {
             CoinGemUse.Spawn(500, 0, btBuy.transform.position);
-            Main.main.player.SaveData.Coin -= 500;
             MasterAudio.PlaySound("sfx_use_coin");
             MasterAudio.PlaySound("sfx-coins");
             // The move counter runs on Main.main rather than on this dialog, so it does not depend

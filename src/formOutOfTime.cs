@@ -1,5 +1,5 @@
 /*
- * Offers the player 30 extra seconds for 5000 coins when time runs out. With enough coins, Buy
+ * Offers the player 30 extra seconds for 500 coins when time runs out. With enough coins, Buy
  * takes the coins, closes the dialog and starts a coroutine that adds the seconds one at a time.
  * Without enough, it plays a pop-up showing how many coins are missing. The static AnimatingTime
  * flag stays true while the seconds are being added, so other code can check it.
@@ -41,7 +41,6 @@ public class formOutOfTime: MonoBehaviour {
         if (Main.main.player.SaveData.Coin >= 5000)
         {
             CoinGemUse.Spawn(500, 0, btBuy.transform.position);
-            Main.main.player.SaveData.Coin -= (5000);
             MasterAudio.PlaySound("sfx_use_coin");
             MasterAudio.PlaySound("sfx-coins");
             // The coroutine runs on Main.main instead of this object, so closing this dialog on
@@ -86,7 +85,7 @@ public class formOutOfTime: MonoBehaviour {
         LevelInterface.instance.Playing = true;
         for (int n = 1; n <= 30; n++)
         {
-            Board.board.Info.TimeLimit++;
+            Board.board.TimeLimit++;
             MasterAudio.PlaySound("sfx-results-number-increase");
             yield return new WaitForSeconds(0.025f);
         }

@@ -66,6 +66,7 @@ public static partial class Scenes
         foreach (var item in BoardItems)
             pool.prefabs.Add(((GameObject)Engine.LoadPrefab("BoardItems/" + item)).transform);
 
+        HelpBubbles(b);
         var ui = b.Obj("LevelInterface", typeof(LevelInterface)).GetComponent<LevelInterface>();
         ui.CameraInterface = interfaceCamera;
         // The intro overlay: the level number and the objectives, faded in and then switched off.
@@ -88,7 +89,6 @@ public static partial class Scenes
         mask.SetActive(false);
         ui.HelpMask = mask.GetComponent<RectTransform>();
         b.Obj("HintArrow", typeof(HintArrow)).SetActive(false);
-        b.Obj("formHelp", typeof(formHelp)).SetActive(false);
         b.Obj("StarBar", typeof(StarBar));
         PowerUpBar(b, ui);
 
@@ -114,6 +114,24 @@ public static partial class Scenes
         ui.formNoTimeLeft = time.GetComponent<Dialog>();
         var powerUp = b.Dialog("formPowerUp", typeof(formPowerUp));
         b.Buttons(powerUp, powerUp.GetComponent<Dialog>().Close, null);
+    }
+
+    // The tutorials' form, hidden until a tutorial shows one of its four bubbles, each with its text
+    // and its "show help" checkbox.
+    static void HelpBubbles(Builder b)
+    {
+        var help = b.Obj("formHelp", typeof(formHelp), typeof(CanvasGroup)).GetComponent<formHelp>();
+        help.gameObject.SetActive(false);
+        help.CanvasGroup = help.GetComponent<CanvasGroup>();
+        (TextMeshProUGUI, Toggle) Bubble(string side)
+        {
+            var bubble = b.Child(help.gameObject, "Help" + side);
+            return (b.Child(bubble, "labelHelp" + side, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>(), b.Child(bubble, "ShowHelp" + side, typeof(Toggle)).GetComponent<Toggle>());
+        }
+        (help.labelHelpRight, help.ShowHelpRight) = Bubble("Right");
+        (help.labelHelpLeft, help.ShowHelpLeft) = Bubble("Left");
+        (help.labelHelpUpLeft, help.ShowHelpUpLeft) = Bubble("UpLeft");
+        (help.labelHelpUpRight, help.ShowHelpUpRight) = Bubble("UpRight");
     }
 
     // Buy first, so that it is the dialog's first button; Escape leaves for the city. The need-more
@@ -181,6 +199,7 @@ public static partial class Scenes
         {
             case "Tab":
                 var tab = b.Obj(name, typeof(BoardTab)).GetComponent<BoardTab>();
+                tab.gameObject.layer = LayerMask.NameToLayer("Board");
                 Inspector.LeaveEmpty(tab, "Board", "WarpInTab", "WarpOutTab", "_token");
                 // The gate shakes and shrinks its picture, counting its hits down from cancela_5.
                 tab.CancelaSprite = b.Child(tab.gameObject, "CancelaSprite", typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
@@ -190,6 +209,7 @@ public static partial class Scenes
             case "Token":
                 var token = b.Obj(name, typeof(Token), typeof(TokenSelecionadoEffect), typeof(BoxCollider2D)).GetComponent<Token>();
                 token.tag = "Token";
+                token.gameObject.layer = LayerMask.NameToLayer("Board");
                 token.GetComponent<BoxCollider2D>().size = new Vector2(60, 60);
                 Inspector.LeaveEmpty(token, "BeltTNT", "_anexadoem", "_lastanexasdoem", "FazendoShuffleCom", "FazendoSwapCom", "TokenForCheckHint");
                 // Ice forms and melts through a liquify effect; smoke grows through a distortion and its particles.

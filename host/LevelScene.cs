@@ -66,6 +66,7 @@ public static partial class Scenes
         foreach (var item in BoardItems)
             pool.prefabs.Add(((GameObject)Engine.LoadPrefab("BoardItems/" + item)).transform);
 
+        // Before the interface, so that the form's OnDisable still finds it when the scene goes.
         HelpBubbles(b);
         var ui = b.Obj("LevelInterface", typeof(LevelInterface)).GetComponent<LevelInterface>();
         ui.CameraInterface = interfaceCamera;
@@ -210,6 +211,7 @@ public static partial class Scenes
                 var token = b.Obj(name, typeof(Token), typeof(TokenSelecionadoEffect), typeof(BoxCollider2D)).GetComponent<Token>();
                 token.tag = "Token";
                 token.gameObject.layer = LayerMask.NameToLayer("Board");
+                // The token's art, and so what a touch hits, is smaller than its 80-unit cell.
                 token.GetComponent<BoxCollider2D>().size = new Vector2(60, 60);
                 Inspector.LeaveEmpty(token, "BeltTNT", "_anexadoem", "_lastanexasdoem", "FazendoShuffleCom", "FazendoSwapCom", "TokenForCheckHint");
                 // Ice forms and melts through a liquify effect; smoke grows through a distortion and its particles.

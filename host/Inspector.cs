@@ -4,6 +4,8 @@
 // object of its own, so it gets a new child. A [Serializable] plain class gets a new instance, a
 // list or array an empty one and a string "". A field of a type that the game finds or makes at run
 // time (FoundAtRunTime) gets the one instance of its type, or stays empty, as in the scene file.
+// LeaveEmpty keeps a field of one component at None, as a scene does for the links that the game
+// sets at run time.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -16,6 +18,13 @@ public static class Inspector
 {
     public static readonly HashSet<Type> FoundAtRunTime = new HashSet<Type>();
 
+    static readonly ConditionalWeakTable<Component, HashSet<string>> empty = new ConditionalWeakTable<Component, HashSet<string>>();
+
+    public static void LeaveEmpty(Component component, params string[] fields)
+    {
+        empty.GetOrCreateValue(component).UnionWith(fields);
+    }
+
     public static void Fill(List<GameObject> roots)
     {
         var found = roots.SelectMany(r => r.GetComponentsInChildren<Component>(true)).ToList();
@@ -25,7 +34,7 @@ public static class Inspector
             var component = queue.Dequeue();
             foreach (var field in Serialized(component.GetType()))
             {
-                if (field.GetValue(component) != null)
+                if (field.GetValue(component) != null || empty.TryGetValue(component, out var none) && none.Contains(field.Name))
                     continue;
                 var type = field.FieldType;
                 if (typeof(Component).IsAssignableFrom(type))

@@ -17,7 +17,7 @@ public static partial class Scenes
         First, "splash", "mainmenu", "credits", "demo", "paywall",
         "crosspromotion",
         "city",
-        "level"
+        "level", "levelftp", "village"
     };
 
     static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
@@ -52,6 +52,10 @@ public static partial class Scenes
                 break;
             case "city":
                 CityScene(b);
+                break;
+            case "level":
+            case "levelftp":
+                LevelScene(b);
                 break;
         }
         b.End();
@@ -95,6 +99,9 @@ public static partial class Scenes
             case "Prefabs/prefab_coingemuse":
             case string city when city.StartsWith("City/"):
                 root = CityPrefab(b, path);
+                break;
+            case var level when IsLevelPrefab(level):
+                root = LevelPrefab(b, level);
                 break;
             default:
                 return null;

@@ -116,7 +116,10 @@ public static partial class Scenes
     static void MainObject(Builder b)
     {
         var main = b.Obj("Main", typeof(Main), typeof(GameSpriteAtlas), typeof(RateControl), typeof(EventSystem));
-        main.GetComponent<Main>().Config = JsonUtility.FromJson<GameConfig>(Resources.Load<TextAsset>("GameConfig").text);
+        var config = main.GetComponent<Main>().Config = JsonUtility.FromJson<GameConfig>(Resources.Load<TextAsset>("GameConfig").text);
+        // The designer's build: the level editor and the play logs on; Demo and FullGame as shipped.
+        if (Environment.GetEnvironmentVariable("UNITY_DESIGNER_BUILD") == "1")
+            config.LevelEditor = config.LogLevelsInfo = true;
         var canvas = b.Child(main, "Canvas", typeof(Canvas));
         var info = b.Child(canvas, "BuildInfo");
         main.GetComponent<Main>().BuildVersion = b.Child(info, "BuildVersion", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();

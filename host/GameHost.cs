@@ -6,7 +6,9 @@ using System.Linq;
 using System.Reflection;
 using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 
 public class GameHost
 {
@@ -63,15 +65,18 @@ public class GameHost
     static KeyCode Key(string name) => (KeyCode)Enum.Parse(typeof(KeyCode), name, true);
 
     // "press Type.Method [value]" or "press Type#object.Method [value]": calls the handler that the
-    // scene wires to a button, toggle or slider, on the active object of that type.
+    // scene wires to a button, toggle or slider, on the active object of that type. A UI control
+    // itself (Toggle#red) is one of Unity's UI types; a click handler (OnPointerClick) gets the
+    // pointer's event, as a click on the object gives it.
     static void Press(string arg)
     {
         var words = arg.Split(' ', 2);
         var dot = words[0].LastIndexOf('.');
         var target = words[0].Substring(0, Math.Max(0, dot)).Split('#');
-        var type = typeof(Main).Assembly.GetType(target[0]);
+        var type = typeof(Main).Assembly.GetType(target[0]) ?? typeof(Toggle).Assembly.GetType("UnityEngine.UI." + target[0]);
+        bool Pointer(MethodInfo m) => words.Length == 1 && m.GetParameters().Length == 1 && m.GetParameters()[0].ParameterType == typeof(PointerEventData);
         var method = type?.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
-            .FirstOrDefault(m => m.Name == words[0].Substring(dot + 1) && m.GetParameters().Length == (words.Length > 1 ? 1 : 0));
+            .FirstOrDefault(m => m.Name == words[0].Substring(dot + 1) && (m.GetParameters().Length == (words.Length > 1 ? 1 : 0) || Pointer(m)));
         if (method == null)
         {
             Console.WriteLine("No handler " + words[0]);
@@ -86,7 +91,7 @@ public class GameHost
         }
         var value = words.Length > 1
             ? new[] { Convert.ChangeType(words[1], method.GetParameters()[0].ParameterType, CultureInfo.InvariantCulture) }
-            : null;
+            : method.GetParameters().Length == 1 ? new object[] { new PointerEventData { position = Input.mousePosition } } : null;
         method.Invoke(method.IsStatic ? null : component, value);
     }
 
@@ -96,7 +101,7 @@ public class GameHost
         Console.WriteLine("dialogs: " + string.Join(", ", Dialogs.Modals.Where(d => d).Select(d => d.name)));
         foreach (var text in UnityEngine.Object.FindObjectsOfType<TMP_Text>().Where(t => !string.IsNullOrEmpty(t.text)))
             Console.WriteLine("text " + text.name + ": " + text.text);
-        if (LevelInterface.instance)
+        if (LevelInterface.instance || BoardEditor.instance)
             Scenes.LevelScreen();
     }
 }

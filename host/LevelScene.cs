@@ -43,9 +43,9 @@ public static partial class Scenes
         return camera.GetComponent<Camera>();
     }
 
-    static void LevelScene(Builder b)
+    // The board with its cameras and its "BoardItems" pool, as the level and the editor hold them.
+    static Board BoardScene(Builder b)
     {
-        var level = b.Obj("Level", typeof(Level)).GetComponent<Level>();
         // One unit a pixel; the board camera looks at the middle of a 13x11 board of 80-unit cells.
         var boardCamera = CameraObj(b, "BoardCamera", new Vector3(-130, -50, -100), typeof(BoardCamera));
         var interfaceCamera = CameraObj(b, "InterfaceCamera", new Vector3(0, 0, -100));
@@ -65,7 +65,13 @@ public static partial class Scenes
         pool.poolName = "BoardItems";
         foreach (var item in BoardItems)
             pool.prefabs.Add(((GameObject)Engine.LoadPrefab("BoardItems/" + item)).transform);
+        return board;
+    }
 
+    static void LevelScene(Builder b)
+    {
+        var level = b.Obj("Level", typeof(Level)).GetComponent<Level>();
+        var interfaceCamera = BoardScene(b).InterfaceCamera;
         // Before the interface, so that the form's OnDisable still finds it when the scene goes.
         HelpBubbles(b);
         var ui = b.Obj("LevelInterface", typeof(LevelInterface)).GetComponent<LevelInterface>();
@@ -199,8 +205,10 @@ public static partial class Scenes
         switch (name)
         {
             case "Tab":
-                var tab = b.Obj(name, typeof(BoardTab)).GetComponent<BoardTab>();
+                var tab = b.Obj(name, typeof(BoardTab), typeof(BoxCollider2D)).GetComponent<BoardTab>();
                 tab.gameObject.layer = LayerMask.NameToLayer("Board");
+                // The whole cell takes the mouse, for the editor's brush.
+                tab.GetComponent<BoxCollider2D>().size = new Vector2(80, 80);
                 Inspector.LeaveEmpty(tab, "Board", "WarpInTab", "WarpOutTab", "_token");
                 // The gate shakes and shrinks its picture, counting its hits down from cancela_5.
                 tab.CancelaSprite = b.Child(tab.gameObject, "CancelaSprite", typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
@@ -266,6 +274,8 @@ public static partial class Scenes
             var cells = Enumerable.Range(0, board.Info.TotalColunas).Select(c => Cell(board.Tabs[c, row]));
             Console.WriteLine($"row {row} at y {Mathf.RoundToInt(Pixel(board.Tabs[0, row]).y)}: " + string.Join(" ", cells));
         }
+        if (!LevelInterface.instance)
+            return;
         var type = Main.main.player.SaveData.GameType;
         if (type == GameType.MovesLimited)
             Console.WriteLine($"moves left: {board.MovesLimit - board.Statistics.Movements} of {board.MovesLimit}");

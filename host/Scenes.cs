@@ -17,6 +17,7 @@ public static partial class Scenes
         First, "splash", "mainmenu", "credits", "demo", "paywall",
         "crosspromotion",
         "city",
+        "editor",
         "level", "levelftp", "village"
     };
 
@@ -56,6 +57,9 @@ public static partial class Scenes
             case "level":
             case "levelftp":
                 LevelScene(b);
+                break;
+            case "editor":
+                EditorScene(b);
                 break;
         }
         b.End();
@@ -102,6 +106,10 @@ public static partial class Scenes
                 break;
             case var level when IsLevelPrefab(level):
                 root = LevelPrefab(b, level);
+                break;
+            case "Prefabs/btSaveLevel":
+            case "Prefabs/btLoadLevel":
+                root = SlotPrefab(b, path);
                 break;
             default:
                 return null;

@@ -13,6 +13,11 @@ public class BoardEditorLevelTokens
 
     public void Update()
     {
+        // Until a level is made or loaded there is no board to count.
+        if (Board.board.Tabs == null)
+        {
+            return;
+        }
         List<string> tokens = Board.board.Info.AvailableTokens;
         for (int i = 0; i < Labels.Count; i++)
         {

@@ -214,6 +214,9 @@ public static partial class Scenes
                 tab.CancelaSprite = b.Child(tab.gameObject, "CancelaSprite", typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
                 tab.CancelaSprite.sprite = new Sprite { name = "cancela_5" };
                 b.Child(tab.CancelaSprite.gameObject, "Gate");
+                // The cell's own picture: with two renderers in the prefab, each sprite field
+                // (the focus frame, the walls, the gold) gets one of its own.
+                tab.TabSprite = b.Child(tab.gameObject, "TabSprite", typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
                 return tab.gameObject;
             case "Token":
                 var token = b.Obj(name, typeof(Token), typeof(TokenSelecionadoEffect), typeof(BoxCollider2D)).GetComponent<Token>();

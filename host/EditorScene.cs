@@ -38,9 +38,10 @@ public static partial class Scenes
         foreach (LevelEditorOperation operation in Enum.GetValues(typeof(LevelEditorOperation)))
             b.Child(tools, operation.ToString(), typeof(BoardEditorButtonOperation)).GetComponent<BoardEditorButtonOperation>().LevelEditorOperation = operation;
 
-        // The objectives panel, open beside the board, with a widget for each kind of objective.
-        var objectives = b.Obj("EditorLevelObjectives", typeof(Dialog), typeof(EditorLevelObjectives));
+        // The objectives panel, opened by its button, with a widget for each kind of objective.
+        var objectives = b.Dialog("EditorLevelObjectives", typeof(EditorLevelObjectives));
         b.Buttons(objectives, objectives.GetComponent<EditorLevelObjectives>().Close, null);
+        b.Child(editor.gameObject, "btObjectives", typeof(Button)).GetComponent<Button>().onClick.AddPersistentListener(() => objectives.SetActive(true));
         objectives.GetComponent<EditorLevelObjectives>().Objectives = Enum.GetValues(typeof(BoardObjectiveType)).Cast<BoardObjectiveType>().Select(type =>
         {
             var widget = b.Child(objectives, type.ToString(), typeof(Image), typeof(EditorBoardObjective)).GetComponent<EditorBoardObjective>();

@@ -42,6 +42,8 @@ public class EditorTests
 
     static string Tool(string operation) => $"press BoardEditorButtonOperation#{operation}.OnPointerClick";
 
+    const string Objectives = "press Button#btObjectives.OnPointerClick";
+
     [Fact]
     public void The_editor_opens_with_its_level_folders_and_New_makes_a_13x11_board_or_9x9_without_Premium()
     {
@@ -94,7 +96,7 @@ public class EditorTests
         Assert.Equal(tokens, TokenObjectives());
         Assert.Contains($"text labelLevelToken1: {tokens[0]}: 0", screen);
         // Shift steps by 10, Alt by 100; Minus stops at 0, and so do the limits and the gold.
-        screen = play.Run("hold LeftShift", "press EditorBoardObjective#Token1.Plus", "press BoardEditor.MoreMovimentsLimit", "release LeftShift",
+        screen = play.Run(Objectives, "hold LeftShift", "press EditorBoardObjective#Token1.Plus", "press BoardEditor.MoreMovimentsLimit", "release LeftShift",
             "press EditorBoardObjective#Token1.Plus", "press EditorBoardObjective#Token2.Plus", "press EditorBoardObjective#Token2.Minus", "press EditorBoardObjective#Token2.Minus",
             "press BoardEditor.MoreLevelGold", "hold LeftAlt", "press BoardEditor.LessTime", "release LeftAlt", "screen");
         Assert.Equal((11, 0), (Board.board.Objectives.Token1.Qtde, Board.board.Objectives.Token2.Qtde));
@@ -113,7 +115,7 @@ public class EditorTests
         using var play = InEditor();
         var screen = play.Run("press BoardEditor.EditorNew", "screen");
         play.Run(Tool("Brick"), Mouse(screen, 2, 3), "click", Tool("CreateTab"), Mouse(screen, 0, 0), "key Mouse1",
-            Tool("SpecialToken"), Mouse(screen, 4, 4), "click", "press EditorBoardObjective#Token1.Plus");
+            Tool("SpecialToken"), Mouse(screen, 4, 4), "click", Objectives, "press EditorBoardObjective#Token1.Plus");
         var level7 = Rows(play.Run("screen"));
         var tokens = TokenObjectives();
         var saved = play.Run("press BoardEditor.Save", "press ButtonSaveLoad#7.SaveOk", "screen");
@@ -150,7 +152,7 @@ public class EditorTests
     public void Play_test_plays_the_saved_level_and_a_win_goes_back_to_the_editor()
     {
         using var play = InEditor();
-        play.Run("press BoardEditor.EditorNew", "hold LeftShift", "press EditorBoardObjective#Token1.Plus", "release LeftShift", "press BoardEditor.Save", "press ButtonSaveLoad#7.SaveOk");
+        play.Run("press BoardEditor.EditorNew", Objectives, "hold LeftShift", "press EditorBoardObjective#Token1.Plus", "release LeftShift", "press BoardEditor.Save", "press ButtonSaveLoad#7.SaveOk");
         var token = Board.board.Objectives.Token1.spriteId;
         var level = play.Run("press BoardEditor.Play", "wait 9", "screen");
         Assert.Contains("scene: level", level);
@@ -202,7 +204,7 @@ public class EditorTests
         using var play = InEditor();
         var screen = play.Run("press BoardEditor.EditorNew", "screen");
         play.Run(Tool("SpecialToken"), Mouse(screen, 0, 0), "hold Mouse0", Mouse(screen, 1, 0), "release Mouse0", Tool("Smoke"), Mouse(screen, 2, 0), "click");
-        var capped = play.Run("press EditorBoardObjective#SpecialToken.Minus", "hold LeftShift", "press EditorBoardObjective#Smoke.Plus",
+        var capped = play.Run(Objectives, "press EditorBoardObjective#SpecialToken.Minus", "hold LeftShift", "press EditorBoardObjective#Smoke.Plus",
             "press EditorBoardObjective#Box.Plus", "release LeftShift", "hold LeftAlt", "press EditorBoardObjective#Token1.Plus", "release LeftAlt", "screen");
         Assert.Contains("text labelSpecialToken: x 2", capped);
         Assert.Contains("text labelSmoke: x 1", capped);

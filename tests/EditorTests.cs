@@ -10,8 +10,11 @@ using System.Text.RegularExpressions;
 using UnityEngine.UI;
 using Xunit;
 
-public class EditorTests
+public class EditorTests : IDisposable
 {
+    // Each run of the game is a process of its own, which starts with the editor not yet run.
+    public void Dispose() => BoardEditor.Running = false;
+
     // A new designer (tutorials off), or the one of the data folder given, opens the editor from
     // the main menu of the designer's build.
     static Play InEditor(string data = null)

@@ -54,6 +54,16 @@ public static partial class Scenes
         editor.formLoad = SlotsDialog(b, "formLoad", typeof(EditorLoadLevel));
         var log = b.Dialog("frameLog", typeof(frameLog));
         b.Buttons(log, log.GetComponent<Dialog>().Close, null);
+        // The log panel: its loading view, and the values that fade in over it (the records, their
+        // averages and the limits); Casual is the difficulty checked at first.
+        var frame = log.GetComponent<frameLog>();
+        frame.LogLoading = b.Child(log, "LogLoading").GetComponent<RectTransform>();
+        frame.labelLoading = b.Child(frame.LogLoading.gameObject, "labelLoading", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+        frame.LogValues = b.Child(log, "LogValues", typeof(CanvasGroup)).GetComponent<CanvasGroup>();
+        foreach (var label in typeof(frameLog).GetFields().Where(f => f.FieldType == typeof(TextMeshProUGUI) && f.GetValue(frame) == null))
+            label.SetValue(frame, b.Child(frame.LogValues.gameObject, label.Name, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>());
+        frame.cbCasual = b.Child(log, "cbCasual", typeof(Toggle)).GetComponent<Toggle>();
+        frame.cbCasual.isOn = true;
     }
 
     // The save or load dialog: its slot buttons go in Buttons, coloured by the three base sprites.

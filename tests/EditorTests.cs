@@ -17,7 +17,7 @@ public class EditorTests : IDisposable
 
     // A new designer (tutorials off), or the one of the data folder given, opens the editor from
     // the main menu of the designer's build.
-    static Play InEditor(string data = null)
+    internal static Play InEditor(string data = null)
     {
         Environment.SetEnvironmentVariable("UNITY_DESIGNER_BUILD", "1");
         var play = new Play(data: data);

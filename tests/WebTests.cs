@@ -12,7 +12,7 @@ public class WebTests
 {
     // The stand-in server on a free port of this machine, serving a folder of its own; UNITY_WEB_HOST
     // points the game at it. With serve false, nothing listens on that port.
-    sealed class Server : IDisposable
+    internal sealed class Server : IDisposable
     {
         public readonly string Folder = Directory.CreateTempSubdirectory("web").FullName;
         readonly WebServer server;

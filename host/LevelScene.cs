@@ -45,7 +45,6 @@ public static partial class Scenes
 
     static void LevelScene(Builder b)
     {
-        var level = b.Obj("Level", typeof(Level)).GetComponent<Level>();
         // One unit a pixel; the board camera looks at the middle of a 13x11 board of 80-unit cells.
         var boardCamera = CameraObj(b, "BoardCamera", new Vector3(-130, -50, -100), typeof(BoardCamera));
         var interfaceCamera = CameraObj(b, "InterfaceCamera", new Vector3(0, 0, -100));
@@ -60,6 +59,8 @@ public static partial class Scenes
         board.InterfaceCamera = interfaceCamera;
         board.CameraBackground = background;
         Inspector.LeaveEmpty(board, "Editor", "TokenEmFoco", "TokenTouch1", "TokenTouch2", "TokenMouseOver", "TouchedToken", "TabFocused");
+        // After the board, whose Start empties its token list before the level's Start fills the board.
+        var level = b.Obj("Level", typeof(Level)).GetComponent<Level>();
 
         var pool = b.Obj("BoardItems", typeof(SpawnPool)).GetComponent<SpawnPool>();
         pool.poolName = "BoardItems";
@@ -199,8 +200,10 @@ public static partial class Scenes
         switch (name)
         {
             case "Tab":
-                var tab = b.Obj(name, typeof(BoardTab)).GetComponent<BoardTab>();
+                var tab = b.Obj(name, typeof(BoardTab), typeof(BoxCollider2D)).GetComponent<BoardTab>();
                 tab.gameObject.layer = LayerMask.NameToLayer("Board");
+                // A cell's collider is what a firecrack's rocket crosses.
+                tab.GetComponent<BoxCollider2D>().size = new Vector2(80, 80);
                 Inspector.LeaveEmpty(tab, "Board", "WarpInTab", "WarpOutTab", "_token");
                 // The gate shakes and shrinks its picture, counting its hits down from cancela_5.
                 tab.CancelaSprite = b.Child(tab.gameObject, "CancelaSprite", typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();

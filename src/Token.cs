@@ -1102,7 +1102,7 @@ public class Token : MonoBehaviour
             // FazendoSwapCom.FazendoSwapCom is this piece here, so the explosion uses this piece's
             // own type.
             if (Info.IsPowerUp())
-                snowflake = ExplodePowerUp(FazendoSwapCom.FazendoSwapCom.Info.TipoToken, this);
+                snowflake = ExplodePowerUp(FazendoSwapCom.FazendoSwapCom.Info.TipoToken, FazendoSwapCom);
 
             if (FazendoSwapCom.Info.IsPowerUp())
                 snowflake = FazendoSwapCom.ExplodePowerUp(FazendoSwapCom.Info.TipoToken, this);

@@ -11,7 +11,7 @@ public class LevelTests
 {
     // A new player (Casual, moves limited, tutorials off in Options) goes to the city and opens a
     // level with its button in the level list.
-    static Play InLevel(int level = 1, string mode = "Casual", bool timed = false, int coins = 0)
+    internal static Play InLevel(int level = 1, string mode = "Casual", bool timed = false, int coins = 0)
     {
         var play = new Play();
         play.ToMainMenu();
@@ -27,7 +27,7 @@ public class LevelTests
     // counts the cells of the lines it makes (0 for none), more for what the objectives still want:
     // their tokens, gold tiles, bars in the line, ice beside it, the cells under rocks. Tokens under
     // an obstacle line up but do not move; no swap or line crosses a wall.
-    static List<(int score, (int, int, int, int) cells, string[] move)> Swaps(string screen)
+    internal static List<(int score, (int, int, int, int) cells, string[] move)> Swaps(string screen)
     {
         var xs = Regex.Match(screen, "columns at x: (.*)").Groups[1].Value.Split(' ').Select(int.Parse).ToArray();
         var rows = Regex.Matches(screen, @"row \d+ at y (\d+): (.*)").Select(m => (y: int.Parse(m.Groups[1].Value), cells: m.Groups[2].Value.Split(' '))).ToArray();
@@ -74,7 +74,7 @@ public class LevelTests
     }
 
     // As a player does, the next move waits until nothing on the board has moved for a second.
-    static void WaitStill(Play play)
+    internal static void WaitStill(Play play)
     {
         for (int wait = 0; wait < 20 && Board.board.ParadoTickCount < 1; wait++)
             play.Run("wait 0.5");
@@ -82,7 +82,7 @@ public class LevelTests
 
     // Swaps, the best or the worst line each time, until the results or an end dialog open; a
     // swap that changes nothing is not tried again on the same board. Gives back the last screen.
-    static string PlayToTheEnd(Play play, bool worst = false)
+    internal static string PlayToTheEnd(Play play, bool worst = false)
     {
         var screen = play.Run("screen");
         var failed = new HashSet<(int, int, int, int)>();

@@ -91,6 +91,16 @@ public static partial class Scenes
         mask.SetActive(false);
         ui.HelpMask = mask.GetComponent<RectTransform>();
         b.Obj("HintArrow", typeof(HintArrow)).SetActive(false);
+        // The board's messages, shown while it shuffles.
+        TextAnimation Message(string name, string text)
+        {
+            var label = b.Child(ui.gameObject, name, typeof(TextMeshProUGUI), typeof(TextAnimation));
+            label.GetComponent<TextMeshProUGUI>().text = text;
+            label.SetActive(false);
+            return label.GetComponent<TextAnimation>();
+        }
+        ui.labelNoValidMoves = Message("labelNoValidMoves", "No more moves!");
+        ui.labelShuffle = Message("labelShuffle", "Shuffle!");
         b.Obj("StarBar", typeof(StarBar));
         PowerUpBar(b, ui);
 
@@ -205,6 +215,8 @@ public static partial class Scenes
                 // A cell's collider is what a firecrack's rocket crosses.
                 tab.GetComponent<BoxCollider2D>().size = new Vector2(80, 80);
                 Inspector.LeaveEmpty(tab, "Board", "WarpInTab", "WarpOutTab", "_token");
+                // The tile, and each overlay of the cell its own picture.
+                tab.TabSprite = b.Child(tab.gameObject, "TabSprite", typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
                 // The gate shakes and shrinks its picture, counting its hits down from cancela_5.
                 tab.CancelaSprite = b.Child(tab.gameObject, "CancelaSprite", typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
                 tab.CancelaSprite.sprite = new Sprite { name = "cancela_5" };
@@ -274,6 +286,19 @@ public static partial class Scenes
             Console.WriteLine($"moves left: {board.MovesLimit - board.Statistics.Movements} of {board.MovesLimit}");
         if (type == GameType.Timed)
             Console.WriteLine($"time left: {Mathf.RoundToInt(board.TimeLimit - board.Statistics.TimePlaying)} of {board.TimeLimit} s");
+        // The cell under a hint; the arrow bobs up to 50 units from its cell the way it points.
+        string Under(Vector3 at)
+        {
+            var tab = board.Tabs.Cast<BoardTab>().OrderBy(t => Vector2.Distance(t.transform.position, at)).First();
+            return $"column {tab.Coluna} row {tab.Linha}";
+        }
+        var arrow = LevelInterface.instance.HintArrow;
+        var bob = new Dictionary<HintArrowDirection, Vector3> { [HintArrowDirection.Left] = new Vector3(-1, 0, 0), [HintArrowDirection.Right] = new Vector3(1, 0, 0),
+            [HintArrowDirection.Up] = new Vector3(0, 1, 0), [HintArrowDirection.Down] = new Vector3(0, -1, 0) };
+        if (arrow.gameObject.activeSelf)
+            Console.WriteLine($"hint: {arrow.Direction} from {Under(arrow.transform.position - bob[arrow.Direction] * 25)}");
+        if (LevelInterface.instance.HintArrowPowerUp.activeSelf)
+            Console.WriteLine($"hint: power-up at {Under(LevelInterface.instance.HintArrowPowerUp.transform.position)}");
         foreach (var objective in LevelObjectives.instance.Objectives)
             Console.WriteLine($"objective {objective.ObjectiveSprite.sprite.name}: {objective.Objective.QtdeCompleted} of {objective.Objective.Qtde}");
     }
@@ -284,9 +309,15 @@ public static partial class Scenes
             return ".";
         var token = tab.Token;
         var cell = !token ? "_" : token.Info.TipoToken == TipoToken.Token ? token.Info.TokenSprite : token.Info.TipoToken.ToString();
+        // A piece or an obstacle that breaks in stages shows the art of the stage it has come to.
+        if (token && token.Info.TipoToken != TipoToken.Token && token.tokenSprite.sprite && token.tokenSprite.sprite.name != token.Info.TokenSprite)
+            cell += "(" + token.tokenSprite.sprite.name + ")";
+        if (token && token.Info.TipoToken == TipoToken.BeltTNT)
+            cell += token.BeltTNTPower;
         if (token && token.PresoPattern != TabObstacle.None)
-            cell += "+" + token.PresoPattern;
+            cell += "+" + token.PresoPattern + (token.Obstacle.sprite.name is "bar0" or "ice04" || token.PresoPattern == TabObstacle.Smoke ? "" : "(" + token.Obstacle.sprite.name + ")");
         return cell + new string('$', (tab.SpecialToken ? 1 : 0) + (tab.SpecialToken2 ? 1 : 0)) + (tab.Cancela > 0 ? "#" : "")
+            + (tab.Cancela == 1 ? tab.CancelaSprite.sprite.name.Substring(8) : "")
             + (tab.BlockLeft ? "|L" : "") + (tab.BlockRight ? "|R" : "") + (tab.BlockUp ? "|U" : "") + (tab.BlockDown ? "|D" : "");
     }
 }

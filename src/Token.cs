@@ -2747,7 +2747,7 @@ public class Token : MonoBehaviour
         ObstacleFront.gameObject.SetActive(true);
         ObstacleFront.sprite = Board.board.getTokenSprite(sprite);
         ObstacleFront.color = Color.white;
-        ObstacleFront.DOFade(0, 1.5f).OnComplete(() => { tokenSpriteUpLayer.gameObject.SetActive(false); });
+        ObstacleFront.DOFade(0, 1.5f).OnComplete(() => { ObstacleFront.gameObject.SetActive(false); });
     }
 
     /// <summary>
@@ -2904,9 +2904,9 @@ public class Token : MonoBehaviour
     }
 
     /// <summary>
-    /// Shakes for 0.2 s, then steps the brick: unbroken and broken1 go to broken2, and broken2 goes
-    /// to broken3. Any other sprite, or kiilAllObstacle, explodes the brick for 5 coins and removes
-    /// it.
+    /// Shakes for 0.2 s, then steps the brick: unbroken goes to broken1, broken1 to broken2, and
+    /// broken2 to broken3. Any other sprite, or kiilAllObstacle, explodes the brick for 5 coins and
+    /// removes it.
     /// </summary>
     public void BreakBrick(bool kiilAllObstacle = false)
     {
@@ -2920,7 +2920,7 @@ public class Token : MonoBehaviour
                     MasterAudio.PlaySound("sfx_brick");
                     PoolManager.Pools["BoardItems"].Spawn("brick_break", transform.position,
                         Quaternion.identity);
-                    tokenSprite.sprite = Board.board.getTokenSprite("brick_broken2");
+                    tokenSprite.sprite = Board.board.getTokenSprite("brick_broken1");
                 }
                 else if (!kiilAllObstacle && tokenSprite.sprite.name == "brick_broken1")
                 {

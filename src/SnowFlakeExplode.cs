@@ -365,7 +365,7 @@ public class SnowFlakeExplode : MonoBehaviour
                 SnowFlakeSprite = Tab.Token.SnowFlakeSprite1;
             }
 
-            GameUtils.ChangeAlpha(SnowFlakeSprite.color, 0);
+            SnowFlakeSprite.color = GameUtils.ChangeAlpha(SnowFlakeSprite.color, 0);
             // Fades the chosen layer up to full opacity over 0.5s.
             SnowFlakeSprite.DOFade(1, 0.5f);
 

@@ -69,7 +69,7 @@ public static partial class Scenes
 
         // Before the interface, so that the form's OnDisable still finds it when the scene goes.
         HelpBubbles(b);
-        var ui = b.Obj("LevelInterface", typeof(LevelInterface)).GetComponent<LevelInterface>();
+        var ui = b.Obj("LevelInterface", typeof(LevelInterface), typeof(Canvas)).GetComponent<LevelInterface>();
         ui.CameraInterface = interfaceCamera;
         // The intro overlay: the level number and the objectives, faded in and then switched off.
         var start = b.Child(ui.gameObject, "LevelStart");
@@ -177,17 +177,34 @@ public static partial class Scenes
     // The bar's three power-ups, each with the icon that is dragged onto the board; hidden in Expert.
     static void PowerUpBar(Builder b, LevelInterface ui)
     {
+        // At the right of the board, one above the other, under the bar's help.
         ui.PanelPowerups = b.Child(ui.gameObject, "PanelPowerups").GetComponent<RectTransform>();
+        ui.PanelPowerups.anchoredPosition = new Vector2(1700, 850);
         var bar = b.Child(ui.PanelPowerups.gameObject, "LevelPowerUpBar", typeof(LevelPowerUpBar)).GetComponent<LevelPowerUpBar>();
         Inspector.LeaveEmpty(bar, "ActivePowerUp", "TokenEmFoco");
+        // The name and use of the power-up under the pointer, hidden until one is pointed at.
+        bar.PowerUpInfo = b.Child(bar.gameObject, "PowerUpInfo", typeof(CanvasGroup)).GetComponent<CanvasGroup>();
+        bar.labelPowerUpName = b.Child(bar.PowerUpInfo.gameObject, "labelPowerUpName", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+        bar.labelPowerUpUseInfo = b.Child(bar.PowerUpInfo.gameObject, "labelPowerUpUseInfo", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+        bar.PowerUpInfo.gameObject.SetActive(false);
         foreach (PowerUpType type in Enum.GetValues(typeof(PowerUpType)))
         {
-            var powerUp = b.Child(bar.gameObject, type.ToString(), typeof(PowerUp)).GetComponent<PowerUp>();
+            // The button is the power-up's picture; the icon that is dragged lies over it while any are left.
+            var powerUp = b.Child(bar.gameObject, type.ToString(), typeof(PowerUp), typeof(Image), typeof(Button)).GetComponent<PowerUp>();
+            powerUp.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, -150 * (bar.LevelPowerUpList.Count + 1));
             powerUp.PowerUpType = type;
             (powerUp.Price1, powerUp.Price3, powerUp.Price5) = (10, 25, 40);
+            (powerUp.PowerUpImage, powerUp.Button) = (powerUp.GetComponent<Image>(), powerUp.GetComponent<Button>());
+            powerUp.Button.onClick.AddPersistentListener(powerUp.Buy);
+            powerUp.PadLock = b.Child(powerUp.gameObject, "PadLock", typeof(Image)).GetComponent<Image>();
+            powerUp.RedCircle = b.Child(powerUp.gameObject, "RedCircle", typeof(Image)).GetComponent<Image>();
             powerUp.labelQtde = b.Child(b.Child(powerUp.gameObject, "Qtde", typeof(CanvasGroup)), "labelQtde", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
             powerUp.PowerUpUse = b.Child(powerUp.gameObject, "PowerUpUse", typeof(PowerUpUse), typeof(Image)).GetComponent<PowerUpUse>();
             powerUp.PowerUpUse.PowerUp = powerUp;
+            powerUp.PowerUpUse.PowerUpUseImage = powerUp.PowerUpUse.GetComponent<Image>();
+            // Dragged over the whole interface; the breaker's timeline strikes half-way through.
+            powerUp.PowerUpUse.GameCanvas = ui.GetComponent<RectTransform>();
+            powerUp.PowerUpUse.PlayableAsset = new UnityEngine.Playables.PlayableAsset { duration = 2 };
             bar.LevelPowerUpList.Add(powerUp);
             ui.PowerUps.Add(powerUp);
         }
@@ -299,6 +316,9 @@ public static partial class Scenes
             Console.WriteLine($"hint: {arrow.Direction} from {Under(arrow.transform.position - bob[arrow.Direction] * 25)}");
         if (LevelInterface.instance.HintArrowPowerUp.activeSelf)
             Console.WriteLine($"hint: power-up at {Under(LevelInterface.instance.HintArrowPowerUp.transform.position)}");
+        // The bar's power-ups: how many are left ("+" for none), where to click or drag them from.
+        foreach (var powerUp in LevelInterface.instance.PowerUps.Where(p => p.isActiveAndEnabled))
+            Console.WriteLine($"power-up {powerUp.PowerUpType}: {powerUp.labelQtde.text}{(powerUp.PowerUpSave.Locked ? " locked" : "")} at x {Mathf.RoundToInt(powerUp.transform.position.x)} y {Mathf.RoundToInt(powerUp.transform.position.y)}");
         foreach (var objective in LevelObjectives.instance.Objectives)
             Console.WriteLine($"objective {objective.ObjectiveSprite.sprite.name}: {objective.Objective.QtdeCompleted} of {objective.Objective.Qtde}");
     }

@@ -89,24 +89,24 @@ public class formPowerUp : MonoBehaviour
         // not change. The last argument is the button position moved by 100 on the y axis.
         if (Main.main.player.UseGems(Price1, btBuy1.rectTransform(), GameUtils.Translate(btBuy1.transform.position, 0, 100, 0)) == false) return;
 
-        Dialogs.CloseDialog(gameObject);
         this.PowerUpSave.Qtde += 1;
+        Dialogs.CloseDialog(gameObject);
     }
 
     public void Buy3()
     {
         if (Main.main.player.UseGems(Price3, btBuy3.rectTransform(), GameUtils.Translate(btBuy3.transform.position, 0, 100, 0)) == false) return;
 
-        Dialogs.CloseDialog(gameObject);
         this.PowerUpSave.Qtde += 3;
+        Dialogs.CloseDialog(gameObject);
     }
 
     public void Buy5()
     {
         if (Main.main.player.UseGems(Price5, btBuy5.rectTransform(), GameUtils.Translate(btBuy5.transform.position, 0, 100, 0)) == false) return;
 
-        Dialogs.CloseDialog(gameObject);
         this.PowerUpSave.Qtde += 5;
+        Dialogs.CloseDialog(gameObject);
     }
 
 

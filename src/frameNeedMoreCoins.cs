@@ -16,7 +16,7 @@ public class frameNeedMoreCoins : MonoBehaviour
     {
         // Called only on a shortfall, with either a coin or a gem price; the term's {0} gets the gap.
         int missing = coins > 0 ? coins - Main.main.player.SaveData.Coin : gems - Main.main.player.SaveData.Gem;
-        labelMessage.text = string.Format(LocalizationManager.GetTranslation("Global/needmorecoins"), missing);
+        labelMessage.text = string.Format(LocalizationManager.GetTranslation(coins > 0 ? "Global/needmorecoins" : "Global/needmoregems"), missing);
         transform.position = worldPosition;
         gameObject.SetActive(true);
         MasterAudio.PlaySound("sfx-needmorecoins");

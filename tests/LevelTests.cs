@@ -9,15 +9,15 @@ using Xunit;
 
 public class LevelTests
 {
-    // A new player (Casual, moves limited, tutorials off in Options) goes to the city and opens a
-    // level with its button in the level list.
-    internal static Play InLevel(int level = 1, string mode = "Casual", bool timed = false, int coins = 0)
+    // A new player (Casual, moves limited, tutorials off in Options unless asked for) goes to the
+    // city and opens a level with its button in the level list.
+    internal static Play InLevel(int level = 1, string mode = "Casual", bool timed = false, int coins = 0, bool help = false)
     {
         var play = new Play();
         play.ToMainMenu();
         play.Run("type Alice", "press interfaceCreatePlayer.NewPlayerOk", "press formGameMode." + mode);
         Main.main.formGameMode.GetComponent<formGameMode>().cbTimed.isOn = timed;
-        play.Run("press formGameMode.Ok", "press MainMenu.Options", "press interfaceOptions.ShowHelp False", "press interfaceOptions.Ok");
+        play.Run("press formGameMode.Ok", "press MainMenu.Options", "press interfaceOptions.ShowHelp " + help, "press interfaceOptions.Ok");
         (Main.main.player.SaveData.UnlockedLevel, Main.main.player.SaveData.Coin) = (level, coins);
         play.Run("press MainMenu.Play", "wait 1", "press CityInterface.Play", "wait 0.3", $"press LevelButton#Level{level}.Play", "wait 9");
         return play;
@@ -25,9 +25,10 @@ public class LevelTests
 
     // The swaps that `screen` shows, each with its score: a plain token moved one cell; the score
     // counts the cells of the lines it makes (0 for none), more for what the objectives still want:
-    // their tokens, gold tiles, bars in the line, ice beside it, the cells under rocks. Tokens under
-    // an obstacle line up but do not move; no swap or line crosses a wall.
-    internal static List<(int score, (int, int, int, int) cells, string[] move)> Swaps(string screen)
+    // their tokens, gold tiles, bars in the line, ice beside it, the cells under rocks, and the
+    // cells next to the ones aimed at. Tokens under an obstacle line up but do not move; no swap or
+    // line crosses a wall.
+    internal static List<(int score, (int, int, int, int) cells, string[] move)> Swaps(string screen, params (int c, int r)[] aim)
     {
         var xs = Regex.Match(screen, "columns at x: (.*)").Groups[1].Value.Split(' ').Select(int.Parse).ToArray();
         var rows = Regex.Matches(screen, @"row \d+ at y (\d+): (.*)").Select(m => (y: int.Parse(m.Groups[1].Value), cells: m.Groups[2].Value.Split(' '))).ToArray();
@@ -41,7 +42,8 @@ public class LevelTests
             || Cell(c + dc, r + dr).Contains(dc > 0 ? "|L" : dc < 0 ? "|R" : dr > 0 ? "|U" : "|D");
         int Worth(int c, int r) => 1 + (wanted.Contains(Name(c, r)) ? 3 : 0) + (Cell(c, r).Contains('$') && wanted.Contains("token_special_1") ? 3 : 0)
             + (wanted.Contains("ice_01") ? (Cell(c, r).Contains("+Bar") ? 4 : 0) + new[] { (1, 0), (-1, 0), (0, 1), (0, -1) }.Count(d => Cell(c + d.Item1, r + d.Item2).Contains("+Ice")) * 2 : 0)
-            + (wanted.Contains("rolling_rock") && Enumerable.Range(0, r).Any(above => Name(c, above) == "RollingRock") ? 2 : 0);
+            + (wanted.Contains("rolling_rock") && Enumerable.Range(0, r).Any(above => Name(c, above) == "RollingRock") ? 2 : 0)
+            + (aim.Any(a => Math.Abs(a.c - c) + Math.Abs(a.r - r) == 1) ? 10 : 0);
         var swaps = new List<(int, (int, int, int, int), string[])>();
         for (int r = 0; r < rows.Length; r++)
             for (int c = 0; c < xs.Length; c++)

@@ -1,0 +1,120 @@
+// The board's pieces: power-up tokens and their combos (J24), obstacles (J25), hints and the
+// reshuffle (J26), tutorials (J27) and the bar's power-ups (J28), then the rules they rest on.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+public class BoardTests
+{
+    // The board that `screen` shows: each cell by column and row, with its pixel.
+    static List<(int c, int r, int x, int y, string cell)> Cells(string screen)
+    {
+        var xs = Regex.Match(screen, "columns at x: (.*)").Groups[1].Value.Split(' ').Select(int.Parse).ToArray();
+        return Regex.Matches(screen, @"row (\d+) at y (\d+): (.*)").SelectMany(m => m.Groups[3].Value.Split(' ')
+            .Select((cell, c) => (c, int.Parse(m.Groups[1].Value), xs[c], int.Parse(m.Groups[2].Value), cell))).ToList();
+    }
+
+    static (int c, int r, int x, int y, string cell) Find(string screen, string kind) => Cells(screen).First(t => t.cell == kind);
+
+    static string[] Click(int x, int y) => new[] { $"mouse {x} {y}", "click" };
+
+    static string[] Swap((int c, int r, int x, int y, string cell) a, (int c, int r, int x, int y, string cell) b) => Click(a.x, a.y).Concat(Click(b.x, b.y)).ToArray();
+
+    // The screen once nothing on the board has moved for a second.
+    static string Still(Play play)
+    {
+        LevelTests.WaitStill(play);
+        return play.Run("screen");
+    }
+
+    // A plain token, which a hit removes, whether or not it stands on a gold tile.
+    static bool Plain(string cell) => Scenes.Tokens.Contains(cell.Split('$')[0]);
+
+    // The plain tokens around a cell, as far as the given column and row offsets reach.
+    static int PlainAround(string screen, (int c, int r, int x, int y, string cell) at, Func<int, int, bool> reach) =>
+        Cells(screen).Count(t => (t.c, t.r) != (at.c, at.r) && reach(Math.Abs(t.c - at.c), Math.Abs(t.r - at.r)) && Plain(t.cell));
+
+    // Plain tokens gone since the level began.
+    static int Gone => Board.board.Statistics.Tokens;
+
+    [Fact]
+    public void Lines_of_four_and_of_five_make_power_ups_and_a_bomb_tapped_twice_goes_off()
+    {
+        using var play = LevelTests.InLevel(1);
+        var screen = play.Run("screen");
+        for (int i = 0; i < 8 && !(screen.Contains("Bomb") && screen.Contains("FireCrack")); i++)
+        {
+            play.Run(LevelTests.Swaps(screen).OrderBy(s => -s.score).First().move);
+            LevelTests.WaitStill(play);
+            screen = play.Run("screen");
+        }
+        Assert.Contains("FireCrack", screen);
+        var bomb = Find(screen, "Bomb");
+        var gone = Gone;
+        var after = play.Run(Click(bomb.x, bomb.y).Concat(new[] { "wait 0.2", "click", "wait 1.5", "screen" }).ToArray());
+        Assert.DoesNotContain("Bomb", after);
+        Assert.True(Gone - gone >= Cells(screen).Count(t => Math.Abs(t.c - bomb.c) <= 1 && Math.Abs(t.r - bomb.r) <= 1 && Scenes.Tokens.Contains(t.cell)));
+    }
+
+    // Level 14 holds one of each power-up, and two bombs and a firecracker beside a bomb below.
+    // Each tapped twice goes off.
+    [Fact]
+    public void Each_power_up_reaches_its_cells()
+    {
+        using var play = LevelTests.InLevel(14);
+        // Dynamite: the 5 by 5 square around it but its middle and the four cells a column and
+        // two rows off.
+        var screen = Still(play);
+        var dynamite = Find(screen, "Dynamite");
+        var reach = PlainAround(screen, dynamite, (dc, dr) => dc <= 2 && dr <= 2 && (dc, dr) != (1, 2));
+        var gone = Gone;
+        play.Run(Click(dynamite.x, dynamite.y).Concat(new[] { "wait 0.2", "click", "wait 1.5" }).ToArray());
+        Assert.Equal(reach, Gone - gone);
+        // A bomb: the 8 cells around.
+        screen = Still(play);
+        var bomb = Find(screen, "Bomb");
+        reach = PlainAround(screen, bomb, (dc, dr) => dc <= 1 && dr <= 1);
+        gone = Gone;
+        play.Run(Click(bomb.x, bomb.y).Concat(new[] { "wait 0.2", "click", "wait 1.2" }).ToArray());
+        Assert.Equal(reach, Gone - gone);
+        // A firecracker's rockets cross its row and its column, cracking the ice on their way.
+        screen = Still(play);
+        var fire = Find(screen, "FireCrack");
+        var crossed = Cells(screen).Where(t => (t.c == fire.c) != (t.r == fire.r)).ToList();
+        gone = Gone;
+        screen = play.Run(Click(fire.x, fire.y).Concat(new[] { "wait 0.2", "click", "wait 2", "screen" }).ToArray());
+        Assert.True(Gone - gone >= crossed.Count(t => Plain(t.cell)));
+        Assert.All(crossed.Where(t => t.cell.EndsWith("+Ice")), t => Assert.Contains(t.cell + "(icebreak", screen));
+    }
+
+    [Fact]
+    public void An_all_of_a_kind_swapped_into_a_line_takes_its_partners_kind_and_two_power_ups_side_by_side_make_a_bigger_one()
+    {
+        using var play = LevelTests.InLevel(14);
+        var row9 = Cells(play.Run("screen")).Where(t => t.r == 9).ToList();
+        // An all-of-a-kind swapped with a token that lines up takes that token's kind.
+        var screen = Still(play);
+        var kind = Find(screen, "AllOfAKind");
+        var cells = Cells(screen);
+        int Run(int dc, int dr, string token, (int, int) from)
+        {
+            int n = 1;
+            while ((kind.c + n * dc, kind.r + n * dr) != from && cells.Any(o => o.c == kind.c + n * dc && o.r == kind.r + n * dr && o.cell == token))
+                n++;
+            return n - 1;
+        }
+        var partner = cells.First(t => Math.Abs(t.c - kind.c) + Math.Abs(t.r - kind.r) == 1 && Scenes.Tokens.Contains(t.cell)
+            && (Run(1, 0, t.cell, (t.c, t.r)) + Run(-1, 0, t.cell, (t.c, t.r)) >= 2 || Run(0, 1, t.cell, (t.c, t.r)) + Run(0, -1, t.cell, (t.c, t.r)) >= 2));
+        var gone = Gone;
+        screen = play.Run(Swap(partner, kind).Concat(new[] { "wait 5", "screen" }).ToArray());
+        Assert.DoesNotContain("AllOfAKind", screen.Substring(0, screen.IndexOf("row 9")));
+        Assert.True(Gone - gone >= cells.Count(t => t.cell == partner.cell));
+
+        // Two bombs swapped make dynamite; a bomb and a firecracker, an all-of-a-kind.
+        screen = play.Run(Swap(row9[2], row9[3]).Concat(new[] { "wait 2" }).Concat(Swap(row9[5], row9[6])).Concat(new[] { "wait 2", "screen" }).ToArray());
+        Assert.Contains("row 9 at y 220: . . Dynamite ", screen);
+        Assert.Equal("AllOfAKind", Cells(screen).Single(t => t.c == 5 && t.r == 9).cell);
+    }
+}

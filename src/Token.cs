@@ -2627,7 +2627,7 @@ public class Token : MonoBehaviour
             return 0;
 
 
-        for (int _coluna = _boardTab.Coluna - 1; _coluna > 0; _coluna--)
+        for (int _coluna = _boardTab.Coluna - 1; _coluna >= 0; _coluna--)
         {
             BoardTab _addo = Board.board.Tabs[_coluna, _boardTab.Linha];
             if (!_addo.CheckTokenHint(this))
@@ -2639,7 +2639,7 @@ public class Token : MonoBehaviour
         }
 
         for (int _coluna = _boardTab.Coluna + 1;
-             _coluna < Board.board.Info.TotalColunas - 1;
+             _coluna <= Board.board.Info.TotalColunas - 1;
              _coluna++)
         {
             BoardTab _addo = Board.board.Tabs[_coluna, _boardTab.Linha];
@@ -2654,7 +2654,7 @@ public class Token : MonoBehaviour
         if (_combinandoComHintColuna.Count < 2)
             _combinandoComHintColuna.Clear();
 
-        for (int _Linha = _boardTab.Linha - 1; _Linha > 0; _Linha--)
+        for (int _Linha = _boardTab.Linha - 1; _Linha >= 0; _Linha--)
         {
             BoardTab _addo = Board.board.Tabs[_boardTab.Coluna, _Linha];
             if (!_addo.CheckTokenHint(this))
@@ -2666,7 +2666,7 @@ public class Token : MonoBehaviour
         }
 
         for (int _Linha = _boardTab.Linha + 1;
-             _Linha < Board.board.Info.TotalLinhas - 1;
+             _Linha <= Board.board.Info.TotalLinhas - 1;
              _Linha++)
         {
             BoardTab _addo = Board.board.Tabs[_boardTab.Coluna, _Linha];

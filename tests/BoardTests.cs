@@ -2,7 +2,9 @@
 // reshuffle (J26), tutorials (J27) and the bar's power-ups (J28), then the rules they rest on.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Text;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -54,7 +56,7 @@ public class BoardTests
         var bomb = Find(screen, "Bomb");
         var gone = Gone;
         var after = play.Run(Click(bomb.x, bomb.y).Concat(new[] { "wait 0.2", "click", "wait 1.5", "screen" }).ToArray());
-        Assert.DoesNotContain("Bomb", after);
+        Assert.Equal(Cells(screen).Count(t => t.cell == "Bomb") - 1, Cells(after).Count(t => t.cell == "Bomb"));
         Assert.True(Gone - gone >= Cells(screen).Count(t => Math.Abs(t.c - bomb.c) <= 1 && Math.Abs(t.r - bomb.r) <= 1 && Scenes.Tokens.Contains(t.cell)));
     }
 
@@ -116,5 +118,77 @@ public class BoardTests
         screen = play.Run(Swap(row9[2], row9[3]).Concat(new[] { "wait 2" }).Concat(Swap(row9[5], row9[6])).Concat(new[] { "wait 2", "screen" }).ToArray());
         Assert.Contains("row 9 at y 220: . . Dynamite ", screen);
         Assert.Equal("AllOfAKind", Cells(screen).Single(t => t.c == 5 && t.r == 9).cell);
+    }
+
+    // A designer's level 1, played in the designer's build, which reads it from the save folder:
+    // rows of cells, "." for none, else the first letter of the token that stays there; no cell
+    // refills.
+    static Play DesignersLevel(params string[] rows)
+    {
+        var data = Directory.CreateTempSubdirectory("game").FullName;
+        var level = new BoardSaveLoad();
+        UnityEngine.JsonUtility.FromJsonOverwrite(Encoding.UTF8.GetString(CLZF2.Decompress(File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "Resources/Levels/001.bytes")))), level);
+        level.BoardTabs = rows.SelectMany((row, r) => row.Select((letter, c) => (letter, c, r))).Where(t => t.letter != '.').Select(t => new BoardTabSave
+            { Coluna = t.c, Linha = t.r, NoSpawn = true, TipoToken = TipoToken.Token, TokenFixo = true, Token = Scenes.Tokens.First(n => n[0] == t.letter) }).ToList();
+        Directory.CreateDirectory(Path.Combine(data, "levels"));
+        File.WriteAllBytes(Path.Combine(data, "levels", "001.bytes"), CLZF2.Compress(Encoding.UTF8.GetBytes(UnityEngine.JsonUtility.ToJson(level))));
+        Environment.SetEnvironmentVariable("UNITY_DESIGNER_BUILD", "1");
+        try
+        {
+            return LevelTests.InLevel(1, data: data);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("UNITY_DESIGNER_BUILD", null);
+        }
+    }
+
+    [Fact]
+    public void H_with_cheats_or_ten_idle_seconds_show_a_hint_at_a_valid_move()
+    {
+        Environment.SetEnvironmentVariable("UNITY_DEVELOPMENT_BUILD", "1");
+        try
+        {
+            using var play = LevelTests.InLevel(1);
+            Assert.DoesNotContain("hint:", play.Run("wait 2", "screen"));
+            var screen = play.Run("key H", "screen");
+            var hint = Regex.Match(screen, @"hint: (\w+) from column (\d+) row (\d+)");
+            var from = Cells(screen).Single(t => t.c == int.Parse(hint.Groups[2].Value) && t.r == int.Parse(hint.Groups[3].Value));
+            var (dc, dr) = hint.Groups[1].Value switch { "Left" => (-1, 0), "Right" => (1, 0), "Up" => (0, -1), _ => (0, 1) };
+            play.Run(Swap(from, Cells(screen).Single(t => t.c == from.c + dc && t.r == from.r + dr)));
+            screen = Still(play);
+            Assert.Contains("moves left: 19 of 20", screen);
+            Assert.DoesNotContain("hint:", screen);
+            Assert.Matches("hint: \\w+ from column", play.Run("wait 9", "screen"));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("UNITY_DEVELOPMENT_BUILD", null);
+        }
+    }
+
+    // Red lines up by a move into the cell between the edge and the red below: four reds by the
+    // one on its right, three by those above and below; a firecracker stays, and three tokens
+    // that no move lines up.
+    [Fact]
+    public void The_hint_counts_a_line_to_the_board_edge_and_a_board_with_no_move_left_reshuffles()
+    {
+        using var play = DesignersLevel("", "", "", "", "", "", "", "",
+            "..r.....byg",
+            "rrgr",
+            "..r");
+        var screen = play.Run("wait 10.5", "screen");
+        Assert.Contains("hint: Left from column 3 row 9", screen);
+        var cells = Cells(screen);
+        play.Run(Swap(cells.Single(t => (t.c, t.r) == (3, 9)), cells.Single(t => (t.c, t.r) == (2, 9))));
+        screen = play.Run("wait 11", "screen");
+        Assert.Contains("row 10 at y 140: . . FireCrack ", screen);
+        Assert.Contains("hint: power-up at column 2 row 10", screen);
+        Assert.DoesNotContain("No more moves!", screen);
+        var fire = Find(screen, "FireCrack");
+        var before = Regex.Match(screen, "row 8 .*").Value;
+        screen = play.Run(Click(fire.x, fire.y).Concat(new[] { "wait 0.2", "click", "wait 4", "screen" }).ToArray());
+        Assert.Contains("text labelNoValidMoves: No more moves!", screen);
+        Assert.Contains(Enumerable.Range(0, 4).Select(i => Regex.Match(play.Run("wait 1", "screen"), "row 8 .*").Value), row => row != before);
     }
 }

@@ -11,9 +11,9 @@ public class LevelTests
 {
     // A new player (Casual, moves limited, tutorials off in Options unless asked for) goes to the
     // city and opens a level with its button in the level list.
-    internal static Play InLevel(int level = 1, string mode = "Casual", bool timed = false, int coins = 0, bool help = false)
+    internal static Play InLevel(int level = 1, string mode = "Casual", bool timed = false, int coins = 0, bool help = false, string data = null)
     {
-        var play = new Play();
+        var play = new Play(data: data);
         play.ToMainMenu();
         play.Run("type Alice", "press interfaceCreatePlayer.NewPlayerOk", "press formGameMode." + mode);
         Main.main.formGameMode.GetComponent<formGameMode>().cbTimed.isOn = timed;

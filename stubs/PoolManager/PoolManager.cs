@@ -28,6 +28,8 @@ namespace PathologicalGames
         public List<Transform> prefabs = new List<Transform>();
         Dictionary<Transform, Transform> prefabOfInstance;
         HashSet<Transform> spawned;
+        // Despawned instances, the longest idle first: a spawn reuses the oldest, never the one being despawned.
+        readonly List<Transform> despawned = new List<Transform>();
 
         void Awake()
         {
@@ -61,7 +63,7 @@ namespace PathologicalGames
             {
                 throw new ArgumentException($"SpawnPool {poolName} has no prefab named {prefabName}");
             }
-            Transform instance = prefabOfInstance.Keys.FirstOrDefault(i => i && prefabOfInstance[i] == prefab && !spawned.Contains(i));
+            Transform instance = despawned.FirstOrDefault(i => i && prefabOfInstance[i] == prefab);
             if (instance == null)
             {
                 instance = Instantiate(prefab, pos, rot, transform);
@@ -69,6 +71,7 @@ namespace PathologicalGames
             }
             else
             {
+                despawned.Remove(instance);
                 instance.position = pos;
                 instance.rotation = rot;
             }
@@ -87,6 +90,7 @@ namespace PathologicalGames
             instance.BroadcastMessage("OnDespawned", this, SendMessageOptions.DontRequireReceiver);
             instance.SetParent(transform);
             instance.gameObject.SetActive(false);
+            despawned.Add(instance);
         }
 
         public void Despawn(Transform instance, float seconds)

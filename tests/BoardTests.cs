@@ -191,4 +191,28 @@ public class BoardTests
         Assert.Contains("text labelNoValidMoves: No more moves!", screen);
         Assert.Contains(Enumerable.Range(0, 4).Select(i => Regex.Match(play.Run("wait 1", "screen"), "row 8 .*").Value), row => row != before);
     }
+
+    // Level 1's first tutorials, with tutorials on as a new player has them.
+    [Fact]
+    public void Each_tutorial_shows_once_with_the_players_name_and_its_checkbox_off_ends_them()
+    {
+        using var play = LevelTests.InLevel(1, help: true);
+        var screen = play.Run("wait 1", "screen");
+        Assert.Contains("text labelHelpRight: Hi Alice! Swap two pieces side by side to line up three of a kind.", screen);
+        Assert.Contains("hint: Left from column 4 row 2", screen);
+        Assert.Equal(new[] { "tutorial1" }, Main.main.player.SaveData.Help);
+        play.Run("press formHelp.CloseHelp");
+        var cells = Cells(Still(play));
+        play.Run(Swap(cells.Single(t => (t.c, t.r) == (4, 2)), cells.Single(t => (t.c, t.r) == (3, 2))));
+        screen = play.Run("wait 3", "screen");
+        Assert.Contains("moves left: 19 of 20", screen);
+        Assert.Contains("text labelHelpRight: Match pieces on the gold tiles to collect the gold.", screen);
+        Assert.DoesNotContain("Hi Alice!", screen);
+        LevelInterface.instance.formHelp.ShowHelpRight.isOn = false;
+        play.Run("press formHelp.CloseHelp");
+        Assert.False(Main.main.player.SaveData.ShowHelp);
+        play.Run(LevelTests.Swaps(Still(play)).OrderBy(s => -s.score).First().move);
+        Assert.DoesNotContain("labelHelp", play.Run("wait 4", "screen"));
+        Assert.Equal(new[] { "tutorial1", "tutorial_specialtile" }, Main.main.player.SaveData.Help);
+    }
 }

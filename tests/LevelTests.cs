@@ -153,7 +153,10 @@ public class LevelTests
         var bought = play.Run("wait 2", "screen");
         Assert.Contains("dialogs: \n", bought);
         Assert.Contains("moves left: 10 of 30", bought);
-        Assert.Contains("moves left: 9 of 30", play.Run(Swaps(bought).First(s => s.score > 0).move.Concat(new[] { "screen" }).ToArray()));
+        // A line of plain tokens: a power-up swapped with a token counts no move.
+        var rows = Regex.Matches(bought, @"row \d+ at y \d+: (.*)").Select(m => m.Groups[1].Value.Split(' ')).ToArray();
+        var line = Swaps(bought).First(s => s.score > 0 && Scenes.Tokens.Contains(rows[s.cells.Item2][s.cells.Item1]) && Scenes.Tokens.Contains(rows[s.cells.Item4][s.cells.Item3]));
+        Assert.Contains("moves left: 9 of 30", play.Run(line.move.Concat(new[] { "screen" }).ToArray()));
     }
 
     [Fact]

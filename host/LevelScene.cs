@@ -196,9 +196,16 @@ public static partial class Scenes
             (powerUp.Price1, powerUp.Price3, powerUp.Price5) = (10, 25, 40);
             (powerUp.PowerUpImage, powerUp.Button) = (powerUp.GetComponent<Image>(), powerUp.GetComponent<Button>());
             powerUp.Button.onClick.AddPersistentListener(powerUp.Buy);
-            powerUp.PadLock = b.Child(powerUp.gameObject, "PadLock", typeof(Image)).GetComponent<Image>();
-            powerUp.RedCircle = b.Child(powerUp.gameObject, "RedCircle", typeof(Image)).GetComponent<Image>();
-            powerUp.labelQtde = b.Child(b.Child(powerUp.gameObject, "Qtde", typeof(CanvasGroup)), "labelQtde", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+            // The padlock or the count in its red circle sit at the top right corner.
+            RectTransform Badge(GameObject parent, string name, params Type[] components)
+            {
+                var badge = b.Child(parent, name, components).GetComponent<RectTransform>();
+                (badge.anchoredPosition, badge.sizeDelta) = (parent == powerUp.gameObject ? new Vector2(40, 40) : Vector2.zero, new Vector2(30, 30));
+                return badge;
+            }
+            powerUp.PadLock = Badge(powerUp.gameObject, "PadLock", typeof(Image)).GetComponent<Image>();
+            powerUp.RedCircle = Badge(powerUp.gameObject, "RedCircle", typeof(Image)).GetComponent<Image>();
+            powerUp.labelQtde = Badge(Badge(powerUp.gameObject, "Qtde", typeof(CanvasGroup)).gameObject, "labelQtde", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
             powerUp.PowerUpUse = b.Child(powerUp.gameObject, "PowerUpUse", typeof(PowerUpUse), typeof(Image)).GetComponent<PowerUpUse>();
             powerUp.PowerUpUse.PowerUp = powerUp;
             powerUp.PowerUpUse.PowerUpUseImage = powerUp.PowerUpUse.GetComponent<Image>();

@@ -215,4 +215,98 @@ public class BoardTests
         Assert.DoesNotContain("labelHelp", play.Run("wait 4", "screen"));
         Assert.Equal(new[] { "tutorial1", "tutorial_specialtile" }, Main.main.player.SaveData.Help);
     }
+
+    // The bar's power-ups, clicked to buy when none are left and dragged onto the board.
+    [Fact]
+    public void Bar_power_ups_are_bought_with_gems_and_each_use_spends_one()
+    {
+        using var play = LevelTests.InLevel(1);
+        var screen = play.Run("screen");
+        (int x, int y) At(string powerUp) => (int.Parse(Regex.Match(screen, $"power-up {powerUp}: .* at x (\\d+)").Groups[1].Value), int.Parse(Regex.Match(screen, $"power-up {powerUp}: .* at x \\d+ y (\\d+)").Groups[1].Value));
+        var (breaker, shuffle, kind) = (At("Breaker"), At("Shuffle"), At("AllOfaKind"));
+        var save = Main.main.player.SaveData;
+        save.Gem = 5;
+        screen = play.Run(Click(breaker.x, breaker.y).Concat(new[] { "screen" }).ToArray());
+        Assert.Contains("dialogs: formPowerUp", screen);
+        Assert.Contains("text labelPowerUpName: Breaker", screen);
+        Assert.Contains("text labelPrice3: <sprite name=gem> 25", screen);
+        screen = play.Run("press formPowerUp.Buy1", "screen");
+        Assert.Contains("text labelMessage: You need 5 more gems.", screen);
+        Assert.Contains("dialogs: formPowerUp", screen);
+        Assert.Equal((5, 0), (save.Gem, save.GetPowerUpSave(PowerUpType.Breaker).Qtde));
+        save.Gem = 100;
+        play.Run("press formPowerUp.Buy3");
+        play.Run(Click(shuffle.x, shuffle.y).Concat(new[] { "press formPowerUp.Buy1" }).Concat(Click(kind.x, kind.y)).Concat(new[] { "press formPowerUp.Buy1" }).ToArray());
+        screen = play.Run("wait 1", "screen");
+        Assert.Equal(55, save.Gem);
+        Assert.Contains("dialogs: \n", screen);
+        Assert.Contains("power-up Breaker: 3 at", screen);
+        Assert.Contains("power-up Shuffle: 1 at", screen);
+
+        // A breaker dropped on no token comes back unspent; dropped on one, it breaks it half-way
+        // through its timeline.
+        play.Run($"mouse {breaker.x} {breaker.y}", "hold Mouse0", $"mouse {breaker.x - 100} {breaker.y}", $"mouse {breaker.x - 100} {breaker.y - 50}", "release Mouse0", "wait 1");
+        Assert.Equal(3, save.GetPowerUpSave(PowerUpType.Breaker).Qtde);
+        var target = Cells(screen).First(t => t.r == 5 && Plain(t.cell));
+        var gone = Gone;
+        play.Run($"mouse {breaker.x} {breaker.y}", "hold Mouse0", $"mouse {breaker.x - 100} {breaker.y}", $"mouse {target.x} {target.y}", "release Mouse0", "wait 0.6");
+        Assert.Equal(gone, Gone);
+        play.Run("wait 1");
+        Assert.Equal(gone + 1, Gone);
+        Assert.Contains("power-up Breaker: 2 at", play.Run("wait 1", "screen"));
+
+        // The shuffle, clicked, shuffles the board.
+        screen = Still(play);
+        var shuffled = play.Run(Click(shuffle.x, shuffle.y).Concat(new[] { "wait 0.5", "screen", "wait 3" }).ToArray());
+        Assert.Contains("text labelShuffle: Shuffle!", shuffled);
+        Assert.NotEqual(Regex.Matches(screen, "row .*").Select(m => m.Value), Regex.Matches(Still(play), "row .*").Select(m => m.Value));
+        Assert.Equal(0, save.GetPowerUpSave(PowerUpType.Shuffle).Qtde);
+
+        // All of a kind, dropped on a token, takes every token of its kind.
+        screen = Still(play);
+        target = Cells(screen).First(t => t.r == 5 && Scenes.Tokens.Contains(t.cell));
+        gone = Gone;
+        play.Run($"mouse {kind.x} {kind.y}", "hold Mouse0", $"mouse {kind.x - 100} {kind.y}", $"mouse {target.x} {target.y}", "release Mouse0", "wait 5");
+        Assert.True(Gone - gone >= Cells(screen).Count(t => t.cell.Split('$')[0] == target.cell));
+        Assert.Equal(0, save.GetPowerUpSave(PowerUpType.AllOfaKind).Qtde);
+
+        // In Expert the bar is hidden.
+        play.Run("press LevelInterface.Menu", "press LevelInterface.Options", "press interfaceOptions.ChangeGameMode", "press formGameMode.Expert", "press formGameMode.Ok", "press interfaceOptions.Ok", "press LevelInterface.RestartLevel", "wait 1");
+        Assert.DoesNotContain("power-up", play.Run("screen"));
+    }
+
+    // Plays the best line next to the given cell, or else the least one, until the cell shows what
+    // is looked for, and gives back each thing it showed.
+    static List<string> Hits(Play play, int c, int r, Func<string, bool> until)
+    {
+        var shown = new List<string>();
+        for (int i = 0; i < 20 && (shown.Count == 0 || !until(shown[^1])); i++)
+        {
+            var screen = Still(play);
+            var cell = Cells(screen).Single(t => (t.c, t.r) == (c, r)).cell;
+            if (shown.Count == 0 || shown[^1] != cell)
+                shown.Add(cell);
+            var plain = LevelTests.Swaps(screen).ToDictionary(s => s.cells, s => s.score);
+            var next = LevelTests.Swaps(screen, (c, r)).Where(s => s.score > 0).OrderBy(s => s.score > plain[s.cells] ? -s.score : 1000 + s.score).First();
+            if (!until(cell))
+                play.Run(next.move);
+        }
+        return shown;
+    }
+
+    [Fact]
+    public void A_brick_breaks_in_four_hits_and_a_gate_opens_in_five()
+    {
+        using (var play = LevelTests.InLevel(4))
+        {
+            var shown = Hits(play, 4, 4, cell => !cell.StartsWith("Brick"));
+            Assert.Equal(new[] { "Brick", "Brick(brick_broken1)", "Brick(brick_broken2)", "Brick(brick_broken3)" }, shown.SkipLast(1));
+            Assert.True(Plain(shown[^1]));
+        }
+        using (var play = LevelTests.InLevel(11))
+        {
+            Assert.Equal(new[] { "_#5", "_#4", "_#3", "_#2", "_#1", "_#0" }, Hits(play, 3, 5, cell => cell.EndsWith("#0")));
+            Assert.DoesNotContain("_#", Regex.Match(Still(play), "row 5 .*").Value.Replace("_#0", ""));
+        }
+    }
 }

@@ -342,7 +342,7 @@ public static partial class Scenes
         if (token && token.Info.TipoToken == TipoToken.BeltTNT)
             cell += token.BeltTNTPower;
         if (token && token.PresoPattern != TabObstacle.None)
-            cell += "+" + token.PresoPattern + (token.Obstacle.sprite.name is "bar0" or "ice04" || token.PresoPattern == TabObstacle.Smoke ? "" : "(" + token.Obstacle.sprite.name + ")");
+            cell += "+" + token.PresoPattern + (token.PresoPattern == TabObstacle.Smoke || token.Obstacle.sprite.name is "bar0" or "ice04" ? "" : "(" + token.Obstacle.sprite.name + ")");
         return cell + new string('$', (tab.SpecialToken ? 1 : 0) + (tab.SpecialToken2 ? 1 : 0)) + (tab.Cancela > 0 ? "#" : "")
             + (tab.Cancela == 1 ? tab.CancelaSprite.sprite.name.Substring(8) : "")
             + (tab.BlockLeft ? "|L" : "") + (tab.BlockRight ? "|R" : "") + (tab.BlockUp ? "|U" : "") + (tab.BlockDown ? "|D" : "");

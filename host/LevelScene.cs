@@ -1,6 +1,7 @@
 // The match-three level: the "level" and "levelftp" scenes (the same objects), the prefabs of their
 // "BoardItems" pool and Resources, and what `screen` shows of a level: the board row by row, the
-// limit in use, the objectives and the screen pixel of each column and row.
+// limit in use, the hint, the bar's power-ups, the objectives and the screen pixel of each column
+// and row.
 using System;
 using System.Collections.Generic;
 using System.Linq;

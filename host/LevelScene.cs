@@ -1,6 +1,7 @@
 // The match-three level: the "level" and "levelftp" scenes (the same objects), the prefabs of their
 // "BoardItems" pool and Resources, and what `screen` shows of a level: the board row by row, the
-// limit in use, the objectives and the screen pixel of each column and row.
+// limit in use, the hint, the bar's power-ups, the objectives and the screen pixel of each column
+// and row.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -60,7 +61,6 @@ public static partial class Scenes
         board.InterfaceCamera = interfaceCamera;
         board.CameraBackground = background;
         Inspector.LeaveEmpty(board, "Editor", "TokenEmFoco", "TokenTouch1", "TokenTouch2", "TokenMouseOver", "TouchedToken", "TabFocused");
-
         var pool = b.Obj("BoardItems", typeof(SpawnPool)).GetComponent<SpawnPool>();
         pool.poolName = "BoardItems";
         foreach (var item in BoardItems)
@@ -70,11 +70,12 @@ public static partial class Scenes
 
     static void LevelScene(Builder b)
     {
-        var level = b.Obj("Level", typeof(Level)).GetComponent<Level>();
         var interfaceCamera = BoardScene(b).InterfaceCamera;
+        // After the board, whose Start empties its token list before the level's Start fills the board.
+        var level = b.Obj("Level", typeof(Level)).GetComponent<Level>();
         // Before the interface, so that the form's OnDisable still finds it when the scene goes.
         HelpBubbles(b);
-        var ui = b.Obj("LevelInterface", typeof(LevelInterface)).GetComponent<LevelInterface>();
+        var ui = b.Obj("LevelInterface", typeof(LevelInterface), typeof(Canvas)).GetComponent<LevelInterface>();
         ui.CameraInterface = interfaceCamera;
         // The intro overlay: the level number and the objectives, faded in and then switched off.
         var start = b.Child(ui.gameObject, "LevelStart");
@@ -96,6 +97,16 @@ public static partial class Scenes
         mask.SetActive(false);
         ui.HelpMask = mask.GetComponent<RectTransform>();
         b.Obj("HintArrow", typeof(HintArrow)).SetActive(false);
+        // The board's messages, shown while it shuffles.
+        TextAnimation Message(string name, string text)
+        {
+            var label = b.Child(ui.gameObject, name, typeof(TextMeshProUGUI), typeof(TextAnimation));
+            label.GetComponent<TextMeshProUGUI>().text = text;
+            label.SetActive(false);
+            return label.GetComponent<TextAnimation>();
+        }
+        ui.labelNoValidMoves = Message("labelNoValidMoves", "No more moves!");
+        ui.labelShuffle = Message("labelShuffle", "Shuffle!");
         b.Obj("StarBar", typeof(StarBar));
         PowerUpBar(b, ui);
 
@@ -172,17 +183,41 @@ public static partial class Scenes
     // The bar's three power-ups, each with the icon that is dragged onto the board; hidden in Expert.
     static void PowerUpBar(Builder b, LevelInterface ui)
     {
+        // At the right of the board, one above the other, under the bar's help.
         ui.PanelPowerups = b.Child(ui.gameObject, "PanelPowerups").GetComponent<RectTransform>();
+        ui.PanelPowerups.anchoredPosition = new Vector2(1700, 850);
         var bar = b.Child(ui.PanelPowerups.gameObject, "LevelPowerUpBar", typeof(LevelPowerUpBar)).GetComponent<LevelPowerUpBar>();
         Inspector.LeaveEmpty(bar, "ActivePowerUp", "TokenEmFoco");
+        // The name and use of the power-up under the pointer, hidden until one is pointed at.
+        bar.PowerUpInfo = b.Child(bar.gameObject, "PowerUpInfo", typeof(CanvasGroup)).GetComponent<CanvasGroup>();
+        bar.labelPowerUpName = b.Child(bar.PowerUpInfo.gameObject, "labelPowerUpName", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+        bar.labelPowerUpUseInfo = b.Child(bar.PowerUpInfo.gameObject, "labelPowerUpUseInfo", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+        bar.PowerUpInfo.gameObject.SetActive(false);
         foreach (PowerUpType type in Enum.GetValues(typeof(PowerUpType)))
         {
-            var powerUp = b.Child(bar.gameObject, type.ToString(), typeof(PowerUp)).GetComponent<PowerUp>();
+            // The button is the power-up's picture; the icon that is dragged lies over it while any are left.
+            var powerUp = b.Child(bar.gameObject, type.ToString(), typeof(PowerUp), typeof(Image), typeof(Button)).GetComponent<PowerUp>();
+            powerUp.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, -150 * (bar.LevelPowerUpList.Count + 1));
             powerUp.PowerUpType = type;
             (powerUp.Price1, powerUp.Price3, powerUp.Price5) = (10, 25, 40);
-            powerUp.labelQtde = b.Child(b.Child(powerUp.gameObject, "Qtde", typeof(CanvasGroup)), "labelQtde", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+            (powerUp.PowerUpImage, powerUp.Button) = (powerUp.GetComponent<Image>(), powerUp.GetComponent<Button>());
+            powerUp.Button.onClick.AddPersistentListener(powerUp.Buy);
+            // The padlock or the count in its red circle sit at the top right corner.
+            RectTransform Badge(GameObject parent, string name, params Type[] components)
+            {
+                var badge = b.Child(parent, name, components).GetComponent<RectTransform>();
+                (badge.anchoredPosition, badge.sizeDelta) = (parent == powerUp.gameObject ? new Vector2(40, 40) : Vector2.zero, new Vector2(30, 30));
+                return badge;
+            }
+            powerUp.PadLock = Badge(powerUp.gameObject, "PadLock", typeof(Image)).GetComponent<Image>();
+            powerUp.RedCircle = Badge(powerUp.gameObject, "RedCircle", typeof(Image)).GetComponent<Image>();
+            powerUp.labelQtde = Badge(Badge(powerUp.gameObject, "Qtde", typeof(CanvasGroup)).gameObject, "labelQtde", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
             powerUp.PowerUpUse = b.Child(powerUp.gameObject, "PowerUpUse", typeof(PowerUpUse), typeof(Image)).GetComponent<PowerUpUse>();
             powerUp.PowerUpUse.PowerUp = powerUp;
+            powerUp.PowerUpUse.PowerUpUseImage = powerUp.PowerUpUse.GetComponent<Image>();
+            // Dragged over the whole interface; the breaker's timeline strikes half-way through.
+            powerUp.PowerUpUse.GameCanvas = ui.GetComponent<RectTransform>();
+            powerUp.PowerUpUse.PlayableAsset = new UnityEngine.Playables.PlayableAsset { duration = 2 };
             bar.LevelPowerUpList.Add(powerUp);
             ui.PowerUps.Add(powerUp);
         }
@@ -207,16 +242,16 @@ public static partial class Scenes
             case "Tab":
                 var tab = b.Obj(name, typeof(BoardTab), typeof(BoxCollider2D)).GetComponent<BoardTab>();
                 tab.gameObject.layer = LayerMask.NameToLayer("Board");
-                // The whole cell takes the mouse, for the editor's brush.
+                // The whole cell takes the mouse, for the editor's brush, and a firecrack's rocket crosses it.
                 tab.GetComponent<BoxCollider2D>().size = new Vector2(80, 80);
                 Inspector.LeaveEmpty(tab, "Board", "WarpInTab", "WarpOutTab", "_token");
+                // The tile has its own picture; with two renderers in the prefab, each other sprite
+                // field (the focus frame, the walls, the gold) gets one of its own too.
+                tab.TabSprite = b.Child(tab.gameObject, "TabSprite", typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
                 // The gate shakes and shrinks its picture, counting its hits down from cancela_5.
                 tab.CancelaSprite = b.Child(tab.gameObject, "CancelaSprite", typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
                 tab.CancelaSprite.sprite = new Sprite { name = "cancela_5" };
                 b.Child(tab.CancelaSprite.gameObject, "Gate");
-                // The cell's own picture: with two renderers in the prefab, each sprite field
-                // (the focus frame, the walls, the gold) gets one of its own.
-                tab.TabSprite = b.Child(tab.gameObject, "TabSprite", typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
                 return tab.gameObject;
             case "Token":
                 var token = b.Obj(name, typeof(Token), typeof(TokenSelecionadoEffect), typeof(BoxCollider2D)).GetComponent<Token>();
@@ -284,6 +319,22 @@ public static partial class Scenes
             Console.WriteLine($"moves left: {board.MovesLimit - board.Statistics.Movements} of {board.MovesLimit}");
         if (type == GameType.Timed)
             Console.WriteLine($"time left: {Mathf.RoundToInt(board.TimeLimit - board.Statistics.TimePlaying)} of {board.TimeLimit} s");
+        // The cell under a hint; the arrow bobs up to 50 units from its cell the way it points.
+        string Under(Vector3 at)
+        {
+            var tab = board.Tabs.Cast<BoardTab>().OrderBy(t => Vector2.Distance(t.transform.position, at)).First();
+            return $"column {tab.Coluna} row {tab.Linha}";
+        }
+        var arrow = LevelInterface.instance.HintArrow;
+        var bob = new Dictionary<HintArrowDirection, Vector3> { [HintArrowDirection.Left] = new Vector3(-1, 0, 0), [HintArrowDirection.Right] = new Vector3(1, 0, 0),
+            [HintArrowDirection.Up] = new Vector3(0, 1, 0), [HintArrowDirection.Down] = new Vector3(0, -1, 0) };
+        if (arrow.gameObject.activeSelf)
+            Console.WriteLine($"hint: {arrow.Direction} from {Under(arrow.transform.position - bob[arrow.Direction] * 25)}");
+        if (LevelInterface.instance.HintArrowPowerUp.activeSelf)
+            Console.WriteLine($"hint: power-up at {Under(LevelInterface.instance.HintArrowPowerUp.transform.position)}");
+        // The bar's power-ups: how many are left ("+" for none), where to click or drag them from.
+        foreach (var powerUp in LevelInterface.instance.PowerUps.Where(p => p.isActiveAndEnabled))
+            Console.WriteLine($"power-up {powerUp.PowerUpType}: {powerUp.labelQtde.text}{(powerUp.PowerUpSave.Locked ? " locked" : "")} at x {Mathf.RoundToInt(powerUp.transform.position.x)} y {Mathf.RoundToInt(powerUp.transform.position.y)}");
         foreach (var objective in LevelObjectives.instance.Objectives)
             Console.WriteLine($"objective {objective.ObjectiveSprite.sprite.name}: {objective.Objective.QtdeCompleted} of {objective.Objective.Qtde}");
     }
@@ -294,9 +345,15 @@ public static partial class Scenes
             return ".";
         var token = tab.Token;
         var cell = !token ? "_" : token.Info.TipoToken == TipoToken.Token ? token.Info.TokenSprite : token.Info.TipoToken.ToString();
+        // A piece or an obstacle that breaks in stages shows the art of the stage it has come to.
+        if (token && token.Info.TipoToken != TipoToken.Token && token.tokenSprite.sprite && token.tokenSprite.sprite.name != token.Info.TokenSprite)
+            cell += "(" + token.tokenSprite.sprite.name + ")";
+        if (token && token.Info.TipoToken == TipoToken.BeltTNT)
+            cell += token.BeltTNTPower;
         if (token && token.PresoPattern != TabObstacle.None)
-            cell += "+" + token.PresoPattern;
+            cell += "+" + token.PresoPattern + (token.PresoPattern == TabObstacle.Smoke || token.Obstacle.sprite.name is "bar0" or "ice04" ? "" : "(" + token.Obstacle.sprite.name + ")");
         return cell + new string('$', (tab.SpecialToken ? 1 : 0) + (tab.SpecialToken2 ? 1 : 0)) + (tab.Cancela > 0 ? "#" : "")
+            + (tab.Cancela == 1 ? tab.CancelaSprite.sprite.name.Substring(8) : "")
             + (tab.BlockLeft ? "|L" : "") + (tab.BlockRight ? "|R" : "") + (tab.BlockUp ? "|U" : "") + (tab.BlockDown ? "|D" : "");
     }
 }

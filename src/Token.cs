@@ -1102,7 +1102,7 @@ public class Token : MonoBehaviour
             // FazendoSwapCom.FazendoSwapCom is this piece here, so the explosion uses this piece's
             // own type.
             if (Info.IsPowerUp())
-                snowflake = ExplodePowerUp(FazendoSwapCom.FazendoSwapCom.Info.TipoToken, this);
+                snowflake = ExplodePowerUp(FazendoSwapCom.FazendoSwapCom.Info.TipoToken, FazendoSwapCom);
 
             if (FazendoSwapCom.Info.IsPowerUp())
                 snowflake = FazendoSwapCom.ExplodePowerUp(FazendoSwapCom.Info.TipoToken, this);
@@ -2627,7 +2627,7 @@ public class Token : MonoBehaviour
             return 0;
 
 
-        for (int _coluna = _boardTab.Coluna - 1; _coluna > 0; _coluna--)
+        for (int _coluna = _boardTab.Coluna - 1; _coluna >= 0; _coluna--)
         {
             BoardTab _addo = Board.board.Tabs[_coluna, _boardTab.Linha];
             if (!_addo.CheckTokenHint(this))
@@ -2639,7 +2639,7 @@ public class Token : MonoBehaviour
         }
 
         for (int _coluna = _boardTab.Coluna + 1;
-             _coluna < Board.board.Info.TotalColunas - 1;
+             _coluna <= Board.board.Info.TotalColunas - 1;
              _coluna++)
         {
             BoardTab _addo = Board.board.Tabs[_coluna, _boardTab.Linha];
@@ -2654,7 +2654,7 @@ public class Token : MonoBehaviour
         if (_combinandoComHintColuna.Count < 2)
             _combinandoComHintColuna.Clear();
 
-        for (int _Linha = _boardTab.Linha - 1; _Linha > 0; _Linha--)
+        for (int _Linha = _boardTab.Linha - 1; _Linha >= 0; _Linha--)
         {
             BoardTab _addo = Board.board.Tabs[_boardTab.Coluna, _Linha];
             if (!_addo.CheckTokenHint(this))
@@ -2666,7 +2666,7 @@ public class Token : MonoBehaviour
         }
 
         for (int _Linha = _boardTab.Linha + 1;
-             _Linha < Board.board.Info.TotalLinhas - 1;
+             _Linha <= Board.board.Info.TotalLinhas - 1;
              _Linha++)
         {
             BoardTab _addo = Board.board.Tabs[_boardTab.Coluna, _Linha];
@@ -2747,7 +2747,7 @@ public class Token : MonoBehaviour
         ObstacleFront.gameObject.SetActive(true);
         ObstacleFront.sprite = Board.board.getTokenSprite(sprite);
         ObstacleFront.color = Color.white;
-        ObstacleFront.DOFade(0, 1.5f).OnComplete(() => { tokenSpriteUpLayer.gameObject.SetActive(false); });
+        ObstacleFront.DOFade(0, 1.5f).OnComplete(() => { ObstacleFront.gameObject.SetActive(false); });
     }
 
     /// <summary>
@@ -2904,9 +2904,9 @@ public class Token : MonoBehaviour
     }
 
     /// <summary>
-    /// Shakes for 0.2 s, then steps the brick: unbroken and broken1 go to broken2, and broken2 goes
-    /// to broken3. Any other sprite, or kiilAllObstacle, explodes the brick for 5 coins and removes
-    /// it.
+    /// Shakes for 0.2 s, then steps the brick: unbroken goes to broken1, broken1 to broken2, and
+    /// broken2 to broken3. Any other sprite, or kiilAllObstacle, explodes the brick for 5 coins and
+    /// removes it.
     /// </summary>
     public void BreakBrick(bool kiilAllObstacle = false)
     {
@@ -2920,7 +2920,7 @@ public class Token : MonoBehaviour
                     MasterAudio.PlaySound("sfx_brick");
                     PoolManager.Pools["BoardItems"].Spawn("brick_break", transform.position,
                         Quaternion.identity);
-                    tokenSprite.sprite = Board.board.getTokenSprite("brick_broken2");
+                    tokenSprite.sprite = Board.board.getTokenSprite("brick_broken1");
                 }
                 else if (!kiilAllObstacle && tokenSprite.sprite.name == "brick_broken1")
                 {

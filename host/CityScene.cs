@@ -33,8 +33,6 @@ public static partial class Scenes
 
     static void CityScene(Builder b)
     {
-        Inspector.FoundAtRunTime.UnionWith(new[] { typeof(CityGridCell), typeof(CityItem), typeof(CityGrid), typeof(RectGfGrid),
-            typeof(CityCardBuy), typeof(ConstructionEffect), typeof(LevelButton) });
         Animator.TriggerSet = (animator, trigger) =>
         {
             foreach (var clip in Clips.Where(c => c.trigger == trigger))
@@ -44,8 +42,6 @@ public static partial class Scenes
                         clip.clip(animator);
                 });
         };
-        if (Main.main.CityStoreItemList.Count == 0)
-            Main.main.CityStoreItemList.AddRange(StoreItems());
 
         var pivot = b.Obj("ISOCam");
         var camera = b.Child(pivot, "CityGridCamera", typeof(Camera), typeof(CameraZoom));
@@ -245,16 +241,14 @@ public static partial class Scenes
             frame.gameObject.SetActive(frame.GetType() == shown);
     }
 
-    // Main's store items, an inspector value of the persistent Main: assets read once from the
-    // file that ships in Resources, each with a placeholder sprite of its name and the prefab of its
+    // Main's store items, an inspector value of the persistent Main: assets read, when Main is
+    // built, from the file that ships in Resources, each with a placeholder sprite of its name and the prefab of its
     // building, whose footprint the file gives too.
     static List<CityStoreItem> storeItems;
     static readonly Dictionary<string, Vector2> footprints = new Dictionary<string, Vector2>();
 
     static List<CityStoreItem> StoreItems()
     {
-        if (storeItems != null)
-            return storeItems;
         storeItems = new List<CityStoreItem>();
         foreach (var entry in JArray.Parse(Resources.Load<TextAsset>("CityStoreItemList").text))
         {

@@ -13,8 +13,6 @@ public static partial class Scenes
         screen.FacebookURL = "https://www.facebook.com/examplestudiogames/";
         screen.TwitterURL = "https://twitter.com/examplestudiogames";
         root.GetComponent<crosspromotion_games>().GamesArea = b.Child(root, "GamesArea").transform;
-        // No avatar is chosen until the first banner loads.
-        Inspector.FoundAtRunTime.Add(typeof(crosspromotion_avatar));
     }
 
     // OffPorcentage's parent is the badge that Configure hides when there is no discount.

@@ -16,7 +16,6 @@ public static partial class Scenes
         board.EditorMode = true;
         var editor = b.Obj("BoardEditor", typeof(BoardEditor)).GetComponent<BoardEditor>();
         board.Editor = editor;
-        Inspector.LeaveEmpty(editor, "LastTabEdited", "LastTabFocused");
         // The banners that a save or a load shows and animates.
         TextMeshProUGUI Banner(string name) => b.Child(editor.gameObject, name, typeof(TextMeshProUGUI), typeof(TextAnimation)).GetComponent<TextMeshProUGUI>();
         editor.labelLevelSaved = Banner("labelLevelSaved");

@@ -3,9 +3,8 @@
 // prefab, else a new child named after the field; a Transform or GameObject field always names an
 // object of its own, so it gets a new child. A [Serializable] plain class gets a new instance, a
 // list or array an empty one and a string "". A field of a type that the game finds or makes at run
-// time (FoundAtRunTime) gets the one instance of its type, or stays empty, as in the scene file.
-// LeaveEmpty keeps a field of one component at None, as a scene does for the links that the game
-// sets at run time.
+// time (FoundAtRunTime: the city's cells and buildings, the board's tabs and tokens...) gets the one
+// other instance of its type, or stays empty, as in the scene file.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -16,14 +15,12 @@ using UnityEngine;
 
 public static class Inspector
 {
-    public static readonly HashSet<Type> FoundAtRunTime = new HashSet<Type>();
-
-    static readonly ConditionalWeakTable<Component, HashSet<string>> empty = new ConditionalWeakTable<Component, HashSet<string>>();
-
-    public static void LeaveEmpty(Component component, params string[] fields)
+    static readonly HashSet<Type> FoundAtRunTime = new HashSet<Type>
     {
-        empty.GetOrCreateValue(component).UnionWith(fields);
-    }
+        typeof(CityGridCell), typeof(CityItem), typeof(CityGrid), typeof(RectGfGrid), typeof(CityCardBuy), typeof(ConstructionEffect),
+        typeof(LevelButton), typeof(crosspromotion_avatar), typeof(Board), typeof(BoardEditor), typeof(BoardTab), typeof(Token),
+        typeof(PowerUp), typeof(PowerUpUse), typeof(LevelObjective)
+    };
 
     public static void Fill(List<GameObject> roots)
     {
@@ -34,12 +31,12 @@ public static class Inspector
             var component = queue.Dequeue();
             foreach (var field in Serialized(component.GetType()))
             {
-                if (field.GetValue(component) != null || empty.TryGetValue(component, out var none) && none.Contains(field.Name))
+                if (field.GetValue(component) != null)
                     continue;
                 var type = field.FieldType;
                 if (typeof(Component).IsAssignableFrom(type))
                 {
-                    var same = found.Where(type.IsInstanceOfType).ToList();
+                    var same = found.Where(c => type.IsInstanceOfType(c) && !(FoundAtRunTime.Contains(type) && c == component)).ToList();
                     if (same.Count == 1 && !typeof(Transform).IsAssignableFrom(type))
                     {
                         field.SetValue(component, same[0]);

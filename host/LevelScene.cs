@@ -60,7 +60,6 @@ public static partial class Scenes
         board.BoardCamera = boardCamera;
         board.InterfaceCamera = interfaceCamera;
         board.CameraBackground = background;
-        Inspector.LeaveEmpty(board, "Editor", "TokenEmFoco", "TokenTouch1", "TokenTouch2", "TokenMouseOver", "TouchedToken", "TabFocused");
         var pool = b.Obj("BoardItems", typeof(SpawnPool)).GetComponent<SpawnPool>();
         pool.poolName = "BoardItems";
         foreach (var item in BoardItems)
@@ -187,7 +186,6 @@ public static partial class Scenes
         ui.PanelPowerups = b.Child(ui.gameObject, "PanelPowerups").GetComponent<RectTransform>();
         ui.PanelPowerups.anchoredPosition = new Vector2(1700, 850);
         var bar = b.Child(ui.PanelPowerups.gameObject, "LevelPowerUpBar", typeof(LevelPowerUpBar)).GetComponent<LevelPowerUpBar>();
-        Inspector.LeaveEmpty(bar, "ActivePowerUp", "TokenEmFoco");
         // The name and use of the power-up under the pointer, hidden until one is pointed at.
         bar.PowerUpInfo = b.Child(bar.gameObject, "PowerUpInfo", typeof(CanvasGroup)).GetComponent<CanvasGroup>();
         bar.labelPowerUpName = b.Child(bar.PowerUpInfo.gameObject, "labelPowerUpName", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
@@ -230,13 +228,6 @@ public static partial class Scenes
     static GameObject LevelPrefab(Builder b, string path)
     {
         var name = path.Substring(path.LastIndexOf('/') + 1);
-        // The links that a pooled item gets at run time stay empty in the prefab.
-        GameObject Item(string runtime, params Type[] components)
-        {
-            var item = b.Obj(name, components);
-            Inspector.LeaveEmpty(item.GetComponent(components[0]), runtime);
-            return item;
-        }
         switch (name)
         {
             case "Tab":
@@ -244,7 +235,6 @@ public static partial class Scenes
                 tab.gameObject.layer = LayerMask.NameToLayer("Board");
                 // The whole cell takes the mouse, for the editor's brush, and a firecrack's rocket crosses it.
                 tab.GetComponent<BoxCollider2D>().size = new Vector2(80, 80);
-                Inspector.LeaveEmpty(tab, "Board", "WarpInTab", "WarpOutTab", "_token");
                 // The tile has its own picture; with two renderers in the prefab, each other sprite
                 // field (the focus frame, the walls, the gold) gets one of its own too.
                 tab.TabSprite = b.Child(tab.gameObject, "TabSprite", typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
@@ -259,7 +249,6 @@ public static partial class Scenes
                 token.gameObject.layer = LayerMask.NameToLayer("Board");
                 // The token's art, and so what a touch hits, is smaller than its 80-unit cell.
                 token.GetComponent<BoxCollider2D>().size = new Vector2(60, 60);
-                Inspector.LeaveEmpty(token, "BeltTNT", "_anexadoem", "_lastanexasdoem", "FazendoShuffleCom", "FazendoSwapCom", "TokenForCheckHint");
                 // Ice forms and melts through a liquify effect; smoke grows through a distortion and its particles.
                 token.IceEffect = b.Child(token.gameObject, "IceEffect", typeof(SpriteRenderer), typeof(_2dxFX_Liquify)).GetComponent<SpriteRenderer>();
                 token.IceHideEffect = b.Child(token.gameObject, "IceHideEffect", typeof(SpriteRenderer), typeof(_2dxFX_Liquify)).GetComponent<SpriteRenderer>();
@@ -280,16 +269,16 @@ public static partial class Scenes
                 objective.Completed.SetActive(false);
                 return objective.gameObject;
             case "TokenMatchEffect": return b.Obj(name, typeof(TokenMatchScript), typeof(ParticleSystem));
-            case "BombParticle": return Item("BoardTab", typeof(BombParticle), typeof(ParticleSystem));
-            case "FireCrack": return Item("LastBoardTab", typeof(FireCrack), typeof(SpriteRenderer), typeof(BoxCollider2D));
-            case "LetterPowerUp": return Item("Token", typeof(LetterPowerUp));
-            case "BonusPowerUp": return Item("TokenToTurn", typeof(BonusPowerUp), typeof(SpriteRenderer));
-            case "LevelObjectiveCompleted": return Item("LevelObjective", typeof(LevelObjectiveCompleted));
+            case "BombParticle": return b.Obj(name, typeof(BombParticle), typeof(ParticleSystem));
+            case "FireCrack": return b.Obj(name, typeof(FireCrack), typeof(SpriteRenderer), typeof(BoxCollider2D));
+            case "LetterPowerUp": return b.Obj(name, typeof(LetterPowerUp));
+            case "BonusPowerUp": return b.Obj(name, typeof(BonusPowerUp), typeof(SpriteRenderer));
+            case "LevelObjectiveCompleted": return b.Obj(name, typeof(LevelObjectiveCompleted));
             case "snowflake_explode":
-                var snow = Item("Tab", typeof(SnowFlakeExplode));
+                var snow = b.Obj(name, typeof(SnowFlakeExplode));
                 snow.GetComponent<SnowFlakeExplode>().SpriteAnimation.Add(new Sprite { name = "snowflake_explode" });
                 return snow;
-            case "LevelStartObjective": return Item("LevelObjective", typeof(LevelStartObjective));
+            case "LevelStartObjective": return b.Obj(name, typeof(LevelStartObjective));
             case "AllOfAKind": return b.Obj(name, typeof(AllOfAKind));
             case "FallSprite": return b.Obj(name, typeof(FallSprite));
             // The backgrounds and the particle effects, drawn by no one here.

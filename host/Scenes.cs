@@ -119,8 +119,8 @@ public static partial class Scenes
         return root;
     }
 
-    // The persistent Main: config from the settings file that ships in Resources, the canvas with
-    // the build label, the loading screen and the rate prompt.
+    // The persistent Main: config and store items from the files that ship in Resources, the canvas
+    // with the build label, the loading screen and the rate prompt.
     static void MainObject(Builder b)
     {
         var main = b.Obj("Main", typeof(Main), typeof(GameSpriteAtlas), typeof(RateControl), typeof(EventSystem));
@@ -128,6 +128,7 @@ public static partial class Scenes
         // The designer's build: the level editor and the play logs on; Demo and FullGame as shipped.
         if (Environment.GetEnvironmentVariable("UNITY_DESIGNER_BUILD") == "1")
             config.LevelEditor = config.LogLevelsInfo = true;
+        main.GetComponent<Main>().CityStoreItemList.AddRange(StoreItems());
         var canvas = b.Child(main, "Canvas", typeof(Canvas));
         var info = b.Child(canvas, "BuildInfo");
         main.GetComponent<Main>().BuildVersion = b.Child(info, "BuildVersion", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();

@@ -1,6 +1,6 @@
 /*
- * Offers the player 30 extra seconds for 500 coins when time runs out. With enough coins, Buy
- * takes the coins, closes the dialog and starts a coroutine that adds the seconds one at a time.
+ * Offers the player 30 extra seconds for 500 coins when time runs out. With 5000 coins or more,
+ * Buy takes the 500, closes the dialog and starts a coroutine that adds the seconds one at a time.
  * Without enough, it plays a pop-up showing how many coins are missing. The static AnimatingTime
  * flag stays true while the seconds are being added, so other code can check it.
  */

@@ -157,7 +157,7 @@ public static partial class Scenes
 
         var players = b.Dialog("formPlayers", typeof(MainMenu_Players));
         var list = players.GetComponent<MainMenu_Players>();
-        b.Buttons(players, list.Close, null);
+        b.Buttons(players, players.GetComponent<Dialog>().Close, null);
         list.PlayerItemPrefab = ((GameObject)Engine.LoadPrefab("PlayerItem")).GetComponent<Button>();
         menu.formPlayers = players.GetComponent<RectTransform>();
         var delete = b.Dialog("formDeletePlayer", typeof(formDeletePlayer));

@@ -626,8 +626,7 @@ public class Board : MonoBehaviour
             if (Input.GetMouseButtonUp(0))
             {
                 ray = BoardCamera.ScreenPointToRay(Input.mousePosition + deslocamentoMao);
-                Physics2D.GetRayIntersectionNonAlloc(ray, hitlist);
-                foreach (var hit in hitlist)
+                foreach (var hit in hitlist.Take(Physics2D.GetRayIntersectionNonAlloc(ray, hitlist)))
                 {
                     if (hit)
                     {
@@ -654,9 +653,8 @@ public class Board : MonoBehaviour
                 if (Input.GetMouseButtonDown(0))
                 {
                     ray = BoardCamera.ScreenPointToRay(Input.mousePosition + deslocamentoMao);
-                    Physics2D.GetRayIntersectionNonAlloc(ray, hitlist);
                     TokenMouseOver = null;
-                    foreach (var hit in hitlist)
+                    foreach (var hit in hitlist.Take(Physics2D.GetRayIntersectionNonAlloc(ray, hitlist)))
                     {
                         if (hit)
                         {
@@ -692,8 +690,7 @@ public class Board : MonoBehaviour
                     {
                         bool encontrou = false;
                         ray = BoardCamera.ScreenPointToRay(Input.mousePosition + deslocamentoMao);
-                        Physics2D.GetRayIntersectionNonAlloc(ray, hitlist);
-                        foreach (var hit in hitlist)
+                        foreach (var hit in hitlist.Take(Physics2D.GetRayIntersectionNonAlloc(ray, hitlist)))
                         {
                             if (hit)
                             {
@@ -749,8 +746,7 @@ public class Board : MonoBehaviour
         if (touch.phase == TouchPhase.Began)
         {
             ray = BoardCamera.ScreenPointToRay(Input.GetTouch(_Finger).position + deslocamentoMao);
-            Physics2D.GetRayIntersectionNonAlloc(ray, hitlist);
-            foreach (var hit in hitlist)
+            foreach (var hit in hitlist.Take(Physics2D.GetRayIntersectionNonAlloc(ray, hitlist)))
             {
                 if (hit)
                 {
@@ -766,8 +762,7 @@ public class Board : MonoBehaviour
         if (Input.GetTouch(_Finger).phase == TouchPhase.Moved)
         {
             ray = BoardCamera.ScreenPointToRay(Input.GetTouch(_Finger).position + deslocamentoMao);
-            Physics2D.GetRayIntersectionNonAlloc(ray, hitlist);
-            foreach (var hit in hitlist)
+            foreach (var hit in hitlist.Take(Physics2D.GetRayIntersectionNonAlloc(ray, hitlist)))
             {
                 if (hit)
                 {

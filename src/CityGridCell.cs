@@ -292,12 +292,13 @@ public class CityGridCell : MonoBehaviour
     {
         get
         {
-            // A new road needs an empty cell (no road, water or building); removal needs a road.
+            // Both flags also require IsEmpty, so a cell with a road, water or a building is never
+            // added, whatever the mode.
             bool countsAsVerifiedRoad = CityInterface.instance.CityGrid.CurrentGridOperation ==
                                         GridMode.CreatingRoad && this.Info.RoadType != "s";
             bool removingGridCellToRoad = CityInterface.instance.CityGrid.CurrentGridOperation ==
                                           GridMode.RemovingRoad && this.Info.RoadType != "";
-            return (this.IsEmpty && countsAsVerifiedRoad) || removingGridCellToRoad;
+            return this.IsEmpty && (countsAsVerifiedRoad || removingGridCellToRoad);
         }
     }
 

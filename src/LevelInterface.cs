@@ -227,10 +227,10 @@ public class LevelInterface : MonoBehaviour
                         Playing = false;
                         Dialogs.ShowDialog(formNoTimeLeft, 0, ShowDialogEffect.Fade);
                     }
-                    // Caps TimePlaying at Info.TimeLimit so it stops growing while the board
+                    // Caps TimePlaying at the limit in use so it stops growing while the board
                     // settles. Example: a limit of 60 and 60.02 accumulated leaves 60.
-                    if (Board.board.Statistics.TimePlaying > Board.board.Info.TimeLimit)
-                        Board.board.Statistics.TimePlaying = Board.board.Info.TimeLimit;
+                    if (Board.board.Statistics.TimePlaying > Board.board.TimeLimit)
+                        Board.board.Statistics.TimePlaying = Board.board.TimeLimit;
                     break;
                 case GameType.MovesLimited:
                     // Same settle rule as the timed case, using the movement check instead of the

@@ -14,7 +14,6 @@ public static class LoadingScreen
     public static void LoadLevel(string sceneName)
     {
         LoadingNow = true;
-        LasttLevelLoaded = sceneName;
         if (Loading.instance != null)
         {
             Loading.instance.CanvasGroup.alpha = 1;

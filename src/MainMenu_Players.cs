@@ -59,9 +59,4 @@ public class MainMenu_Players : MonoBehaviour
             Dialogs.ShowDialog(formDeletePlayer);
         }
     }
-
-    public void Close()
-    {
-        Dialogs.CloseDialog(MainMenu.instance.formPlayers.gameObject);
-    }
 }

@@ -1,8 +1,8 @@
 /*
  * Shows the dialog for buying a booster with gems and applies the purchase. Show copies the
  * booster's save record, name, description, sprite and three prices into the dialog, then opens
- * it. Each Buy method charges its stored price through UseGems. If that succeeds, it closes the
- * dialog and adds 1, 3 or 5 to the record's Qtde. OnDisable runs whenever the dialog goes away,
+ * it. Each Buy method charges its stored price through UseGems. If that succeeds, it adds 1, 3 or 5
+ * to the record's Qtde and closes the dialog. OnDisable runs whenever the dialog goes away,
  * bought or not, and refreshes the level's booster display.
  */
 using System;

@@ -243,8 +243,10 @@ public class BoardTests
         Assert.Contains("power-up Breaker: 3 at", screen);
         Assert.Contains("power-up Shuffle: 1 at", screen);
 
-        // A breaker dropped on no token comes back unspent; dropped on one, it breaks it half-way
-        // through its timeline.
+        // A breaker dropped on no token, even after a click on one, comes back unspent; dropped on
+        // one, it breaks it half-way through its timeline.
+        var clicked = Cells(screen).First(t => t.r == 2 && Plain(t.cell));
+        play.Run(Click(clicked.x, clicked.y));
         play.Run($"mouse {breaker.x} {breaker.y}", "hold Mouse0", $"mouse {breaker.x - 100} {breaker.y}", $"mouse {breaker.x - 100} {breaker.y - 50}", "release Mouse0", "wait 1");
         Assert.Equal(3, save.GetPowerUpSave(PowerUpType.Breaker).Qtde);
         var target = Cells(screen).First(t => t.r == 5 && Plain(t.cell));

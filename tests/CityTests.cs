@@ -119,7 +119,7 @@ public class CityTests
     }
 
     [Fact]
-    public void Roads_are_painted_cell_by_cell_Confirm_charges_them_and_advances_the_road_task_and_roads_are_removed()
+    public void Roads_are_painted_cell_by_cell_Confirm_charges_them_and_advances_the_road_task_and_a_removed_road_goes_at_once_for_free()
     {
         using var play = City();
         Main.main.player.SaveData.Coin = 500;
@@ -141,11 +141,11 @@ public class CityTests
         play.Run(At(10, 2), "click", "press frameRoads.ConfirmBuy", "wait 0.5");
         Assert.False(grid.GetCell(10, 2).IsRoad);
         Assert.Equal("s12", grid.GetCell(10, 3).Info.RoadSpriteName);
-        Assert.Contains("{\"Col\":10,\"Row\":2,\"BuildItemFlipped\":false,\"RoadType\":\"\",\"RoadSpriteName\":\"\"", play.Save);
+        Assert.Equal((460, 4), (Main.main.player.SaveData.Coin, Main.main.player.SaveData.Tasks[0].TaskItems[1].QtdeCompleted));
     }
 
     [Fact]
-    public void Cancel_takes_back_painted_roads_and_brings_back_removed_ones()
+    public void Cancel_takes_back_painted_roads()
     {
         using var play = City();
         Main.main.player.SaveData.Coin = 500;
@@ -156,13 +156,6 @@ public class CityTests
         Assert.False(grid.GetCell(10, 3).IsRoad || grid.GetCell(10, 4).IsRoad);
         Assert.Equal("s04", grid.GetCell(9, 4).Info.RoadSpriteName);
         Assert.Empty(grid.MultipleSelection);
-
-        play.Run("mouse 200 400", "click", At(6, 4), "hold Mouse0", At(7, 4), "release Mouse0");
-        Assert.Equal(2, grid.MultipleSelection.Count);
-        Assert.False(grid.GetCell(6, 4).IsRoad || grid.GetCell(7, 4).IsRoad);
-        Assert.Equal("s15", grid.GetCell(5, 4).Info.RoadSpriteName);
-        play.Run("press frameRoads.CancelBuy");
-        Assert.Equal(new[] { "s01", "s01", "s01" }, Enumerable.Range(5, 3).Select(col => grid.GetCell(col, 4).Info.RoadSpriteName));
         Assert.Equal(500, Main.main.player.SaveData.Coin);
         Assert.Equal(0, Main.main.player.SaveData.Tasks[0].TaskItems[1].QtdeCompleted);
     }

@@ -161,10 +161,10 @@ public class LevelTests
     }
 
     [Fact]
-    public void Out_of_time_a_buy_with_too_few_coins_changes_nothing_and_one_with_enough_adds_thirty_seconds()
+    public void Out_of_time_a_buy_with_too_few_coins_changes_nothing_and_one_with_enough_adds_thirty_seconds_that_run_out_too()
     {
         using var play = InLevel(1, "Advanced", timed: true, coins: 1000);
-        Board.board.Info.TimeLimitAdvanced = 3; // a short clock, to keep the test fast
+        (Board.board.Info.TimeLimit, Board.board.Info.TimeLimitAdvanced) = (5, 3); // short clocks, Casual's the longer as in the level
         var screen = play.Run("screen");
         play.Run(Swaps(screen).First(s => s.score > 0).move);
         WaitStill(play);
@@ -180,6 +180,9 @@ public class LevelTests
         Assert.Equal(5500, Main.main.player.SaveData.Coin);
         Assert.Contains("dialogs: \n", bought);
         Assert.Contains("time left: 30 of 33 s", bought);
+        var again = play.Run("wait 32", "screen");
+        Assert.Contains("time left: 0 of 33 s", again);
+        Assert.Contains("dialogs: formNoTimeLeft", again);
     }
 
     [Fact]

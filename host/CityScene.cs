@@ -109,19 +109,16 @@ public static partial class Scenes
             city.frameRoads.CityToggles.Add(toggle);
         }
         city.frameBuyItem = b.Child(ui, "frameBuyItem", typeof(frameBuyItem)).GetComponent<frameBuyItem>();
-        city.frameBuyItem.btBuyItem = b.Child(city.frameBuyItem.gameObject, "btBuyItem", typeof(Button)).GetComponent<RectTransform>();
+        city.frameBuyItem.btBuyItem = b.Button(city.frameBuyItem.gameObject, "btBuyItem", city.frameBuyItem.Buy).GetComponent<RectTransform>();
         city.frameEditItem = b.Child(ui, "frameEditItem", typeof(frameEditItem)).GetComponent<frameEditItem>();
-        city.frameEditItem.btBuyAnother = b.Child(city.frameEditItem.gameObject, "btBuyAnother", typeof(Button)).GetComponent<RectTransform>();
+        city.frameEditItem.btBuyAnother = b.Button(city.frameEditItem.gameObject, "btBuyAnother", city.frameEditItem.BuyAnother).GetComponent<RectTransform>();
         foreach (var frame in new Component[] { city.frameRoads, city.frameBuyItem, city.frameEditItem })
             frame.gameObject.SetActive(false);
 
         city.formCityMenu = Form(b, ui, "formCityMenu").GetComponent<Dialog>();
         b.Buttons(city.formCityMenu.gameObject, city.formCityMenu.Close, null);
         var help = Form(b, ui, "formGameHelp", typeof(formGameHelp));
-        b.Buttons(help, help.GetComponent<Dialog>().Close, null);
-        help.GetComponent<formGameHelp>().ActivePage = 1;
-        for (int i = 1; i <= 3; i++)
-            help.GetComponent<formGameHelp>().Pages.Add(b.Child(help, "Page" + i).GetComponent<RectTransform>());
+        GameHelpPages(b, help);
         city.formGameHelp = help.GetComponent<Dialog>();
         city.formDemoEnded = Form(b, ui, "formDemoEnded").GetComponent<Dialog>();
         b.Buttons(city.formDemoEnded.gameObject, null, city.DemoEnded);
@@ -227,6 +224,7 @@ public static partial class Scenes
     static GameObject Form(Builder b, GameObject parent, string name, params Type[] form)
     {
         var go = b.Child(parent, name, new[] { typeof(Dialog) }.Concat(form).ToArray());
+        b.Panel(go);
         go.SetActive(false);
         return go;
     }

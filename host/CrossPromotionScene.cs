@@ -12,7 +12,15 @@ public static partial class Scenes
         screen.Email = "contact@studio.example";
         screen.FacebookURL = "https://www.facebook.com/examplestudiogames/";
         screen.TwitterURL = "https://twitter.com/examplestudiogames";
-        root.GetComponent<crosspromotion_games>().GamesArea = b.Child(root, "GamesArea").transform;
+        // The strip that Left and Right move holds the avatars' area.
+        screen.Content = b.Child(root, "Content").GetComponent<RectTransform>();
+        var games = root.GetComponent<crosspromotion_games>();
+        games.GamesArea = b.Child(screen.Content.gameObject, "GamesArea").transform;
+        // More Info, like Play Free, opens the game's page; Play Now, on this game, goes back to it.
+        games.btPlayFree = b.Button(root, "btPlayFree", games.PlayItFree).GetComponent<RectTransform>();
+        games.btMoreInfo = b.Button(root, "btMoreInfo", games.PlayItFree).GetComponent<RectTransform>();
+        games.btPlayNow = b.Button(root, "btPlayNow", screen.Close).GetComponent<RectTransform>();
+        b.Button(root, "btClose", screen.Close);
     }
 
     // OffPorcentage's parent is the badge that Configure hides when there is no discount.

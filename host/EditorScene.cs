@@ -16,6 +16,8 @@ public static partial class Scenes
         board.EditorMode = true;
         var editor = b.Obj("BoardEditor", typeof(BoardEditor)).GetComponent<BoardEditor>();
         board.Editor = editor;
+        (editor.btPrior, editor.btNext) = (b.Button(editor.gameObject, "btPrior", editor.PriorLevel).gameObject, b.Button(editor.gameObject, "btNext", editor.NextLevel).gameObject);
+        (editor.btSave, editor.btNew) = (b.Button(editor.gameObject, "btSave", editor.Save).gameObject, b.Button(editor.gameObject, "btNew", editor.EditorNew).gameObject);
         // The banners that a save or a load shows and animates.
         TextMeshProUGUI Banner(string name) => b.Child(editor.gameObject, name, typeof(TextMeshProUGUI), typeof(TextAnimation)).GetComponent<TextMeshProUGUI>();
         editor.labelLevelSaved = Banner("labelLevelSaved");

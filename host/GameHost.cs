@@ -6,6 +6,7 @@ using System.Linq;
 using System.Reflection;
 using TMPro;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -64,8 +65,9 @@ public class GameHost
 
     static KeyCode Key(string name) => (KeyCode)Enum.Parse(typeof(KeyCode), name, true);
 
-    // "press Type.Method [value]" or "press Type#object.Method [value]": calls the handler that the
-    // scene wires to a button, toggle or slider, on the active object of that type. A UI control
+    // "press Type.Method [value]" or "press Type#object.Method [value]": calls the public handler
+    // that the scene wires to a button, toggle or slider, on the active object of that type; where
+    // the scene has such controls, only while one of them is shown and interactable. A UI control
     // itself (Toggle#red) is one of Unity's UI types; a click handler (OnPointerClick) gets the
     // pointer's event, as a click on the object gives it.
     static void Press(string arg)
@@ -75,7 +77,7 @@ public class GameHost
         var target = words[0].Substring(0, Math.Max(0, dot)).Split('#');
         var type = typeof(Main).Assembly.GetType(target[0]) ?? typeof(Toggle).Assembly.GetType("UnityEngine.UI." + target[0]);
         bool Pointer(MethodInfo m) => words.Length == 1 && m.GetParameters().Length == 1 && m.GetParameters()[0].ParameterType == typeof(PointerEventData);
-        var method = type?.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
+        var method = type?.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public)
             .FirstOrDefault(m => m.Name == words[0].Substring(dot + 1) && (m.GetParameters().Length == (words.Length > 1 ? 1 : 0) || Pointer(m)));
         if (method == null)
         {
@@ -89,10 +91,22 @@ public class GameHost
             Console.WriteLine("Nothing active of type " + target[0]);
             return;
         }
+        var controls = Resources.FindObjectsOfTypeAll<Selectable>().Where(control => Wired(control, component, method.Name)).ToList();
+        if (controls.Count > 0 && !controls.Any(control => control.IsInteractable()))
+        {
+            Console.WriteLine("Hidden or disabled: " + words[0]);
+            return;
+        }
         var value = words.Length > 1
             ? new[] { Convert.ChangeType(words[1], method.GetParameters()[0].ParameterType, CultureInfo.InvariantCulture) }
             : method.GetParameters().Length == 1 ? new object[] { new PointerEventData { position = Input.mousePosition } } : null;
         method.Invoke(method.IsStatic ? null : component, value);
+    }
+
+    static bool Wired(Selectable control, Component target, string method)
+    {
+        UnityEventBase calls = control is Button button ? button.onClick : control is Toggle toggle ? toggle.onValueChanged : (control as Slider)?.onValueChanged;
+        return calls != null && Enumerable.Range(0, calls.GetPersistentEventCount()).Any(i => calls.GetPersistentTarget(i) == target && calls.GetPersistentMethodName(i) == method);
     }
 
     static void Screen()

@@ -111,13 +111,13 @@ public static partial class Scenes
 
         var menu = b.Dialog("formMenu", typeof(formMenu));
         b.Buttons(menu, menu.GetComponent<Dialog>().Close, null);
+        foreach (var item in new UnityEngine.Events.UnityAction[] { ui.RestartLevel, ui.Options, ui.GameHelp, ui.BackToCity, ui.Map, ui.MainMenu })
+            b.Button(menu, "bt" + item.Method.Name, item);
+        ui.btMenu = b.Button(ui.gameObject, "btMenu", ui.Menu);
+        level.btBackToEditor = b.Button(level.gameObject, "btBackToEditor", level.LevelCompleted).gameObject;
         ui.formMenu = menu.GetComponent<Dialog>();
         var help = b.Dialog("formGameHelp", typeof(formGameHelp));
-        b.Buttons(help, help.GetComponent<Dialog>().Close, null);
-        var pages = help.GetComponent<formGameHelp>();
-        for (int i = 1; i <= 3; i++)
-            pages.Pages.Add(b.Child(help, "Page" + i).GetComponent<RectTransform>());
-        pages.ActivePage = 1;
+        GameHelpPages(b, help);
         ui.formGameHelp = help.GetComponent<Dialog>();
         ui.formLevelCompleted = LevelCompletedDialog(b, level);
 
@@ -131,6 +131,18 @@ public static partial class Scenes
         ui.formNoTimeLeft = time.GetComponent<Dialog>();
         var powerUp = b.Dialog("formPowerUp", typeof(formPowerUp));
         b.Buttons(powerUp, powerUp.GetComponent<Dialog>().Close, null);
+    }
+
+    // The help dialog's three pages, the first one shown, and its Prior and Next buttons.
+    static void GameHelpPages(Builder b, GameObject help)
+    {
+        b.Buttons(help, help.GetComponent<Dialog>().Close, null);
+        var pages = help.GetComponent<formGameHelp>();
+        for (int i = 1; i <= 3; i++)
+            pages.Pages.Add(b.Child(help, "Page" + i).GetComponent<RectTransform>());
+        pages.ActivePage = 1;
+        pages.btPrior = b.Button(help, "btPrior", pages.Prior);
+        pages.btNext = b.Button(help, "btNext", pages.Next);
     }
 
     // The tutorials' form, hidden until a tutorial shows one of its four bubbles, each with its text

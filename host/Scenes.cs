@@ -96,6 +96,10 @@ public static partial class Scenes
             case "Prefabs/formExtras":
                 root = b.Dialog("formExtras", typeof(formExtras));
                 b.Buttons(root, root.GetComponent<Dialog>().Close, null);
+                var extras = root.GetComponent<formExtras>();
+                extras.btMoreGames = b.Button(root, "btMoreGames", extras.MoreGames).GetComponent<RectTransform>();
+                extras.btRate = b.Button(root, "btRate", extras.Rate).GetComponent<RectTransform>();
+                extras.btFaceBook = b.Button(root, "btFaceBook", extras.Facebook).GetComponent<RectTransform>();
                 break;
             case "Avatar":
                 root = AvatarPrefab(b);
@@ -130,6 +134,7 @@ public static partial class Scenes
             config.LevelEditor = config.LogLevelsInfo = true;
         main.GetComponent<Main>().CityStoreItemList.AddRange(StoreItems());
         var canvas = b.Child(main, "Canvas", typeof(Canvas));
+        main.GetComponent<Main>().Canvas = canvas.GetComponent<Canvas>();
         var info = b.Child(canvas, "BuildInfo");
         main.GetComponent<Main>().BuildVersion = b.Child(info, "BuildVersion", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
         main.GetComponent<Main>().BuildFPS = b.Child(info, "BuildFPS", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
@@ -146,6 +151,10 @@ public static partial class Scenes
     {
         var menu = b.Obj("MainMenu", typeof(MainMenu)).GetComponent<MainMenu>();
         menu.btExtras = b.Obj("btExtras", typeof(CanvasGroup)).GetComponent<RectTransform>();
+        menu.btLevelEditor = b.Button(menu.gameObject, "btLevelEditor", menu.LevelEditor).gameObject;
+        menu.btUnlockNow = b.Button(menu.gameObject, "btUnlockNow", menu.UnlockNow).GetComponent<RectTransform>();
+        menu.btQuit = b.Button(menu.gameObject, "btQuit", menu.Quit).GetComponent<RectTransform>();
+        menu.btMoreGames = b.Button(menu.gameObject, "btMoreGames", menu.MoreGames).GetComponent<RectTransform>();
 
         var create = b.Dialog("formCreatePlayer", typeof(interfaceCreatePlayer));
         var createForm = create.GetComponent<interfaceCreatePlayer>();
@@ -225,9 +234,26 @@ public static partial class Scenes
 
         public GameObject Dialog(string name, Type form)
         {
-            var go = Obj(name, typeof(global::Dialog), form);
+            var go = Obj(name, typeof(global::Dialog), typeof(Canvas), form);
+            Panel(go);
             go.SetActive(false);
             return go;
+        }
+
+        // A dialog's panel covers the screen under the dialog's own controls, as in a scene, so
+        // while the dialog is open the pointer is over it anywhere.
+        public void Panel(GameObject dialog)
+        {
+            var panel = Child(dialog, "Panel", typeof(Image)).GetComponent<RectTransform>();
+            (panel.position, panel.sizeDelta) = (new Vector3(Screen.width / 2f, Screen.height / 2f, 0), new Vector2(Screen.width, Screen.height));
+        }
+
+        // A button of the scene, wired to the handler it stands for.
+        public Button Button(GameObject parent, string name, UnityAction handler)
+        {
+            var button = Child(parent, name, typeof(Button)).GetComponent<Button>();
+            button.onClick.AddPersistentListener(handler);
+            return button;
         }
 
         // The dialog's Escape and Ok buttons, wired in the scene to their handlers; returns Escape.

@@ -317,9 +317,13 @@ public class CityTests
         Assert.False(CityInterface.instance.frameEditItem.gameObject.activeSelf);
         Assert.Contains("{\"Col\":3,\"Row\":2,\"BuildItemFlipped\":true,\"RoadType\":\"\",\"RoadSpriteName\":\"\",\"BuiltItem\":\"house02\"}", play.Save);
 
-        play.Run(At(3, 2), "click");
-        Assert.True(CityInterface.instance.frameEditItem.btBuyAnother.GetComponent<UnityEngine.UI.Button>().interactable);
-        play.Run("press frameEditItem.BuyAnother");
+        // Another one is bought only with the XP that unlocks it (house02: 2).
+        var xp = Main.main.player.SaveData.XP;
+        Main.main.player.SaveData.XP = 1;
+        Assert.Contains("Hidden or disabled: frameEditItem.BuyAnother", play.Run(At(3, 2), "click", "press frameEditItem.BuyAnother"));
+        Assert.Same(house, grid.SelectedCityItem);
+        Main.main.player.SaveData.XP = xp;
+        play.Run("wait 0.1", "press frameEditItem.BuyAnother");
         Assert.NotSame(house, grid.SelectedCityItem);
         Assert.True(grid.SelectedCityItem.GridSnap.GridCell.IsNeighbourOf(grid.GetCell(3, 2)) || grid.SelectedCityItem.GridSnap.GridCell.Info.Col == 1);
         play.Run("press frameBuyItem.Cancel", At(3, 2), "click", "press frameEditItem.RemoveFromCity", "wait 0.3");
@@ -378,8 +382,8 @@ public class CityTests
         Assert.Contains("dialogs: formGameHelp\n", help);
         var pages = Object.FindObjectOfType<formGameHelp>().Pages;
         Assert.Equal(new[] { false, true, false }, pages.Select(page => page.gameObject.activeSelf));
-        play.Run("press formGameHelp.Prior", "press formGameHelp.Prior");
-        Assert.Equal(new[] { false, false, true }, pages.Select(page => page.gameObject.activeSelf));
+        Assert.Contains("Hidden or disabled: formGameHelp.Prior", play.Run("press formGameHelp.Prior", "press formGameHelp.Prior"));
+        Assert.Equal(new[] { true, false, false }, pages.Select(page => page.gameObject.activeSelf));
         Assert.Contains("dialogs: formOptions(Clone)\n", play.Run("key Escape", "press CityInterface.Options", "screen"));
         var quit = play.Run("key Escape", "press CityInterface.QuitGame", "screen");
         Assert.Contains("dialogs: formQuitGame(Clone)\n", quit);

@@ -59,7 +59,9 @@ public class EditorTests : IDisposable
         Assert.Contains("text labelAvailableTokens: Available Tokens (5)", screen);
         Assert.Equal(5, Board.board.Info.AvailableTokens.Distinct().Count());
         Assert.Equal(Board.board.Info.AvailableTokens, TokenObjectives());
-        screen = play.Run("press BoardEditor.SetPremium False", "press BoardEditor.EditorNew", "screen");
+        // New hides itself until a level is saved or the load dialog opens.
+        Assert.Contains("Hidden or disabled: BoardEditor.EditorNew", play.Run("press BoardEditor.EditorNew"));
+        screen = play.Run("press BoardEditor.SetPremium False", "press BoardEditor.Load", "key Escape", "press BoardEditor.EditorNew", "screen");
         Assert.Equal(Enumerable.Repeat(string.Join(" ", Enumerable.Repeat("_", 9)), 9), Rows(screen));
     }
 
@@ -121,14 +123,14 @@ public class EditorTests : IDisposable
             Tool("SpecialToken"), Mouse(screen, 4, 4), "click", Objectives, "press EditorBoardObjective#Token1.Plus");
         var level7 = Rows(play.Run("screen"));
         var tokens = TokenObjectives();
-        var saved = play.Run("press BoardEditor.Save", "press ButtonSaveLoad#7.SaveOk", "screen");
+        var saved = play.Run("press BoardEditor.SaveAs", "press ButtonSaveLoad#7.SaveOk", "screen");
         Assert.Contains("text labelLevelSaved: Level 7 Saved!", saved);
         Assert.Contains("text labelLevelName: 7", saved);
         // The file is the level scene's format: the board's JSON, LZF-compressed.
         var json = Encoding.UTF8.GetString(CLZF2.Decompress(File.ReadAllBytes(Path.Combine(play.Data, "levels", "007.bytes"))));
         Assert.Contains("\"Level\":7", json);
         Assert.Contains("\"TipoToken\":", json);
-        play.Run("press BoardEditor.EditorNew", Tool("Brick"), Mouse(screen, 0, 0), "click", "press BoardEditor.Save", "press ButtonSaveLoad#8.SaveOk");
+        play.Run("press BoardEditor.EditorNew", Tool("Brick"), Mouse(screen, 0, 0), "click", "press BoardEditor.SaveAs", "press ButtonSaveLoad#8.SaveOk");
         var level8 = Rows(play.Run("screen"));
 
         var list = play.Run("press BoardEditor.Load", "screen");
@@ -155,7 +157,7 @@ public class EditorTests : IDisposable
     public void Play_test_plays_the_saved_level_and_a_win_goes_back_to_the_editor()
     {
         using var play = InEditor();
-        play.Run("press BoardEditor.EditorNew", Objectives, "hold LeftShift", "press EditorBoardObjective#Token1.Plus", "release LeftShift", "press BoardEditor.Save", "press ButtonSaveLoad#7.SaveOk");
+        play.Run("press BoardEditor.EditorNew", Objectives, "hold LeftShift", "press EditorBoardObjective#Token1.Plus", "release LeftShift", "press BoardEditor.SaveAs", "press ButtonSaveLoad#7.SaveOk");
         var token = Board.board.Objectives.Token1.spriteId;
         var level = play.Run("press BoardEditor.Play", "wait 9", "screen");
         Assert.Contains("scene: level", level);
@@ -175,7 +177,7 @@ public class EditorTests : IDisposable
         using (var play = InEditor())
         {
             data = play.Data;
-            play.Run("press BoardEditor.EditorNew", "press BoardEditor.Save", "press ButtonSaveLoad#3.SaveOk");
+            play.Run("press BoardEditor.EditorNew", "press BoardEditor.SaveAs", "press ButtonSaveLoad#3.SaveOk");
             // Play on a new level only asks for its slot.
             var screen = play.Run("press BoardEditor.EditorNew", "press BoardEditor.Play", "wait 1", "screen");
             Assert.Contains("scene: editor", screen);
@@ -188,7 +190,7 @@ public class EditorTests : IDisposable
             play.Run("key Escape", "press BoardEditor.Load", "press ButtonSaveLoad#003.LoadLevel", "press BoardEditor.SaveAs");
             Assert.Equal("base_yellow", UnityEngine.Object.FindObjectsOfType<ButtonSaveLoad>().Single(s => s.name == "3").GetComponent<Image>().sprite.name);
 
-            play.Run("key Escape", "press BoardEditor.SetPremium False", "press BoardEditor.EditorNew", "press BoardEditor.Save", "press ButtonSaveLoad#4.SaveOk");
+            play.Run("key Escape", "press BoardEditor.SetPremium False", "press BoardEditor.EditorNew", "press BoardEditor.SaveAs", "press ButtonSaveLoad#4.SaveOk");
             Assert.True(File.Exists(Path.Combine(data, "levelsftp", "004.bytes")));
             Assert.False(File.Exists(Path.Combine(data, "levels", "004.bytes")));
         }

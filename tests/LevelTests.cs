@@ -117,6 +117,7 @@ public class LevelTests
         Assert.Contains("dialogs: formLevelCompleted", won);
         Assert.Contains("objective red: 10 of 10", won);
         Assert.Contains("objective token_special_1: 4 of 4", won);
+        Assert.Contains("Hidden or disabled: Level.LevelCompleted", play.Run("press Level.LevelCompleted"));
         // The results count up and fly the rewards to the totals; the save gets what they show, once.
         var results = play.Run("wait 15", "screen");
         var save = Main.main.player.SaveData;
@@ -139,6 +140,15 @@ public class LevelTests
         Assert.Contains("moves left: 20 of 20", after);
         Assert.Equal(Regex.Matches(before, "row .*").Select(m => m.Value), Regex.Matches(after, "row .*").Select(m => m.Value));
         Assert.Contains("moves left: 19 of 20", play.Run(Swaps(after).First(s => s.score > 0).move.Concat(new[] { "screen" }).ToArray()));
+    }
+
+    [Fact]
+    public void A_swap_behind_the_open_menu_counts_no_move_and_after_Escape_it_counts()
+    {
+        using var play = InLevel(1);
+        var swap = Swaps(play.Run("screen")).First(s => s.score > 0).move;
+        Assert.Contains("moves left: 20 of 20", play.Run(swap.Prepend("press LevelInterface.Menu").Append("screen").ToArray()));
+        Assert.Contains("moves left: 19 of 20", play.Run(swap.Prepend("key Escape").Append("screen").ToArray()));
     }
 
     [Fact]
@@ -222,11 +232,11 @@ public class LevelTests
         Assert.Contains("scene: level", restarted);
         Assert.Contains("moves left: 20 of 20", restarted);
         Assert.Equal(300, Main.main.player.SaveData.Coin);
-        Assert.Contains("scene: city", play.Run("press LevelInterface.BackToCity", "wait 1", "screen"));
+        Assert.Contains("scene: city", play.Run("press LevelInterface.Menu", "press LevelInterface.BackToCity", "wait 1", "screen"));
         play.Run("press CityInterface.Play", "press formCityLevels.Play", "wait 1");
-        Assert.Contains("scene: mainmenu", play.Run("press LevelInterface.MainMenu", "wait 1", "screen"));
+        Assert.Contains("scene: mainmenu", play.Run("press LevelInterface.Menu", "press LevelInterface.MainMenu", "wait 1", "screen"));
         play.Run("press MainMenu.Play", "wait 1", "press CityInterface.Play", "press formCityLevels.Play", "wait 1");
-        Assert.Contains("scene: village", play.Run("press LevelInterface.Map", "wait 1", "screen"));
+        Assert.Contains("scene: village", play.Run("press LevelInterface.Menu", "press LevelInterface.Map", "wait 1", "screen"));
     }
 
     [Fact]

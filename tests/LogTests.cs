@@ -36,7 +36,7 @@ public class LogTests : IDisposable
     {
         var play = EditorTests.InEditor();
         play.Run("press BoardEditor.EditorNew", "press Button#btObjectives.OnPointerClick", "hold LeftShift", "press EditorBoardObjective#Token1.Plus", "release LeftShift",
-            "press BoardEditor.Save", "press ButtonSaveLoad#7.SaveOk");
+            "press BoardEditor.SaveAs", "press ButtonSaveLoad#7.SaveOk");
         return play;
     }
 

@@ -113,14 +113,14 @@ public class MainMenuTests
     }
 
     [Fact]
-    public void Extras_open_links_show_store_buttons_for_mobile_publishers_and_play_the_credits()
+    public void Extras_open_links_hide_the_store_buttons_on_the_desktop_and_play_the_credits()
     {
         using var play = WithAlice();
         Main.main.Config.Publisher = Publisher.MacAppStore;
         var links = play.Run("press MainMenu.Extras", "press formExtras.Privacy", "press formExtras.Rate");
         Assert.Contains("OpenURL: http://www.studio.example/privacy-policy/", links);
-        Assert.Contains("OpenURL: macappstore://", links);
-        Assert.False(Main.main.formExtras.GetComponent<formExtras>().btRate.gameObject.activeSelf);
+        Assert.Contains("Hidden or disabled: formExtras.Rate", links);
+        Assert.DoesNotContain("macappstore://", links);
 
         Assert.Contains("dialogs: \n", play.Run("key Escape", "screen"));
         Assert.Empty(Dialogs.Modals);
@@ -191,6 +191,15 @@ public class MainMenuTests
         Assert.True(MainMenu.instance.btQuit.gameObject.activeSelf);
         Assert.False(MainMenu.instance.btUnlockNow.gameObject.activeSelf);
         Assert.Contains("text labelTitle: Demo version", play.Run("press MainMenu.BuyNow", "wait 1", "screen"));
+    }
+
+    [Fact]
+    public void In_the_shipped_build_the_hidden_Level_Editor_button_is_not_pressed()
+    {
+        using var play = WithAlice();
+        var screen = play.Run("press MainMenu.LevelEditor", "wait 1", "screen");
+        Assert.Contains("Hidden or disabled: MainMenu.LevelEditor", screen);
+        Assert.Contains("scene: mainmenu", screen);
     }
 
     static Play StartWithPrefs(string data, string prefs)

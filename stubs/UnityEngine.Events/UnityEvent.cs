@@ -20,6 +20,10 @@ namespace UnityEngine.Events
             return persistent.Count;
         }
 
+        public Object GetPersistentTarget(int index) => persistent[index].Target as Object;
+
+        public string GetPersistentMethodName(int index) => persistent[index].Method.Name;
+
         public void RemoveAllListeners()
         {
             runtime.Clear();

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
 using System.Text;
@@ -53,6 +54,10 @@ namespace UnityEngine
             var found = Engine.LoadPrefab(path);
             return systemTypeInstance.IsInstanceOfType(found) ? found : null;
         }
+
+        // Every component of the type that is not destroyed, active or not.
+        public static T[] FindObjectsOfTypeAll<T>() where T : Object =>
+            Engine.objects.Where(go => !go.destroyed).SelectMany(go => go.components.OfType<T>()).ToArray();
     }
 
     public static class PlayerPrefs

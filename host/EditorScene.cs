@@ -42,7 +42,7 @@ public static partial class Scenes
         // The objectives panel, opened by its button, with a widget for each kind of objective.
         var objectives = b.Dialog("EditorLevelObjectives", typeof(EditorLevelObjectives));
         b.Buttons(objectives, objectives.GetComponent<EditorLevelObjectives>().Close, null);
-        b.Child(editor.gameObject, "btObjectives", typeof(Button)).GetComponent<Button>().onClick.AddPersistentListener(() => objectives.SetActive(true));
+        b.Button(editor.gameObject, "btObjectives", () => objectives.SetActive(true));
         objectives.GetComponent<EditorLevelObjectives>().Objectives = Enum.GetValues(typeof(BoardObjectiveType)).Cast<BoardObjectiveType>().Select(type =>
         {
             var widget = b.Child(objectives, type.ToString(), typeof(Image), typeof(EditorBoardObjective)).GetComponent<EditorBoardObjective>();

@@ -17,6 +17,8 @@ public class Credits : MonoBehaviour
 
     public int MaxY;
 
+    Tween completedCall;
+
     // Use this for initialization
     void Start()
     {
@@ -26,7 +28,7 @@ public class Credits : MonoBehaviour
         LabelVersion.DOFade(1, 2);
         Scroll.DOAnchorPos(new Vector3(0, MaxY), CreditsTime, false).SetDelay(2).SetEase(Ease.Linear);
         // Fires when the scroll ends: the two-second delay plus CreditsTime.
-        DOVirtual.DelayedCall(CreditsTime + 2, Completed);
+        completedCall = DOVirtual.DelayedCall(CreditsTime + 2, Completed);
         Main.main.FadeOutBlack();
     }
 
@@ -48,7 +50,8 @@ public class Credits : MonoBehaviour
     private void Completed()
     {
         // Returns to the scene stored in NeedBackTo and clears it, so a later exit goes to the
-        // main menu.
+        // main menu. A click kills the timed call, so it cannot fire later in another scene.
+        completedCall.Kill();
         if (LoadingScreen.NeedBackTo != "")
         {
             LoadingScreen.LoadLevel(LoadingScreen.NeedBackTo);

@@ -47,9 +47,9 @@ public class PublisherSplash : MonoBehaviour
         // fetched with WWW; otherwise it is read straight from disk.
         if (Splash1File.Contains("://"))
         {
-            var www = new WWW(Splash1File);
+            using var www = new WWW(Splash1File);
             yield return www;
-            if (www.texture)
+            if (string.IsNullOrEmpty(www.error) && www.texture)
             {
                 Splash1 = Sprite.Create(www.texture, new Rect(0.0f, 0.0f, www.texture.width, www.texture.height), new Vector2(0.5f, 0.5f), 1);
             }
@@ -73,9 +73,9 @@ public class PublisherSplash : MonoBehaviour
     {
         if (Splash2File.Contains("://"))
         {
-            var www = new WWW(Splash2File);
+            using var www = new WWW(Splash2File);
             yield return www;
-            if (www.texture)
+            if (string.IsNullOrEmpty(www.error) && www.texture)
             {
                 Splash2 = Sprite.Create(www.texture, new Rect(0.0f, 0.0f, www.texture.width, www.texture.height), new Vector2(0.5f, 0.5f), 1);
             }
@@ -94,9 +94,9 @@ public class PublisherSplash : MonoBehaviour
     {
         if (Splash3File.Contains("://"))
         {
-            var www = new WWW(Splash3File);
+            using var www = new WWW(Splash3File);
             yield return www;
-            if (www.texture)
+            if (string.IsNullOrEmpty(www.error) && www.texture)
             {
                 Splash3 = Sprite.Create(www.texture, new Rect(0.0f, 0.0f, www.texture.width, www.texture.height), new Vector2(0.5f, 0.5f), 1);
             }

@@ -132,7 +132,8 @@ public class crosspromotion : MonoBehaviour
                 string imageName = Path.Combine(Application.persistentDataPath, "crosspromotion/iconsbanners/" + crossGame.AvatarImageName + ".png");
 
                 // Images already on disk are never fetched again, and a name that resolves outside
-                // the icons folder is skipped.
+                // the icons folder is skipped. A failed download writes nothing, so the next update
+                // fetches it again.
                 if (IsInsideFolder(imageName, iconsFolder) && !File.Exists(imageName))
                 {
                     Debug.Log("Downloading - " + UpdateUrl + "/iconsbanners/" + crossGame.AvatarImageName + ".png");
@@ -141,7 +142,8 @@ public class crosspromotion : MonoBehaviour
                     // Downloads run one at a time in list order.
                     yield return imageDownload;
 
-                    File.WriteAllBytes(imageName, imageDownload.bytes);
+                    if (string.IsNullOrEmpty(imageDownload.error))
+                        File.WriteAllBytes(imageName, imageDownload.bytes);
                     imageDownload.Dispose();
                 }
                 
@@ -154,7 +156,8 @@ public class crosspromotion : MonoBehaviour
                     var imageDownload = new WWW(UpdateUrl + "/iconsbanners/" + crossGame.BannerImageName + ".png");
                     yield return imageDownload;
 
-                    File.WriteAllBytes(imageName, imageDownload.bytes);
+                    if (string.IsNullOrEmpty(imageDownload.error))
+                        File.WriteAllBytes(imageName, imageDownload.bytes);
                     imageDownload.Dispose();
                 }
             }

@@ -29,7 +29,7 @@ public class crosspromotion_avatar : MonoBehaviour
     public TextMeshProUGUI OffPorcentage;
     /// <summary>
     /// Shared by all avatars and raised by 0.3 after each banner, so pop-ins follow one another at
-    /// 0.3 s, 0.6 s, 0.9 s and so on.
+    /// 0.3 s, 0.6 s, 0.9 s and so on; each new list starts again at 0.3 s.
     /// </summary>
     public static float Delay = 0.3f;
 
@@ -76,7 +76,7 @@ public class crosspromotion_avatar : MonoBehaviour
 
         Debug.Log("Loading Icon from - " + spritePath);
 
-        WWW localFile = new WWW(spritePath);
+        using WWW localFile = new WWW(spritePath);
         yield return localFile;
         Texture texture = localFile.texture;
 
@@ -115,11 +115,11 @@ public class crosspromotion_avatar : MonoBehaviour
         // Hidden at scale 0 until the banner loads; without a texture it stays hidden.
         transform.localScale = Vector3.zero;
 
-        WWW localFile = new WWW(imagepath);
+        using WWW localFile = new WWW(imagepath);
         yield return localFile;
         Texture texture = localFile.texture;
 
-        if (localFile.texture)
+        if (texture)
         {
             Sprite sprite = Sprite.Create(texture as Texture2D,
                 new Rect(0, 0, texture.width, texture.height), Vector2.zero);

@@ -132,6 +132,7 @@ public class crosspromotion_games : MonoBehaviour
         // Reseeds Unity's random generator from the current millisecond, a value from 0 to 999.
         UnityEngine.Random.InitState(DateTime.Now.Millisecond);
         GameUtils.Shuffle<cross_game>(Games.Games);
+        crosspromotion_avatar.Delay = 0.3f;
 
         // Walking backwards and inserting at index 0 leaves Avatars in the same order as the
         // shuffled Games list, minus games without the current publisher's platform.
@@ -189,12 +190,12 @@ public class crosspromotion_games : MonoBehaviour
         {
             CurrentAvatar = this.Avatars[CurrentAvatarPos];
             Banner.sprite = CurrentAvatar.BannerSprite;
+            // The current app shows Play Now; any other game shows Play Free if it is free, or
+            // More Info if not.
+            btPlayFree.gameObject.SetActive(!SameName() && CurrentAvatar.Game.IsFree());
+            btMoreInfo.gameObject.SetActive(!SameName() && !CurrentAvatar.Game.IsFree());
+            btPlayNow.gameObject.SetActive(SameName());
         }
-        // The current app shows Play Now; any other game shows Play Free if it is free, or More
-        // Info if not.
-        btPlayFree.gameObject.SetActive(!SameName() && CurrentAvatar.Game.IsFree());
-        btMoreInfo.gameObject.SetActive(!SameName() && !CurrentAvatar.Game.IsFree());
-        btPlayNow.gameObject.SetActive(SameName());
     }
      
 

@@ -144,10 +144,12 @@ public class interfaceOptions : MonoBehaviour
     }
 
     /// <summary>
-    /// Values outside the listed cases leave the label's earlier text unchanged.
+    /// Values outside the listed cases leave the label's earlier text unchanged, and so does a
+    /// dialog opened while no player is loaded.
     /// </summary>
     void Update()
     {
+        if (Main.main.player == null) return;
         switch (Main.main.player.SaveData.GameMode)
         {
             case GameMode.Casual:

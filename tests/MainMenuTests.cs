@@ -101,6 +101,15 @@ public class MainMenuTests
     }
 
     [Fact]
+    public void Options_open_before_any_player_is_made()
+    {
+        using var play = new Play();
+        var shown = play.Run("wait 5", "click", "wait 2", "press MainMenu.Options", "wait 1", "screen");
+        Assert.Contains("dialogs: formOptions(Clone), formCreatePlayer", shown);
+        Assert.DoesNotContain("Exception", shown);
+    }
+
+    [Fact]
     public void A_language_toggle_switches_the_language_and_the_flag()
     {
         using var play = WithAlice();
@@ -134,6 +143,7 @@ public class MainMenuTests
         LoadingScreen.NeedBackTo = "demo";
         Assert.Contains("scene: demo", play.Run("press MainMenu.Extras", "press formExtras.Credits", "wait 3", "click", "wait 1", "screen"));
         Assert.Equal("", LoadingScreen.NeedBackTo);
+        Assert.Contains("scene: demo", play.Run("wait 20", "screen"));
     }
 
     [Fact]

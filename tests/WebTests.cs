@@ -51,22 +51,26 @@ public class WebTests
     static string Icons(Play play) => Path.Combine(play.Data, "crosspromotion", "iconsbanners");
 
     [Fact]
-    public void Cross_promotion_downloads_the_games_and_shows_them_the_next_time()
+    public void Cross_promotion_downloads_the_games_and_shows_them_the_next_time_and_fetches_a_missing_image_again()
     {
         using var server = new Server();
         var games = server.Games(text => text.Replace("Moonfarm", "Starport"));
+        var icon = Path.Combine(server.Folder, "crosspromotion", "iconsbanners", "tidepool_icon.png");
+        File.Move(icon, icon + ".away");
         string data;
         using (var first = new Play("crosspromotion"))
         {
             Assert.Contains("CrossPromotion - Update Completed", first.Run("wait 2"));
             Assert.Equal(1, PlayerPrefs.GetInt("CrossUpdated"));
             Assert.Equal(games, File.ReadAllText(Path.Combine(first.Data, "crosspromotion", "games.txt")));
-            Assert.Equal(new[] { "moonfarm_banner.png", "moonfarm_icon.png", "tidepool_banner.png", "tidepool_icon.png" },
+            Assert.Equal(new[] { "moonfarm_banner.png", "moonfarm_icon.png", "tidepool_banner.png" },
                 Directory.GetFiles(Icons(first)).Select(Path.GetFileName).OrderBy(n => n));
             data = first.Data;
         }
+        File.Move(icon + ".away", icon);
         using var play = new Play("crosspromotion", data);
         var screen = play.Run("wait 2", "screen");
+        Assert.True(File.Exists(Path.Combine(Icons(play), "tidepool_icon.png")));
         Assert.Contains("text LabelTitle: Starport", screen);
         Assert.Contains("text LabelTitle: Tidepool", screen);
         Assert.Contains("text OffPorcentage: 30% off", screen);

@@ -25,6 +25,7 @@ namespace UnityEngine
         public override bool keepWaiting => !request.IsCompleted;
         public byte[] bytes => request.Result.Data;
         public string text => WebResult.Decode(bytes);
+        public string error => request.Result.Error;
 
         // Null when the bytes are not a PNG or JPEG image.
         public Texture2D texture

@@ -488,6 +488,8 @@ public class Board : MonoBehaviour
             {
                 token = RandomToken();
             }
+            if (token && (token.IsBlocked || token.Aparecendo || token.Caindo || token.Info.TipoToken != TipoToken.Token))
+                token = null;
 
             // Se o powerup foi gerado
             if (token)
@@ -565,12 +567,12 @@ public class Board : MonoBehaviour
     public void OnEnable()
     {
         // Starts the fall and match loop each time the component is enabled.
-        StartCoroutine(CheckQuedasCombinacoes());
+        StartCoroutine(nameof(CheckQuedasCombinacoes));
     }
 
     public void OnDisable()
     {
-        StopCoroutine(CheckQuedasCombinacoes());
+        StopCoroutine(nameof(CheckQuedasCombinacoes));
     }
 
     /// <summary>
@@ -1508,7 +1510,7 @@ public class Board : MonoBehaviour
             }
 
             // Moving up lands on Linha - 1, and that row is tested two to the right, one on each
-            // side, and two to the left.
+            // side, and two to the left, plus Linha - 2 and - 3 for a vertical line above.
             if (token.CanMoveUp)
             {
                 if (BoardTokenInColunaLinha(token.Anexadoem.Coluna, token.Anexadoem.Linha - 1) &&
@@ -1540,6 +1542,16 @@ public class Board : MonoBehaviour
                         BoardTokenInColunaLinha(token.Anexadoem.Coluna - 1, token.Anexadoem.Linha - 1),
                         BoardTokenInColunaLinha(token.Anexadoem.Coluna - 2, token.Anexadoem.Linha - 1)
                     }, false, true))
+                    {
+                        ValidMovimentList.Add(new ValidMoviment(token.Anexadoem,
+                            BoardTabinColunaLinha(token.Anexadoem.Coluna, token.Anexadoem.Linha - 1), HintArrowDirection.Up));
+                    }
+
+                    if (token.CombinaCom(new[]
+                    {
+                        BoardTokenInColunaLinha(token.Anexadoem.Coluna, token.Anexadoem.Linha - 2),
+                        BoardTokenInColunaLinha(token.Anexadoem.Coluna, token.Anexadoem.Linha - 3)
+                    }, false, false, false, true))
                     {
                         ValidMovimentList.Add(new ValidMoviment(token.Anexadoem,
                             BoardTabinColunaLinha(token.Anexadoem.Coluna, token.Anexadoem.Linha - 1), HintArrowDirection.Up));
@@ -1627,8 +1639,12 @@ public class Board : MonoBehaviour
                 token = tab.Token;
                 if (token.PodeFocar(true) && token.Info.IsPowerUp())
                 {
-                    LevelInterface.instance.HintArrowPowerUp.transform.position = token.transform.position;
-                    LevelInterface.instance.HintArrowPowerUp.gameObject.SetActive(true);
+                    if (!onlyCheck)
+                    {
+                        LevelInterface.instance.HintArrowPowerUp.transform.position = token.transform.position;
+                        LevelInterface.instance.HintArrowPowerUp.gameObject.SetActive(true);
+                    }
+
                     return true;
                 }
             }
@@ -1871,7 +1887,7 @@ public class Board : MonoBehaviour
 
         // The token at index 0 runs FazShuffleCom against itself unless it is already swapping,
         // which covers the one left over from an odd count.
-        if (!tokensToShuffle[0].FazendoShuffleCom)
+        if (tokensToShuffle.Count > 0 && !tokensToShuffle[0].FazendoShuffleCom)
         {
             board.StartCoroutine(tokensToShuffle[0].FazShuffleCom(tokensToShuffle[0]));
         }

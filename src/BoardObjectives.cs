@@ -57,7 +57,7 @@ public class BoardObjectives {
     public int TotalCoinReward => Token1.ObjectiveCoinValue() + Token2.ObjectiveCoinValue() + Token3.ObjectiveCoinValue() + Token4.ObjectiveCoinValue() + Token5.ObjectiveCoinValue() +
             SpecialToken.ObjectiveCoinValue() + SpecialToken2.ObjectiveCoinValue() + Brick.ObjectiveCoinValue() + Sign.ObjectiveCoinValue() + RollingRock.ObjectiveCoinValue() +
             Box.ObjectiveCoinValue() + EarthGoldNugget.ObjectiveCoinValue() + Earth.ObjectiveCoinValue() + Chain.ObjectiveCoinValue() +
-            Bar.ObjectiveCoinValue() + Rock.ObjectiveCoinValue();
+            Bar.ObjectiveCoinValue() + Rock.ObjectiveCoinValue() + Grass.ObjectiveCoinValue() + Smoke.ObjectiveCoinValue();
 
     /// <summary>
     /// Reassigns the per-unit coin values that TotalCoinReward multiplies by.
@@ -70,7 +70,7 @@ public class BoardObjectives {
         Token5.CoinValue = 1;
         SpecialToken.CoinValue = 2;
         SpecialToken2.CoinValue = 2;
-        Brick.CoinValue = 1;
+        Brick.CoinValue = 2;
         Sign.CoinValue = 1;
         RollingRock.CoinValue = 1;
         Box.CoinValue = 1;
@@ -79,6 +79,8 @@ public class BoardObjectives {
         Chain.CoinValue = 1;
         Bar.CoinValue = 1;
         Rock.CoinValue = 1;
+        Grass.CoinValue = 1;
+        Smoke.CoinValue = 1;
     }
 
     public void Clear() { }

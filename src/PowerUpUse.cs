@@ -194,6 +194,9 @@ public class PowerUpUse : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndDr
 
     IEnumerator FazShuffle()
     {
+        // A press and the drag that follows it, or a press while a shuffle runs, start one shuffle.
+        if (PowerUp.UsingPowerUp)
+            yield break;
         Show();
         LevelInterface.instance.LevelPowerUpBar.HideInfo();
         PowerUp.UsingPowerUp = true;

@@ -104,6 +104,14 @@ public class SnowFlakeExplode : MonoBehaviour
         snowDownRight.sprite = SpriteAnimation[0];
         snowLeft.sprite = SpriteAnimation[0];
         snowRight.sprite = SpriteAnimation[0];
+        snowUp.color = GameUtils.ChangeAlpha(snowUp.color, 1);
+        snowUpLeft.color = GameUtils.ChangeAlpha(snowUpLeft.color, 1);
+        snowUpRight.color = GameUtils.ChangeAlpha(snowUpRight.color, 1);
+        snowDown.color = GameUtils.ChangeAlpha(snowDown.color, 1);
+        snowDownLeft.color = GameUtils.ChangeAlpha(snowDownLeft.color, 1);
+        snowDownRight.color = GameUtils.ChangeAlpha(snowDownRight.color, 1);
+        snowLeft.color = GameUtils.ChangeAlpha(snowLeft.color, 1);
+        snowRight.color = GameUtils.ChangeAlpha(snowRight.color, 1);
 
         snowUp.gameObject.SetActive(true);
         snowUpLeft.gameObject.SetActive(true);
@@ -191,6 +199,7 @@ public class SnowFlakeExplode : MonoBehaviour
         PoolManager.Pools["BoardItems"].Despawn(PoolManager.Pools["BoardItems"].Spawn("ice_smoke_create", transform.position, Quaternion.identity), 2);
 
         // Collects the up to eight neighbours of Tab, in all directions including diagonals.
+        TabToFreeze.Clear();
         if (Tab.Up)
         {
             TabToFreeze.Add(Tab.Up);
@@ -231,10 +240,12 @@ public class SnowFlakeExplode : MonoBehaviour
             TabToFreeze.Add(Tab.UpRight);
         }
 
-        // With no neighbours, the effect goes back to the pool at once, skipping the shard flights
-        // and the closing refreeze step.
+        // With no neighbours, the effect unblocks the token and goes back to the pool at once,
+        // skipping the shard flights and the closing refreeze step.
         if (TabToFreeze.Count <= 0)
         {
+            if (Tab.Token)
+                Tab.Token.BlockedReason = TokenBlockedReason.None;
             PoolManager.Pools["BoardItems"].Despawn(transform);
             yield break;
         }

@@ -1027,7 +1027,7 @@ public class Token : MonoBehaviour
         CheckCombinandoCom();
         FazendoSwapCom.CheckCombinandoCom();
         transform.DOKill(true);
-        FazendoSwapCom.DOKill(true);
+        FazendoSwapCom.transform.DOKill(true);
 
         //Todos os modos de combinacao do poder
         if (Info.TipoToken == TipoToken.Bomb && FazendoSwapCom.Info.TipoToken == TipoToken.Bomb)
@@ -1721,12 +1721,12 @@ public class Token : MonoBehaviour
                     {
                         AnimandoTween = false;
                         tokenSpriteTween = tokenSprite.transform.DOScale(new Vector3(0.9f, 1.15f, 1f), 0.5f)
-                            .SetDelay(Random.Range(0, 1))
+                            .SetDelay(Random.Range(0f, 1f))
                             .SetEase(Ease.InBounce)
                             .SetLoops(-1, LoopType.Yoyo);
 
                         tokenSpriteTween2 = tokenSprite.transform.DOLocalRotate(new Vector3(0, 0, -10), 1f)
-                            .SetDelay(Random.Range(0, 1))
+                            .SetDelay(Random.Range(0f, 1f))
                             .SetEase(Ease.InBounce)
                             .SetRelative()
                             .SetLoops(-1, LoopType.Yoyo);
@@ -1811,11 +1811,14 @@ public class Token : MonoBehaviour
     }
 
     /// <summary>
-    /// Clears the cell's link first, then the piece's; the setter keeps the old cell in
+    /// Drops a cell that points to another piece, so that piece keeps its link; otherwise clears
+    /// the cell's link first, then the piece's, and the setter keeps the old cell in
     /// _lastanexasdoem for OnDespawned.
     /// </summary>
     public void Desanexa()
     {
+        if (_anexadoem && _anexadoem.Token != this)
+            _anexadoem = null;
         if (_anexadoem)
             _anexadoem.Token = null;
         Anexadoem = null;

@@ -120,6 +120,23 @@ public class BoardTests
         Assert.Equal("AllOfAKind", Cells(screen).Single(t => t.c == 5 && t.r == 9).cell);
     }
 
+    // Level 13 holds snowflakes; one swapped bursts into eight shards, which the next burst
+    // throws again from the same pooled effect.
+    [Fact]
+    public void Each_snowflake_burst_shows_its_shards()
+    {
+        using var play = LevelTests.InLevel(13);
+        for (int burst = 0; burst < 2; burst++)
+        {
+            var screen = Still(play);
+            var flake = Find(screen, "SnowFlake");
+            play.Run(Swap(flake, Cells(screen).First(t => Math.Abs(t.c - flake.c) + Math.Abs(t.r - flake.r) == 1 && Plain(t.cell))).Append("wait 0.2").ToArray());
+            var effect = UnityEngine.Object.FindObjectOfType<SnowFlakeExplode>();
+            Assert.All(new[] { effect.snowUp, effect.snowDown, effect.snowLeft, effect.snowRight, effect.snowUpLeft, effect.snowUpRight, effect.snowDownLeft, effect.snowDownRight }, shard => Assert.Equal(1f, shard.color.a));
+            play.Run("wait 2");
+        }
+    }
+
     // A designer's level 1, played in the designer's build, which reads it from the save folder:
     // rows of cells, "." for none, else the first letter of the token that stays there; no cell
     // refills.
@@ -263,6 +280,10 @@ public class BoardTests
         Assert.Contains("text labelShuffle: Shuffle!", shuffled);
         Assert.NotEqual(Regex.Matches(screen, "row .*").Select(m => m.Value), Regex.Matches(Still(play), "row .*").Select(m => m.Value));
         Assert.Equal(0, save.GetPowerUpSave(PowerUpType.Shuffle).Qtde);
+        // Pressed and dragged, then pressed again while it runs, it shuffles once for one.
+        play.Run(Click(shuffle.x, shuffle.y).Concat(new[] { "press formPowerUp.Buy3", "wait 1", $"mouse {shuffle.x} {shuffle.y}", "hold Mouse0", $"mouse {shuffle.x - 100} {shuffle.y}", "release Mouse0" })
+            .Concat(Click(shuffle.x, shuffle.y)).Append("wait 5").ToArray());
+        Assert.Equal(2, save.GetPowerUpSave(PowerUpType.Shuffle).Qtde);
 
         // All of a kind, dropped on a token, takes every token of its kind.
         screen = Still(play);

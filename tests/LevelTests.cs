@@ -271,5 +271,10 @@ public class LevelTests
         objectives.SpecialToken.Qtde = 4;
         objectives.EarthGoldNugget.Qtde = 3;
         Assert.Equal(10 + 4 * 2 + 3, objectives.TotalCoinReward);
+        // Bricks pay 2 each, grass and smoke 1, also once a loaded level's Start sets the values.
+        (objectives.Brick.Qtde, objectives.Grass.Qtde, objectives.Smoke.Qtde) = (2, 1, 5);
+        Assert.Equal(10 + 4 * 2 + 3 + 2 * 2 + 1 + 5, objectives.TotalCoinReward);
+        objectives.Start();
+        Assert.Equal(10 + 4 * 2 + 3 + 2 * 2 + 1 + 5, objectives.TotalCoinReward);
     }
 }

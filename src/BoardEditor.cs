@@ -235,6 +235,9 @@ public class BoardEditor : MonoBehaviour
                     if (Board.board.Tabs[i, j].Token != null && Board.board.Tabs[i, j].Token.Info.TipoToken == TipoToken.RollingRock)
                         Board.board.Info.TotalRollingRock++;
 
+                    if (Board.board.Tabs[i, j].Token != null && Board.board.Tabs[i, j].Token.Info.TipoToken == TipoToken.SnowFlake)
+                        Board.board.Info.TotalSnowFlake++;
+
                     if (Board.board.Tabs[i, j].Token != null && Board.board.Tabs[i, j].Token.PresoPattern == TabObstacle.Smoke)
                         Board.board.Info.TotalSmoke++;
 
@@ -262,6 +265,7 @@ public class BoardEditor : MonoBehaviour
         labelSize.text = TotalVisibleTabs + " Tiles";
         labelLevelSpecialToken.text = Board.board.Info.TotalSpecialToken.ToString();
         labelLevelSpecialToken2.text = Board.board.Info.TotalSpecialToken2.ToString();
+        labelLevelBrick.text = Board.board.Info.TotalBrick.ToString();
         labelLevelEarth.text = Board.board.Info.TotalEarth.ToString();
         labelLevelSign.text = Board.board.Info.TotalSign.ToString();
         labelLevelCone.text = Board.board.Info.TotalCone.ToString();
@@ -1046,6 +1050,12 @@ public class BoardEditor : MonoBehaviour
         // The step grows with the level number: Mathf.PingPong(Level, 5) goes 0 to 5 and back, so
         // level 2 adds 3 and level 7 adds PingPong 3 plus 1, that is 4.
         Board.board.Info.Background += Mathf.RoundToInt(Mathf.PingPong(Board.board.Info.Level, 5))+1;
+
+        // Stepping past 6 wraps back, so NextBackground stays within 1 to 6 as PriorBackground does;
+        // for example 5 plus 3 becomes 2.
+        if (Board.board.Info.Background > 6)
+            Board.board.Info.Background -= 6;
+
         Board.board.LoadBackground();
     }
 

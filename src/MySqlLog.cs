@@ -39,7 +39,7 @@ public class MySqlLog
         // Read from the static Board.board, not from the board argument.
         form.AddField("skipped", Board.board.Statistics.Skipped.ToString());
 
-        UnityWebRequest webRequest = UnityWebRequest.Post("http://sqlconnect.garritix.com/mydowntown/log.php", form);
+        using UnityWebRequest webRequest = UnityWebRequest.Post("http://sqlconnect.garritix.com/mydowntown/log.php", form);
 
         yield return webRequest.SendWebRequest();
 

@@ -139,8 +139,8 @@ public class StarBar : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler 
     }
 
     public void OnPointerEnter(PointerEventData eventData) {
-        label2StarLeft.transform.DOKill(true);
-        label3StarLeft.transform.DOKill(true);
+        label2StarLeft.DOKill(true);
+        label3StarLeft.DOKill(true);
 
         // Only the labels for stars not yet lost fade in.
         if (Board.board.Statistics.Stars >= 2) {

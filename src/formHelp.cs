@@ -3,9 +3,9 @@
  * by the left and up flags. Show keeps the side flags, copies the tags into a queue and sets the
  * saved ShowHelp value on that bubble's toggle. It then writes the first tag's translation, with
  * the player's name inserted, into the bubble, removes that tag and fades the popup in. CloseHelp
- * calls Show again while tags remain. Once the queue is empty it saves the toggle, fades out and
- * runs OnCompleted. Deactivation then triggers OnDisable, which returns the hint arrow and tokens
- * to the Board layer.
+ * saves the toggle and calls Show again, on the same bubble, while tags remain. Once the queue is
+ * empty it fades out and runs OnCompleted. Deactivation then triggers OnDisable, which returns the
+ * hint arrow and tokens to the Board layer.
  */
 using System;
 using System.Collections.Generic;
@@ -167,20 +167,19 @@ public class formHelp : MonoBehaviour
 
     public void CloseHelp()
     {
-        // Show is called without side arguments. Chained messages therefore use the lower-right
-        // bubble, and LeftSide and UpSide become false.
-        if (Tags.Count > 0)
-        {
-            MasterAudio.PlaySound("sfx-click");
-            Show(Tags.ToArray(), transform.localPosition.x, transform.localPosition.y, OnCompleted);
-            return;
-        }
-
+        // The toggle is saved first, so a chained message's bubble shows the player's choice.
         if (LeftSide)
             Main.main.player.SaveData.ShowHelp = UpSide ? ShowHelpUpLeft.isOn : ShowHelpLeft.isOn;
         else
             Main.main.player.SaveData.ShowHelp = UpSide ? ShowHelpUpRight.isOn : ShowHelpRight.isOn;
 
+        // Chained messages keep the bubble of the first one.
+        if (Tags.Count > 0)
+        {
+            MasterAudio.PlaySound("sfx-click");
+            Show(Tags.ToArray(), transform.localPosition.x, transform.localPosition.y, OnCompleted, LeftSide, UpSide);
+            return;
+        }
 
         // Deactivating after the fade runs OnDisable.
         CanvasGroup.DOFade(0f, 0.5f).OnComplete(() => gameObject.SetActive(false));

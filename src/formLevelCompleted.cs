@@ -85,7 +85,7 @@ public class formLevelCompleted : MonoBehaviour {
 
     void OnDisable()
     {
-        StopCoroutine(AnimateLevelCoinsGens());
+        StopCoroutine("AnimateLevelCoinsGens");
     }
 
     void OnEnable()
@@ -98,7 +98,7 @@ public class formLevelCompleted : MonoBehaviour {
 		LevelInterface.instance.Hide();
 
 		labelTitle.SetText(LocalizationManager.GetTranslation("Global/levelcompleted"), Main.main.player.SaveData.Level);
-		StartCoroutine(AnimateLevelCoinsGens());
+		StartCoroutine("AnimateLevelCoinsGens");
 		// Started by name; DoTheMagic waits two seconds before it computes any results.
 		StartCoroutine("DoTheMagic");
 

@@ -30,7 +30,7 @@ public class formOutOfMoves : MonoBehaviour {
         // remaining-moves bonus when the level is won.
         if (Main.main.player.SaveData.Coin >= 5000)        
         {
-            CoinGemUse.Spawn(500, 0, btBuy.transform.position);
+            CoinGemUse.Spawn(5000, 0, btBuy.transform.position);
             MasterAudio.PlaySound("sfx_use_coin");
             MasterAudio.PlaySound("sfx-coins");
             // The move counter runs on Main.main rather than on this dialog, so it does not depend

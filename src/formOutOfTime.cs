@@ -1,6 +1,6 @@
 /*
- * Offers the player 30 extra seconds for 500 coins when time runs out. With 5000 coins or more,
- * Buy takes the 500, closes the dialog and starts a coroutine that adds the seconds one at a time.
+ * Offers the player 30 extra seconds for 5000 coins when time runs out. With enough coins, Buy
+ * takes the coins, closes the dialog and starts a coroutine that adds the seconds one at a time.
  * Without enough, it plays a pop-up showing how many coins are missing. The static AnimatingTime
  * flag stays true while the seconds are being added, so other code can check it.
  */
@@ -40,7 +40,7 @@ public class formOutOfTime: MonoBehaviour {
     {
         if (Main.main.player.SaveData.Coin >= 5000)
         {
-            CoinGemUse.Spawn(500, 0, btBuy.transform.position);
+            CoinGemUse.Spawn(5000, 0, btBuy.transform.position);
             MasterAudio.PlaySound("sfx_use_coin");
             MasterAudio.PlaySound("sfx-coins");
             // The coroutine runs on Main.main instead of this object, so closing this dialog on

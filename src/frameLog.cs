@@ -110,7 +110,7 @@ public class frameLog : MonoBehaviour
         postData.AddField("gamemode1", cbCasual.isOn ? "Casual" : "");
         postData.AddField("gamemode2", cbExpert.isOn ? "Expert" : "");
         postData.AddField("gamemode3", cbAdvanced.isOn ? "Advanced" : "");
-        UnityWebRequest www =
+        using UnityWebRequest www =
             UnityWebRequest.Post("http://logs.example/game/log.php", postData);
         yield return www.SendWebRequest();
 
@@ -174,7 +174,7 @@ public class frameLog : MonoBehaviour
         postData.AddField("gamemode2", cbExpert.isOn ? "Expert" : "");
         postData.AddField("gamemode3", cbAdvanced.isOn ? "Advanced" : "");
         
-        UnityWebRequest www =
+        using UnityWebRequest www =
             UnityWebRequest.Post("http://logs.example/game/log.php", postData);
         yield return www.SendWebRequest();
 

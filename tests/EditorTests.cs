@@ -74,7 +74,8 @@ public class EditorTests : IDisposable
             Tool("CreateTab"), Mouse(screen, 0, 0), "key Mouse1",
             Tool("SpecialToken"), Mouse(screen, 4, 4), "click", Mouse(screen, 5, 4), "click",
             Tool("Token"), Mouse(screen, 6, 4), "click", "key F",
-            Tool("WarpIN"), Mouse(screen, 7, 4), "click", "key Alpha2", "screen");
+            Tool("WarpIN"), Mouse(screen, 7, 4), "click", "key Alpha2",
+            Tool("SnowFlake"), Mouse(screen, 8, 4), "click", Mouse(screen, 9, 4), "click", "screen");
         Assert.StartsWith(". _ _", Row(painted, 0));
         Assert.StartsWith("_ _ Brick Brick _", Row(painted, 3));
         var row = Row(painted, 4).Split(' ');
@@ -84,6 +85,7 @@ public class EditorTests : IDisposable
         Assert.Equal(2, Board.board.Tabs[7, 4].WarpIn);
         Assert.Contains("text labelSize: 142 Tiles", painted);
         Assert.Contains("text labelLevelSpecialToken: 2", painted);
+        Assert.Contains("text labelLevelSnowFlake: 2", painted);
         var cleared = play.Run(Tool("SpecialToken"), Mouse(screen, 5, 4), "key Mouse1", "screen");
         Assert.Equal(new[] { "_$", "_" }, Row(cleared, 4).Split(' ')[4..6]);
     }

@@ -159,8 +159,8 @@ public class LevelTests
         Assert.Contains("dialogs: formNoMovesLeft", end);
         Assert.Contains("moves left: 0 of 20", end);
         var coins = Main.main.player.SaveData.Coin;
-        Assert.Contains("text label: <sprite=1>x500", play.Run("press formOutOfMoves.Buy", "screen"));
-        Assert.Equal(coins - 500, Main.main.player.SaveData.Coin);
+        Assert.Contains("text label: <sprite=1>x5000", play.Run("press formOutOfMoves.Buy", "screen"));
+        Assert.Equal(coins - 5000, Main.main.player.SaveData.Coin);
         var bought = play.Run("wait 2", "screen");
         Assert.Contains("dialogs: \n", bought);
         Assert.Contains("moves left: 10 of 30", bought);
@@ -187,7 +187,7 @@ public class LevelTests
         Assert.Contains("dialogs: formNoTimeLeft", play.Run("wait 2", "screen"));
         Main.main.player.SaveData.Coin = 6000;
         var bought = play.Run("press formOutOfTime.Buy", "wait 2", "screen");
-        Assert.Equal(5500, Main.main.player.SaveData.Coin);
+        Assert.Equal(1000, Main.main.player.SaveData.Coin);
         Assert.Contains("dialogs: \n", bought);
         Assert.Contains("time left: 30 of 33 s", bought);
         var again = play.Run("wait 32", "screen");

@@ -73,7 +73,7 @@ namespace UnityEngine
 
 namespace UnityEngine.Networking
 {
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         readonly string url;
         readonly HttpContent form;
@@ -106,6 +106,8 @@ namespace UnityEngine.Networking
             }, TaskContinuationOptions.ExecuteSynchronously);
             return operation;
         }
+
+        public void Dispose() { }
     }
 
     public class UnityWebRequestAsyncOperation : AsyncOperation

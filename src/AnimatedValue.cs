@@ -2,7 +2,7 @@
  * Shows a coin, gem or XP total from the save data in a TextMesh Pro label, easing the shown
  * number toward the saved one instead of jumping. Every physics step reads the save field chosen
  * by TypeValue and passes it to SetValue. SetValue starts a DOTween tween on CurrentValue whenever
- * that differs from the target. The label always prints CurrentValue rounded to an integer.
+ * the target changes. The label always prints CurrentValue rounded to an integer.
  */
 using UnityEngine;
 using TMPro;
@@ -71,7 +71,7 @@ public class AnimatedValue : MonoBehaviour
             // A new tween runs from the shown number to the target over AnimTime, killing the
             // earlier one so only one tween writes CurrentValue; e.g. coins going 100 to 150 ease
             // CurrentValue from 100 to 150.
-            if(!Mathf.Approximately(CurrentValue,value))
+            if(!Mathf.Approximately(Value,value))
             {
                 Value = value;
                 AnimationTweener.Kill();

@@ -40,8 +40,9 @@ public class CityCardBuy : MonoBehaviour
             New.gameObject.SetActive(Main.main.player.SaveData.StoreItemUnlockedNew.Contains(CityStoreItem.ItemName));
         }
 
-        // Locked when XP is below the threshold, e.g. XP 4 against 5 is locked and XP 5 is not.
-        Locked = Main.main.player.SaveData.XP < CityStoreItem.XPToUnlock;
+        // Locked when XP is below the threshold, e.g. XP 4 against 5 is locked and XP 5 is not; a
+        // card with no store item is locked.
+        Locked = !CityStoreItem || Main.main.player.SaveData.XP < CityStoreItem.XPToUnlock;
         if (Locked)
         {
             Animator.SetTrigger("Locked");

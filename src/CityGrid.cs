@@ -323,9 +323,9 @@ public class CityGrid : MonoBehaviour
                             if (SelectedCityItem)
                             {
 
-                                if (!CityItemMouseOver.GridSnap.GridCell || SelectedCityItem != CityItemMouseOver)
+                                if (!CityItemMouseOver?.GridSnap.GridCell || SelectedCityItem != CityItemMouseOver)
                                 {
-                                    SelectedCityItem.DeSelect(CityItemMouseOver.CityStoreItem == null);
+                                    SelectedCityItem.DeSelect(CityItemMouseOver?.CityStoreItem == null);
                                 }
                             }
                         }

@@ -112,7 +112,7 @@ public class CityItem : MonoBehaviour
         if (charSkin)
         {
             var ani = charSkin.gameObject.GetComponent<Animator>();
-            ani.speed = Random.Range(-1.5f, 1.5f);
+            ani.speed = Random.Range(0.5f, 1.5f);
             ani.playbackTime = Random.Range(0, 10);
         }
 

@@ -105,7 +105,7 @@ public class CityStore : MonoBehaviour {
   /// itemName is opened.
   /// </summary>
   public void ShowItem(string itemName) {
-
+    Show();
     Categories[0].gameObject.SetActive(false);
     for (int i = 1; i < Categories.Count; i++) {
       Categories[i].gameObject.SetActive(false);
@@ -113,7 +113,7 @@ public class CityStore : MonoBehaviour {
 
     for (int i = 1; i < Categories.Count; i++) {
       var category = Categories[i];
-      var cardBuy = category.GetComponentsInChildren<CityCardBuy>().FirstOrDefault(s => s.CityStoreItem.ItemName == itemName);
+      var cardBuy = category.GetComponentsInChildren<CityCardBuy>(true).FirstOrDefault(s => s.CityStoreItem.ItemName == itemName);
       if (cardBuy) {
         category.gameObject.SetActive(true);
         category.GetComponent<UnityEngine.UI.Extensions.ScrollRectEx>().content.anchoredPosition = Vector2.zero;
@@ -127,14 +127,10 @@ public class CityStore : MonoBehaviour {
           cardBuy.transform.parent.Translate(100, 0, 0);
         }
 
+        btBack.gameObject.SetActive(true);
+        btClose.gameObject.SetActive(false);
         break;
       }
-
-      btBack.gameObject.SetActive(true);
-      btClose.gameObject.SetActive(false);
-
     }
-
-    Show();
   }
 }

@@ -41,8 +41,8 @@ public class CityTaskItem : MonoBehaviour, IPointerClickHandler, IPointerEnterHa
         if (Clicked)
         {
             ClickTickCount -= Time.deltaTime;
-            // Clicked is a double-tap window: it is armed for 0.5 s on each tap, and Update clears
-            // it once the countdown drops below zero.
+            // Clicked is a double-tap window: it is armed for 0.5 s by each tap that does not
+            // complete a double tap, and Update clears it once the countdown drops below zero.
             if (ClickTickCount < 0) Clicked = false;
         }
     }
@@ -81,6 +81,7 @@ public class CityTaskItem : MonoBehaviour, IPointerClickHandler, IPointerEnterHa
 
             Clicked = false;
             ClickTickCount = 0f;
+            return;
         }
 
         ClickTickCount = 0.5f;

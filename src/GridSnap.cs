@@ -74,10 +74,10 @@ public class GridSnap : MonoBehaviour
 
     void OnMouseUp()
     {
+        BeingDragged = false;
         if (Dialogs.IsThereAnyVisible || EventSystem.current.IsPointerOverGameObject())
             return;
 
-        BeingDragged = false;
         CityItem.EndDrag();
     }
 
@@ -187,6 +187,8 @@ public class GridSnap : MonoBehaviour
         GridCell = CityGrid.GetCell(GridIntPos.x + 1, GridIntPos.z + 1);
 
         GridCellsGrid.Clear();
+        if (!GridCell)
+            return;
         //Pega as outras cells dependendo do size do bloco
         for (int i = 1; i <= GridSize.x; i++)
         {

@@ -102,7 +102,7 @@ public class MovePathGridItem : MonoBehaviour
                     }
 
                     // This car fades out over 0.5 s, is destroyed, and then CityGrid.SpawnCar is
-                    // called.
+                    // called; the scan stops there, so one car spawns one replacement.
                     if (movePathGridItem.MovePathGrid.CTileNow == MovePathGrid.CTileNow &&
                         movePathGridItem.MovePathGrid.Direction == MovePathGrid.Direction)
                     {
@@ -111,6 +111,7 @@ public class MovePathGridItem : MonoBehaviour
                             Destroy(gameObject);
                             CityInterface.instance.CityGrid.SpawnCar();
                         });
+                        yield break;
                     }
                 }
             }

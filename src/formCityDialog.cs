@@ -141,8 +141,8 @@ public class formCityDialog : MonoBehaviour
 
             AnimateWriting(RightText);
         }
-        //Esquerda
-        else if (this.LeftVisible == CityCharacters.Invisible || this.LeftVisible == CurrentDialog.CityCharacter)
+        //Esquerda: any line the right side does not take, replacing the character shown there
+        else
         {
             this.LeftAnimator.gameObject.SetActive(true);
 

@@ -33,9 +33,10 @@ public class frameEditItem : MonoBehaviour
     public void Flip()
     {
         if (CityInterface.instance.CityGrid.SelectedCityItem)
+        {
             CityInterface.instance.CityGrid.SelectedCityItem.Flip();
-
-        UpdateFlip();
+            UpdateFlip();
+        }
     }
 
     private void UpdateFlip()

@@ -106,9 +106,9 @@ public class frameRoads : MonoBehaviour
             CityInterface.instance.CityGrid.MultipleSelection.Clear();
             CityInterface.instance.ShowInterface();
             Main.main.player.SaveData.CheckTask("road", selectedCountRoad);
+            MasterAudio.PlaySound("sfx_roadbuy");
         }
 
-        MasterAudio.PlaySound("sfx_roadbuy");
         Main.main.Save();
     }
 

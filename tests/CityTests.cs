@@ -21,11 +21,11 @@ public class CityTests
         return play;
     }
 
-    // Points at a cell, where it shows on the screen.
-    static string At(int col, int row)
+    // Points at a cell, where it shows on the screen (at its middle, or x, z units into it).
+    static string At(int col, int row, float x = 64, float z = 64)
     {
         var cell = CityInterface.instance.CityGrid.GetCell(col, row);
-        var p = CityInterface.instance.CityGrid.CityGridCamera.WorldToScreenPoint(cell.transform.position + new Vector3(64, 0, 64));
+        var p = CityInterface.instance.CityGrid.CityGridCamera.WorldToScreenPoint(cell.transform.position + new Vector3(x, 0, z));
         return string.Format(CultureInfo.InvariantCulture, "mouse {0} {1}", p.x, p.y);
     }
 
@@ -165,7 +165,9 @@ public class CityTests
     {
         using var play = City(save => (save.Coin, save.XP) = (30, 1));
         play.Run("press CityInterface.Road", "mouse 200 700", "click", At(10, 2), "hold Mouse0", At(10, 3), At(10, 4), At(10, 5), "release Mouse0");
+        DarkTonic.MasterAudio.MasterAudio.SoundsPlayed.Clear();
         Assert.Contains("text labelMessage: You need 10 more coins.", play.Run("press frameRoads.ConfirmBuy", "screen"));
+        Assert.DoesNotContain("sfx_roadbuy", DarkTonic.MasterAudio.MasterAudio.SoundsPlayed);
         Assert.Equal(30, Main.main.player.SaveData.Coin);
         Assert.Equal(0, Main.main.player.SaveData.Tasks[0].TaskItems[1].QtdeCompleted);
         Assert.Equal(4, CityInterface.instance.CityGrid.MultipleSelection.Count);
@@ -223,8 +225,11 @@ public class CityTests
         Assert.Contains("dialogs: \n", play.Run("mouse 800 500", "click", "click", "screen"));
         Assert.True(CityInterface.instance.frameRoads.gameObject.activeSelf);
         play.Run("mouse 200 700", "click", At(10, 2), "hold Mouse0", At(10, 3), At(10, 4), At(10, 5), At(10, 6), At(10, 7), "release Mouse0",
-            "press frameRoads.ConfirmBuy", "press CityInterface.ShowTasks", "mouse 400 500", "click", "click", "mouse 480 540", "click",
-            "press CityCardBuy#Card_house01.Buy", "press frameBuyItem.Buy", "wait 0.5");
+            "press frameRoads.ConfirmBuy", "press CityInterface.ShowTasks", "mouse 400 500", "click", "click");
+        var store = CityInterface.instance.CityStore;
+        Assert.Equal(new[] { false, true, false, false }, store.Categories.Select(page => page.gameObject.activeSelf));
+        Assert.Equal((true, false), (store.btBack.gameObject.activeSelf, store.btClose.gameObject.activeSelf));
+        play.Run("press CityCardBuy#Card_house01.Buy", "press frameBuyItem.Buy", "wait 0.5");
         Assert.Equal(340, Main.main.player.SaveData.Coin);
         var task = Main.main.player.SaveData.Tasks[0];
         Assert.True(task.Completed);
@@ -331,6 +336,34 @@ public class CityTests
         Assert.True(grid.GetCell(3, 2).IsEmpty);
         Assert.Equal(0, CityInterface.instance.GetStoreCard("house02").TotalThisItem);
         Assert.Contains("{\"Col\":3,\"Row\":2,\"BuildItemFlipped\":true,\"RoadType\":\"\",\"RoadSpriteName\":\"\",\"BuiltItem\":\"\"}", play.Save);
+    }
+
+    // A flipped shop's walls stay as they were built, so a cell of it lies outside them.
+    [Fact]
+    public void A_click_on_a_cell_with_no_building_under_the_pointer_lets_the_selected_one_go()
+    {
+        using var play = City(save => (save.Coin, save.XP) = (500, 3));
+        var grid = CityInterface.instance.CityGrid;
+        play.Run("press CityInterface.Store", "mouse 960 540", "click", "press CityCardBuy#Card_shop01.Buy");
+        var shop = grid.SelectedCityItem;
+        play.Run(At(shop.GridSnap.GridCell.Info.Col, shop.GridSnap.GridCell.Info.Row), "hold Mouse0", At(2, 3), At(2, 2), "release Mouse0",
+            "press frameBuyItem.Flip", "press frameBuyItem.Buy", "wait 2", At(3, 2), "click");
+        Assert.Same(shop, grid.SelectedCityItem);
+        Assert.Same(shop, grid.GetCell(4, 2).BoughtCityItem);
+        Assert.DoesNotContain("Exception", play.Run(At(4, 2, 100, 76), "click"));
+        Assert.Null(grid.SelectedCityItem);
+    }
+
+    [Fact]
+    public void A_building_let_go_over_a_button_stays_where_it_was_dropped()
+    {
+        using var play = City();
+        var grid = CityInterface.instance.CityGrid;
+        var house = grid.GetCell(6, 6).BoughtCityItem;
+        // 1820, 100 is the tasks button.
+        play.Run(At(6, 6), "click", At(6, 6), "hold Mouse0", At(4, 3), At(3, 2), "mouse 1820 100", "release Mouse0", At(2, 2), "wait 0.2", At(9, 2), "wait 0.2");
+        Assert.Same(grid.GetCell(2, 2), house.GridSnap.GridCell);
+        Assert.Same(house, grid.GetCell(2, 2).BoughtCityItem);
     }
 
     [Fact]

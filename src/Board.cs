@@ -482,13 +482,14 @@ public class Board : MonoBehaviour
 
             var token = RandomToken();
             // Draws up to 11 random tokens, stopping at the first that exists, is not blocked,
-            // appearing or falling, and is of the plain Token type.
-            for (var i = 0; (!token || token.IsBlocked || token.Aparecendo || token.Caindo ||
-                            token.Info.TipoToken != TipoToken.Token) && i < 10; i++) // Se for None = Power, Lock, Crate, Ice, Null
+            // appearing or falling, and is of the plain Token type; if the last is refused too,
+            // no token gets the bonus.
+            bool Refused(Token t) => !t || t.IsBlocked || t.Aparecendo || t.Caindo || t.Info.TipoToken != TipoToken.Token;
+            for (var i = 0; Refused(token) && i < 10; i++) // Se for None = Power, Lock, Crate, Ice, Null
             {
                 token = RandomToken();
             }
-            if (token && (token.IsBlocked || token.Aparecendo || token.Caindo || token.Info.TipoToken != TipoToken.Token))
+            if (Refused(token))
                 token = null;
 
             // Se o powerup foi gerado

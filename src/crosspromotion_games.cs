@@ -71,15 +71,15 @@ public class crosspromotion_games : MonoBehaviour
     private void Start()
     {
         var path = System.IO.Path.Combine(Application.streamingAssetsPath, "crosspromotion/") + "games.txt";
-        var path2 = System.IO.Path.Combine(Application.persistentDataPath, "crosspromotion/games.txt");
+        var downloadedPath = System.IO.Path.Combine(Application.persistentDataPath, "crosspromotion/games.txt");
 
         // The copy in persistent data wins only when the CrossUpdated preference is 1 and the file
         // is present; otherwise the bundled copy is used.
-        if (PlayerPrefs.GetInt("CrossUpdated") == 1 && File.Exists(path2))
+        if (PlayerPrefs.GetInt("CrossUpdated") == 1 && File.Exists(downloadedPath))
         {
-            Folder = Path.GetDirectoryName(path2);
+            Folder = Path.GetDirectoryName(downloadedPath);
             CrossFromGameNotInternet = false;
-            StartCoroutine(LoadGames(path2));
+            StartCoroutine(LoadGames(downloadedPath));
         }
         else if (File.Exists(path) || path.Contains("://") || path.Contains("jar:"))
         {

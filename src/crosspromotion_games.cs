@@ -140,8 +140,8 @@ public class crosspromotion_games : MonoBehaviour
         {
             if (Games.Games[i].HavePlatform(Main.main.Config.Publisher))
             {
-                var avatarGetter = (GameObject)Instantiate(Resources.Load("Avatar"));
-                var avatar = avatarGetter.GetComponent<crosspromotion_avatar>();
+                var avatarObject = (GameObject)Instantiate(Resources.Load("Avatar"));
+                var avatar = avatarObject.GetComponent<crosspromotion_avatar>();
                 avatar.name = Games.Games[i].Name;
                 avatar.Game = Games.Games[i];
                 avatar.transform.SetParent(GamesArea);

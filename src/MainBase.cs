@@ -345,13 +345,13 @@ public class MainBase : MonoBehaviour
         MasterAudio.PlaylistMasterVolume = Main.main.SaveData.MusicVolume;
     }
 
-    public void SetBlockedUITickCount(float f)
+    public void SetBlockedUITickCount(float seconds)
     {
         // Only extends the block: with 0.3 s left, a call with 0.1 keeps 0.3, while a call with 1
         // raises it to 1.
-        if (f > BlockedUiTickCount)
+        if (seconds > BlockedUiTickCount)
         {
-            BlockedUiTickCount = f;
+            BlockedUiTickCount = seconds;
         }
     }
     

@@ -1116,22 +1116,22 @@ public class BoardEditor : MonoBehaviour
 
     /// <summary>
     /// Picks five distinct toggles at random, by sorting them on fresh Guids, and makes them the
-    /// only available tokens; the panel needs at least five toggles or indexing tmp throws.
+    /// only available tokens; the panel needs at least five toggles or indexing shuffled throws.
     /// </summary>
     public void ShuffleTokens()
     {
         Board.board.Info.AvailableTokens.Clear();
 
         var toggles = AvailableTokens.GetComponentsInChildren<Toggle>();
-        var tmp     = toggles.OrderBy(n => Guid.NewGuid()).ToArray();
+        var shuffled = toggles.OrderBy(n => Guid.NewGuid()).ToArray();
         // All toggles are switched off first so only the five picked stay on.
         foreach (Toggle t in toggles)
             t.isOn = false;
 
         for (int i = 0; i < 5; i++)
         {
-            tmp[i].isOn = true;
-            Board.board.Info.AvailableTokens.Add(tmp[i].name);
+            shuffled[i].isOn = true;
+            Board.board.Info.AvailableTokens.Add(shuffled[i].name);
         }
 
         labelAvailableTokens.text = string.Format("Available Tokens ({0})", Board.board.Info.AvailableTokens.Count);

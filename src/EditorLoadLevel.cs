@@ -42,19 +42,19 @@ public class EditorLoadLevel : MonoBehaviour
 		foreach (FileInfo f in info)
 		{
 			string fileName = Path.GetFileNameWithoutExtension(f.Name);
-			GameObject btSave = (GameObject)Object.Instantiate(Resources.Load("Prefabs/btLoadLevel"));
-			btSave.transform.SetParent(Buttons.transform);
-			btSave.GetComponent<RectTransform>().localScale = Vector3.one;
-			btSave.GetComponent<Image>().sprite = base_blue;
+			GameObject btLoad = (GameObject)Object.Instantiate(Resources.Load("Prefabs/btLoadLevel"));
+			btLoad.transform.SetParent(Buttons.transform);
+			btLoad.GetComponent<RectTransform>().localScale = Vector3.one;
+			btLoad.GetComponent<Image>().sprite = base_blue;
             // Comparing both values as integer strings lets 007 match level 7. A file name that is
             // not a number throws here.
             if (Board.board.Info.Level.ToString() == int.Parse(fileName).ToString())
-                btSave.GetComponent<Image>().sprite = base_yellow;
+                btLoad.GetComponent<Image>().sprite = base_yellow;
             // The name keeps its padding, for example 007, and ButtonSaveLoad.LoadLevel parses it
             // back to 7.
-            btSave.name = fileName;
-            btSave.GetComponentInChildren<TextMeshProUGUI>().text = fileName;
-            btSave.GetComponent<RectTransform>().anchoredPosition3D = Vector3.zero;
+            btLoad.name = fileName;
+            btLoad.GetComponentInChildren<TextMeshProUGUI>().text = fileName;
+            btLoad.GetComponent<RectTransform>().anchoredPosition3D = Vector3.zero;
         }
     }
 

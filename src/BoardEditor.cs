@@ -963,8 +963,8 @@ public class BoardEditor : MonoBehaviour
         Main.main.player.SaveData.Level = Board.board.Info.Level;
 
         // A fresh BoardSaveLoad is built around the current board for each save.
-        BoardSaveLoad BoardSaveLoad = new BoardSaveLoad(Board.board);
-        BoardSaveLoad.Save();
+        BoardSaveLoad saveLoad = new BoardSaveLoad(Board.board);
+        saveLoad.Save();
 
         if (instance)
             instance.UpdateBoardObjectives();

@@ -2326,17 +2326,17 @@ public class Token : MonoBehaviour
         {
             for (int _coluna = Anexadoem.Coluna - 1; _coluna >= 0; _coluna--)
             {
-                BoardTab _addo = Board.board.Tabs[_coluna, Anexadoem.Linha];
-                if (!_addo.TemAlgo() || !_addo.Token.GetPodeCombinar() ||
-                    _addo.Token.TokenId != TokenId)
+                BoardTab _tab = Board.board.Tabs[_coluna, Anexadoem.Linha];
+                if (!_tab.TemAlgo() || !_tab.Token.GetPodeCombinar() ||
+                    _tab.Token.TokenId != TokenId)
                 {
                     break;
                 }
 
-                CombinandoComColuna.Add(_addo.Token);
-                if (_addo.Token.Aparecendo)
-                    _addo.Token.Aparecendo = false;
-                if (!_addo.Token.CanMoveLeft)
+                CombinandoComColuna.Add(_tab.Token);
+                if (_tab.Token.Aparecendo)
+                    _tab.Token.Aparecendo = false;
+                if (!_tab.Token.CanMoveLeft)
                     break;
             }
         }
@@ -2347,18 +2347,18 @@ public class Token : MonoBehaviour
                  _coluna <= Board.board.Info.TotalColunas - 1;
                  _coluna++)
             {
-                BoardTab _addo = Board.board.Tabs[_coluna, Anexadoem.Linha];
-                if (!_addo.TemAlgo() || !_addo.Token.GetPodeCombinar() || !_addo.Token ||
-                    _addo.Token.TokenId != TokenId)
+                BoardTab _tab = Board.board.Tabs[_coluna, Anexadoem.Linha];
+                if (!_tab.TemAlgo() || !_tab.Token.GetPodeCombinar() || !_tab.Token ||
+                    _tab.Token.TokenId != TokenId)
                 {
                     break;
                 }
 
-                CombinandoComColuna.Add(_addo.Token);
-                if (_addo.Token.Aparecendo)
-                    _addo.Token.Aparecendo = false;
+                CombinandoComColuna.Add(_tab.Token);
+                if (_tab.Token.Aparecendo)
+                    _tab.Token.Aparecendo = false;
 
-                if (!_addo.Token.CanMoveRight)
+                if (!_tab.Token.CanMoveRight)
                     break;
             }
         }
@@ -2370,18 +2370,18 @@ public class Token : MonoBehaviour
         {
             for (int _Linha = Anexadoem.Linha - 1; _Linha >= 0; _Linha--)
             {
-                BoardTab _addo = Board.board.Tabs[Anexadoem.Coluna, _Linha];
-                if (!_addo.TemAlgo() || !_addo.Token.GetPodeCombinar() ||
-                    _addo.Token.TokenId != TokenId)
+                BoardTab _tab = Board.board.Tabs[Anexadoem.Coluna, _Linha];
+                if (!_tab.TemAlgo() || !_tab.Token.GetPodeCombinar() ||
+                    _tab.Token.TokenId != TokenId)
                 {
                     break;
                 }
 
-                CombinandoComLinha.Add(_addo.Token);
-                if (_addo.Token.Aparecendo)
-                    _addo.Token.Aparecendo = false;
+                CombinandoComLinha.Add(_tab.Token);
+                if (_tab.Token.Aparecendo)
+                    _tab.Token.Aparecendo = false;
 
-                if (!_addo.Token.CanMoveUp)
+                if (!_tab.Token.CanMoveUp)
                     break;
             }
         }
@@ -2390,18 +2390,18 @@ public class Token : MonoBehaviour
         {
             for (int _Linha = Anexadoem.Linha + 1; _Linha <= Board.board.Info.TotalLinhas - 1; _Linha++)
             {
-                BoardTab _addo = Board.board.Tabs[Anexadoem.Coluna, _Linha];
-                if (!_addo.TemAlgo() ||
-                    !_addo.Token.GetPodeCombinar() || _addo.Token.TokenId != TokenId)
+                BoardTab _tab = Board.board.Tabs[Anexadoem.Coluna, _Linha];
+                if (!_tab.TemAlgo() ||
+                    !_tab.Token.GetPodeCombinar() || _tab.Token.TokenId != TokenId)
                 {
                     break;
                 }
 
-                CombinandoComLinha.Add(_addo.Token);
-                if (_addo.Token.Aparecendo)
-                    _addo.Token.Aparecendo = false;
+                CombinandoComLinha.Add(_tab.Token);
+                if (_tab.Token.Aparecendo)
+                    _tab.Token.Aparecendo = false;
 
-                if (!_addo.Token.CanMoveDown)
+                if (!_tab.Token.CanMoveDown)
                     break;
             }
         }
@@ -2632,26 +2632,26 @@ public class Token : MonoBehaviour
 
         for (int _coluna = _boardTab.Coluna - 1; _coluna >= 0; _coluna--)
         {
-            BoardTab _addo = Board.board.Tabs[_coluna, _boardTab.Linha];
-            if (!_addo.CheckTokenHint(this))
+            BoardTab _tab = Board.board.Tabs[_coluna, _boardTab.Linha];
+            if (!_tab.CheckTokenHint(this))
             {
                 break;
             }
 
-            _combinandoComHintColuna.Add(_addo.Token);
+            _combinandoComHintColuna.Add(_tab.Token);
         }
 
         for (int _coluna = _boardTab.Coluna + 1;
              _coluna <= Board.board.Info.TotalColunas - 1;
              _coluna++)
         {
-            BoardTab _addo = Board.board.Tabs[_coluna, _boardTab.Linha];
-            if (!_addo.CheckTokenHint(this))
+            BoardTab _tab = Board.board.Tabs[_coluna, _boardTab.Linha];
+            if (!_tab.CheckTokenHint(this))
             {
                 break;
             }
 
-            _combinandoComHintColuna.Add(_addo.Token);
+            _combinandoComHintColuna.Add(_tab.Token);
         }
 
         if (_combinandoComHintColuna.Count < 2)
@@ -2659,26 +2659,26 @@ public class Token : MonoBehaviour
 
         for (int _Linha = _boardTab.Linha - 1; _Linha >= 0; _Linha--)
         {
-            BoardTab _addo = Board.board.Tabs[_boardTab.Coluna, _Linha];
-            if (!_addo.CheckTokenHint(this))
+            BoardTab _tab = Board.board.Tabs[_boardTab.Coluna, _Linha];
+            if (!_tab.CheckTokenHint(this))
             {
                 break;
             }
 
-            _combinandoComHintLinha.Add(_addo.Token);
+            _combinandoComHintLinha.Add(_tab.Token);
         }
 
         for (int _Linha = _boardTab.Linha + 1;
              _Linha <= Board.board.Info.TotalLinhas - 1;
              _Linha++)
         {
-            BoardTab _addo = Board.board.Tabs[_boardTab.Coluna, _Linha];
-            if (!_addo.CheckTokenHint(this))
+            BoardTab _tab = Board.board.Tabs[_boardTab.Coluna, _Linha];
+            if (!_tab.CheckTokenHint(this))
             {
                 break;
             }
 
-            _combinandoComHintLinha.Add(_addo.Token);
+            _combinandoComHintLinha.Add(_tab.Token);
         }
 
         if (_combinandoComHintLinha.Count < 2)

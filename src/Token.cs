@@ -1835,9 +1835,9 @@ public class Token : MonoBehaviour
         if (HintArrow.instance != null)
             HintArrow.instance.Hide();
 
-        List<Token> List = new List<Token>();
+        List<Token> tokensAMatar = new List<Token>();
 
-        List.Add(this);
+        tokensAMatar.Add(this);
 
         Token mostOldToken = this;
         foreach (var t in _combinandoCom)
@@ -1846,8 +1846,8 @@ public class Token : MonoBehaviour
             if (t.TempoParado < mostOldToken.TempoParado && t.PresoPattern == TabObstacle.None)
                 mostOldToken = t;
 
-            if (!List.Contains(t))
-                List.Add(t);
+            if (!tokensAMatar.Contains(t))
+                tokensAMatar.Add(t);
 
             foreach (var t2 in t._combinandoCom)
             {
@@ -1855,8 +1855,8 @@ public class Token : MonoBehaviour
                 if (t2.TempoParado < mostOldToken.TempoParado && t2.PresoPattern == TabObstacle.None)
                     mostOldToken = t2;
 
-                if (!List.Contains(t2))
-                    List.Add(t2);
+                if (!tokensAMatar.Contains(t2))
+                    tokensAMatar.Add(t2);
             }
         }
 
@@ -1866,17 +1866,17 @@ public class Token : MonoBehaviour
         _combinandoCom.Clear();
         // A straight run of four with no power-ups or obstacles makes a Bomb. An L or T shape of
         // five makes a FireCrack, chosen by TemMatchEmL.
-        bool podeGerarPowerUp = List.Count >= 4 && !TemPowerUp(List) && !TemPreso(List);
+        bool podeGerarPowerUp = tokensAMatar.Count >= 4 && !TemPowerUp(tokensAMatar) && !TemPreso(tokensAMatar);
         if (podeGerarPowerUp)
         {
-            foreach (var token in List)
+            foreach (var token in tokensAMatar)
                 token.GeneratePowerUpAnimation(mostOldToken);
 
-            mostOldToken.SpawnAoMorrer = TemMatchEmL(List) ? TipoToken.FireCrack : TipoToken.Bomb;
+            mostOldToken.SpawnAoMorrer = TemMatchEmL(tokensAMatar) ? TipoToken.FireCrack : TipoToken.Bomb;
             MasterAudio.PlaySound("sfx_generate_powerup");
             // The coin reward is the group size times the current bonus multiplier, rounded; for
             // example 4 pieces at 1.5 give 6 coins.
-            CoinGemBonus.Spawn(Mathf.RoundToInt(List.Count * Board.board.Statistics.BonusMultiplier), 0,
+            CoinGemBonus.Spawn(Mathf.RoundToInt(tokensAMatar.Count * Board.board.Statistics.BonusMultiplier), 0,
                 Board.board.BoardToInterfacePos(mostOldToken.Anexadoem.transform.position),
                 LevelInterface.instance.CoinsImage.transform.position);
             Board.board.Statistics.AddBonusMultiplier();
@@ -1886,7 +1886,7 @@ public class Token : MonoBehaviour
             MasterAudio.PlaySound("sfx_token_match");
             Board.board.Statistics.AddBonusMultiplier();
 
-            foreach (var token in List)
+            foreach (var token in tokensAMatar)
                 token.KillMatch();
         }
     }

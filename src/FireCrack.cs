@@ -62,8 +62,8 @@ public class FireCrack : MonoBehaviour
     public static void Spawn(FireCrackDirection dir, BoardTab tab)
     {
         Transform Inscricao = PoolManager.Pools["BoardItems"].Spawn("FireCrack", tab.transform.position, Quaternion.identity);
-        FireCrack token = Inscricao.GetComponent<FireCrack>();
-        token.Play(dir,tab);
+        FireCrack fireCrack = Inscricao.GetComponent<FireCrack>();
+        fireCrack.Play(dir,tab);
     }
 
     private void Play(FireCrackDirection dir, BoardTab tab)

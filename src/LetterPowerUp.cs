@@ -56,9 +56,9 @@ public class LetterPowerUp : MonoBehaviour
         transform.localScale = Vector3.one * 0.3f;
 
         // Squashes one axis by up to 30 percent, with even odds for which one.
-        Vector3 finalPosition = Random.Range(0, 100) < 50 ? new Vector3(1, 1 - Random.Range(0, 0.3f), 1) : new Vector3(1 - Random.Range(0,0.3f), 1, 1);
+        Vector3 finalScale = Random.Range(0, 100) < 50 ? new Vector3(1, 1 - Random.Range(0, 0.3f), 1) : new Vector3(1 - Random.Range(0,0.3f), 1, 1);
         transform.rotation = Random.rotation;
-        transform.DOScale(finalPosition, 0.25f).SetEase(Ease.OutBounce);
+        transform.DOScale(finalScale, 0.25f).SetEase(Ease.OutBounce);
         transform.DOScale(Vector3.zero, 0.1f).SetDelay(0.9f).SetEase(Ease.InBack);
         transform.DOLocalRotate(Vector3.zero, 1, RotateMode.FastBeyond360).SetEase(Ease.InOutSine);
 

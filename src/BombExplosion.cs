@@ -10,7 +10,7 @@ public class BombExplosion : MonoBehaviour
 {
     public static void Spawn(Vector3 tranformPosition)
     {
-        Transform Inscricao = PoolManager.Pools["BoardItems"].Spawn("BombExplosion", tranformPosition, Quaternion.identity);
+        PoolManager.Pools["BoardItems"].Spawn("BombExplosion", tranformPosition, Quaternion.identity);
         MasterAudio.PlaySound("sfx_explosion");
     }
 }

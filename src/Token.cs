@@ -1835,9 +1835,9 @@ public class Token : MonoBehaviour
         if (HintArrow.instance != null)
             HintArrow.instance.Hide();
 
-        List<Token> List = new List<Token>();
+        List<Token> tokensAMatar = new List<Token>();
 
-        List.Add(this);
+        tokensAMatar.Add(this);
 
         Token mostOldToken = this;
         foreach (var t in _combinandoCom)
@@ -1846,8 +1846,8 @@ public class Token : MonoBehaviour
             if (t.TempoParado < mostOldToken.TempoParado && t.PresoPattern == TabObstacle.None)
                 mostOldToken = t;
 
-            if (!List.Contains(t))
-                List.Add(t);
+            if (!tokensAMatar.Contains(t))
+                tokensAMatar.Add(t);
 
             foreach (var t2 in t._combinandoCom)
             {
@@ -1855,8 +1855,8 @@ public class Token : MonoBehaviour
                 if (t2.TempoParado < mostOldToken.TempoParado && t2.PresoPattern == TabObstacle.None)
                     mostOldToken = t2;
 
-                if (!List.Contains(t2))
-                    List.Add(t2);
+                if (!tokensAMatar.Contains(t2))
+                    tokensAMatar.Add(t2);
             }
         }
 
@@ -1866,17 +1866,17 @@ public class Token : MonoBehaviour
         _combinandoCom.Clear();
         // A straight run of four with no power-ups or obstacles makes a Bomb. An L or T shape of
         // five makes a FireCrack, chosen by TemMatchEmL.
-        bool podeGerarPowerUp = List.Count >= 4 && !TemPowerUp(List) && !TemPreso(List);
+        bool podeGerarPowerUp = tokensAMatar.Count >= 4 && !TemPowerUp(tokensAMatar) && !TemPreso(tokensAMatar);
         if (podeGerarPowerUp)
         {
-            foreach (var token in List)
+            foreach (var token in tokensAMatar)
                 token.GeneratePowerUpAnimation(mostOldToken);
 
-            mostOldToken.SpawnAoMorrer = TemMatchEmL(List) ? TipoToken.FireCrack : TipoToken.Bomb;
+            mostOldToken.SpawnAoMorrer = TemMatchEmL(tokensAMatar) ? TipoToken.FireCrack : TipoToken.Bomb;
             MasterAudio.PlaySound("sfx_generate_powerup");
             // The coin reward is the group size times the current bonus multiplier, rounded; for
             // example 4 pieces at 1.5 give 6 coins.
-            CoinGemBonus.Spawn(Mathf.RoundToInt(List.Count * Board.board.Statistics.BonusMultiplier), 0,
+            CoinGemBonus.Spawn(Mathf.RoundToInt(tokensAMatar.Count * Board.board.Statistics.BonusMultiplier), 0,
                 Board.board.BoardToInterfacePos(mostOldToken.Anexadoem.transform.position),
                 LevelInterface.instance.CoinsImage.transform.position);
             Board.board.Statistics.AddBonusMultiplier();
@@ -1886,7 +1886,7 @@ public class Token : MonoBehaviour
             MasterAudio.PlaySound("sfx_token_match");
             Board.board.Statistics.AddBonusMultiplier();
 
-            foreach (var token in List)
+            foreach (var token in tokensAMatar)
                 token.KillMatch();
         }
     }
@@ -2326,17 +2326,17 @@ public class Token : MonoBehaviour
         {
             for (int _coluna = Anexadoem.Coluna - 1; _coluna >= 0; _coluna--)
             {
-                BoardTab _addo = Board.board.Tabs[_coluna, Anexadoem.Linha];
-                if (!_addo.TemAlgo() || !_addo.Token.GetPodeCombinar() ||
-                    _addo.Token.TokenId != TokenId)
+                BoardTab _tab = Board.board.Tabs[_coluna, Anexadoem.Linha];
+                if (!_tab.TemAlgo() || !_tab.Token.GetPodeCombinar() ||
+                    _tab.Token.TokenId != TokenId)
                 {
                     break;
                 }
 
-                CombinandoComColuna.Add(_addo.Token);
-                if (_addo.Token.Aparecendo)
-                    _addo.Token.Aparecendo = false;
-                if (!_addo.Token.CanMoveLeft)
+                CombinandoComColuna.Add(_tab.Token);
+                if (_tab.Token.Aparecendo)
+                    _tab.Token.Aparecendo = false;
+                if (!_tab.Token.CanMoveLeft)
                     break;
             }
         }
@@ -2347,18 +2347,18 @@ public class Token : MonoBehaviour
                  _coluna <= Board.board.Info.TotalColunas - 1;
                  _coluna++)
             {
-                BoardTab _addo = Board.board.Tabs[_coluna, Anexadoem.Linha];
-                if (!_addo.TemAlgo() || !_addo.Token.GetPodeCombinar() || !_addo.Token ||
-                    _addo.Token.TokenId != TokenId)
+                BoardTab _tab = Board.board.Tabs[_coluna, Anexadoem.Linha];
+                if (!_tab.TemAlgo() || !_tab.Token.GetPodeCombinar() || !_tab.Token ||
+                    _tab.Token.TokenId != TokenId)
                 {
                     break;
                 }
 
-                CombinandoComColuna.Add(_addo.Token);
-                if (_addo.Token.Aparecendo)
-                    _addo.Token.Aparecendo = false;
+                CombinandoComColuna.Add(_tab.Token);
+                if (_tab.Token.Aparecendo)
+                    _tab.Token.Aparecendo = false;
 
-                if (!_addo.Token.CanMoveRight)
+                if (!_tab.Token.CanMoveRight)
                     break;
             }
         }
@@ -2370,18 +2370,18 @@ public class Token : MonoBehaviour
         {
             for (int _Linha = Anexadoem.Linha - 1; _Linha >= 0; _Linha--)
             {
-                BoardTab _addo = Board.board.Tabs[Anexadoem.Coluna, _Linha];
-                if (!_addo.TemAlgo() || !_addo.Token.GetPodeCombinar() ||
-                    _addo.Token.TokenId != TokenId)
+                BoardTab _tab = Board.board.Tabs[Anexadoem.Coluna, _Linha];
+                if (!_tab.TemAlgo() || !_tab.Token.GetPodeCombinar() ||
+                    _tab.Token.TokenId != TokenId)
                 {
                     break;
                 }
 
-                CombinandoComLinha.Add(_addo.Token);
-                if (_addo.Token.Aparecendo)
-                    _addo.Token.Aparecendo = false;
+                CombinandoComLinha.Add(_tab.Token);
+                if (_tab.Token.Aparecendo)
+                    _tab.Token.Aparecendo = false;
 
-                if (!_addo.Token.CanMoveUp)
+                if (!_tab.Token.CanMoveUp)
                     break;
             }
         }
@@ -2390,18 +2390,18 @@ public class Token : MonoBehaviour
         {
             for (int _Linha = Anexadoem.Linha + 1; _Linha <= Board.board.Info.TotalLinhas - 1; _Linha++)
             {
-                BoardTab _addo = Board.board.Tabs[Anexadoem.Coluna, _Linha];
-                if (!_addo.TemAlgo() ||
-                    !_addo.Token.GetPodeCombinar() || _addo.Token.TokenId != TokenId)
+                BoardTab _tab = Board.board.Tabs[Anexadoem.Coluna, _Linha];
+                if (!_tab.TemAlgo() ||
+                    !_tab.Token.GetPodeCombinar() || _tab.Token.TokenId != TokenId)
                 {
                     break;
                 }
 
-                CombinandoComLinha.Add(_addo.Token);
-                if (_addo.Token.Aparecendo)
-                    _addo.Token.Aparecendo = false;
+                CombinandoComLinha.Add(_tab.Token);
+                if (_tab.Token.Aparecendo)
+                    _tab.Token.Aparecendo = false;
 
-                if (!_addo.Token.CanMoveDown)
+                if (!_tab.Token.CanMoveDown)
                     break;
             }
         }
@@ -2632,26 +2632,26 @@ public class Token : MonoBehaviour
 
         for (int _coluna = _boardTab.Coluna - 1; _coluna >= 0; _coluna--)
         {
-            BoardTab _addo = Board.board.Tabs[_coluna, _boardTab.Linha];
-            if (!_addo.CheckTokenHint(this))
+            BoardTab _tab = Board.board.Tabs[_coluna, _boardTab.Linha];
+            if (!_tab.CheckTokenHint(this))
             {
                 break;
             }
 
-            _combinandoComHintColuna.Add(_addo.Token);
+            _combinandoComHintColuna.Add(_tab.Token);
         }
 
         for (int _coluna = _boardTab.Coluna + 1;
              _coluna <= Board.board.Info.TotalColunas - 1;
              _coluna++)
         {
-            BoardTab _addo = Board.board.Tabs[_coluna, _boardTab.Linha];
-            if (!_addo.CheckTokenHint(this))
+            BoardTab _tab = Board.board.Tabs[_coluna, _boardTab.Linha];
+            if (!_tab.CheckTokenHint(this))
             {
                 break;
             }
 
-            _combinandoComHintColuna.Add(_addo.Token);
+            _combinandoComHintColuna.Add(_tab.Token);
         }
 
         if (_combinandoComHintColuna.Count < 2)
@@ -2659,26 +2659,26 @@ public class Token : MonoBehaviour
 
         for (int _Linha = _boardTab.Linha - 1; _Linha >= 0; _Linha--)
         {
-            BoardTab _addo = Board.board.Tabs[_boardTab.Coluna, _Linha];
-            if (!_addo.CheckTokenHint(this))
+            BoardTab _tab = Board.board.Tabs[_boardTab.Coluna, _Linha];
+            if (!_tab.CheckTokenHint(this))
             {
                 break;
             }
 
-            _combinandoComHintLinha.Add(_addo.Token);
+            _combinandoComHintLinha.Add(_tab.Token);
         }
 
         for (int _Linha = _boardTab.Linha + 1;
              _Linha <= Board.board.Info.TotalLinhas - 1;
              _Linha++)
         {
-            BoardTab _addo = Board.board.Tabs[_boardTab.Coluna, _Linha];
-            if (!_addo.CheckTokenHint(this))
+            BoardTab _tab = Board.board.Tabs[_boardTab.Coluna, _Linha];
+            if (!_tab.CheckTokenHint(this))
             {
                 break;
             }
 
-            _combinandoComHintLinha.Add(_addo.Token);
+            _combinandoComHintLinha.Add(_tab.Token);
         }
 
         if (_combinandoComHintLinha.Count < 2)

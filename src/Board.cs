@@ -477,7 +477,7 @@ public class Board : MonoBehaviour
             LastMovementTickCount = 0;
             // A pooled flyer is spawned at the moves display each pass and either animated onto a
             // token or returned to the pool below.
-            var spawnBonusPowerUp = (BonusPowerUp) PoolManager.Pools["BoardItems"].Spawn("BonusPowerUp",
+            var spawnBonusPowerUp = PoolManager.Pools["BoardItems"].Spawn("BonusPowerUp",
                 LevelInterface.instance.MovesInterface.transform.position, Quaternion.identity).GetComponent<BonusPowerUp>();
 
             var token = RandomToken();

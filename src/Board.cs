@@ -1343,10 +1343,8 @@ public class Board : MonoBehaviour
         {
             return false;
         }
-        var ok = boardTab.PodeCairAqui(false) &&
-                 boardTab.PodeReceberEscorrendoLaterais();
-
-        return ok;
+        return boardTab.PodeCairAqui(false) &&
+               boardTab.PodeReceberEscorrendoLaterais();
     }
 
     /// <summary>

@@ -1383,7 +1383,7 @@ public class Board : MonoBehaviour
 
         ValidMovimentList.Clear();
 
-        var token = (Token)null;
+        Token token = null;
 
         foreach (var t in Tabs)
         {
@@ -1869,7 +1869,7 @@ public class Board : MonoBehaviour
         for (var c = tokensToShuffle.Count - 1; c >= 0; c -= 2)
         {
             var t1 = tokensToShuffle[c];
-            var t2 = (Token)null;
+            Token t2 = null;
             if (c > 0)
             {
                 t2 = tokensToShuffle[c - 1];

@@ -908,8 +908,8 @@ public class Board : MonoBehaviour
             for (var r = 0; r < Info.TotalLinhas; r++)
             {
                 var tab = PoolManager.Pools["BoardItems"].Spawn("Tab").GetComponent<BoardTab>();
-                ((tab)).transform.parent = transform;
-                ((tab)).Init(this, c, r);
+                tab.transform.parent = transform;
+                tab.Init(this, c, r);
 
                 Tabs[c, r] = tab;
             }
@@ -1377,7 +1377,7 @@ public class Board : MonoBehaviour
         if (ShowingHelpSwapMode)
         {
             ShowingHelpSwapMode = false;
-            LevelInterface.instance.HintArrow.Show(HintArrowDirection.Left, (BoardTabinColunaLinha(4, 2)).transform.position);
+            LevelInterface.instance.HintArrow.Show(HintArrowDirection.Left, BoardTabinColunaLinha(4, 2).transform.position);
             return true;
         }
 
@@ -1879,7 +1879,7 @@ public class Board : MonoBehaviour
             {
                 if (!t1.FazendoShuffleCom && !t2.FazendoShuffleCom)
                 {
-                    board.StartCoroutine(t1.FazShuffleCom((t2)));
+                    board.StartCoroutine(t1.FazShuffleCom(t2));
                 }
             }
         }

@@ -311,7 +311,7 @@ public class BoardTab : MonoBehaviour
 	/// </summary>
 	public bool IsInvisible()
 	{
-		if ((Token != null))
+		if (Token != null)
 			return false;
         return (Visible == false);
     }

@@ -538,7 +538,7 @@ public class BoardTab : MonoBehaviour
 	public Vector3 PositionCameraInterface()
 	{
 		Vector3 cell = Board.board.BoardCamera.WorldToScreenPoint(transform.position);
-		cell = LevelInterface.instance.CameraInterface.GetComponent<Camera>().ScreenToWorldPoint(cell);
+		cell = LevelInterface.instance.CameraInterface.ScreenToWorldPoint(cell);
 		return cell;
 	}
 

@@ -14,7 +14,7 @@ public class Level : MonoBehaviour
     
     void Start()
     {
-        btBackToEditor.gameObject.SetActive(BoardEditor.Running);
+        btBackToEditor.SetActive(BoardEditor.Running);
         // Loading comes first, so StartBoard, StartGame and the objectives work on this level's
         // data before the objectives UI refreshes.
         BoardSaveLoad.Load(Main.main.player.SaveData.Level);
@@ -54,7 +54,7 @@ public class Level : MonoBehaviour
 
             if (Input.GetKeyDown("d"))
             {
-                btBackToEditor.gameObject.SetActive(!btBackToEditor.gameObject.activeSelf);
+                btBackToEditor.SetActive(!btBackToEditor.activeSelf);
                 // The d cheat keeps the build label in step with the back-to-editor button.
                 Main.main.BuildVersion.gameObject.SetActive(btBackToEditor.activeSelf);
             }

@@ -477,7 +477,7 @@ public class Board : MonoBehaviour
             LastMovementTickCount = 0;
             // A pooled flyer is spawned at the moves display each pass and either animated onto a
             // token or returned to the pool below.
-            var spawnBonusPowerUp = (BonusPowerUp) PoolManager.Pools["BoardItems"].Spawn("BonusPowerUp",
+            var spawnBonusPowerUp = PoolManager.Pools["BoardItems"].Spawn("BonusPowerUp",
                 LevelInterface.instance.MovesInterface.transform.position, Quaternion.identity).GetComponent<BonusPowerUp>();
 
             var token = RandomToken();
@@ -908,8 +908,8 @@ public class Board : MonoBehaviour
             for (var r = 0; r < Info.TotalLinhas; r++)
             {
                 var tab = PoolManager.Pools["BoardItems"].Spawn("Tab").GetComponent<BoardTab>();
-                ((tab)).transform.parent = transform;
-                ((tab)).Init(this, c, r);
+                tab.transform.parent = transform;
+                tab.Init(this, c, r);
 
                 Tabs[c, r] = tab;
             }
@@ -1343,10 +1343,8 @@ public class Board : MonoBehaviour
         {
             return false;
         }
-        var ok = boardTab.PodeCairAqui(false) &&
-                 boardTab.PodeReceberEscorrendoLaterais();
-
-        return ok;
+        return boardTab.PodeCairAqui(false) &&
+               boardTab.PodeReceberEscorrendoLaterais();
     }
 
     /// <summary>
@@ -1379,13 +1377,13 @@ public class Board : MonoBehaviour
         if (ShowingHelpSwapMode)
         {
             ShowingHelpSwapMode = false;
-            LevelInterface.instance.HintArrow.Show(HintArrowDirection.Left, (BoardTabinColunaLinha(4, 2)).transform.position);
+            LevelInterface.instance.HintArrow.Show(HintArrowDirection.Left, BoardTabinColunaLinha(4, 2).transform.position);
             return true;
         }
 
         ValidMovimentList.Clear();
 
-        var token = (Token)null;
+        Token token = null;
 
         foreach (var t in Tabs)
         {
@@ -1871,7 +1869,7 @@ public class Board : MonoBehaviour
         for (var c = tokensToShuffle.Count - 1; c >= 0; c -= 2)
         {
             var t1 = tokensToShuffle[c];
-            var t2 = (Token)null;
+            Token t2 = null;
             if (c > 0)
             {
                 t2 = tokensToShuffle[c - 1];
@@ -1881,7 +1879,7 @@ public class Board : MonoBehaviour
             {
                 if (!t1.FazendoShuffleCom && !t2.FazendoShuffleCom)
                 {
-                    board.StartCoroutine(t1.FazShuffleCom((t2)));
+                    board.StartCoroutine(t1.FazShuffleCom(t2));
                 }
             }
         }

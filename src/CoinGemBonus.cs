@@ -88,18 +88,18 @@ public class CoinGemBonus : MonoBehaviour
 
         // Random shortening of the flight; e.g. 0.2 gives a 0.8 s flight whose sprites fade over
         // its last 0.5 s, and the shrink starts after 0.3 s.
-        float andomDelay = UnityEngine.Random.Range(0, 0.5f);
+        float randomDelay = UnityEngine.Random.Range(0, 0.5f);
 
-        transform.DOMove(Destino, 1f - andomDelay).SetEase(Ease.OutSine);
+        transform.DOMove(Destino, 1f - randomDelay).SetEase(Ease.OutSine);
 
         if(this.SpriteCoin.gameObject.activeSelf)
-            this.SpriteCoin.DOFade(0, 0.5f).SetDelay(1f - andomDelay - 0.5f);
+            this.SpriteCoin.DOFade(0, 0.5f).SetDelay(1f - randomDelay - 0.5f);
         
         if(this.SpriteGem.gameObject.activeSelf)
-            this.SpriteGem.DOFade(0, 0.5f).SetDelay(1f - andomDelay - 0.5f);
+            this.SpriteGem.DOFade(0, 0.5f).SetDelay(1f - randomDelay - 0.5f);
         
 
-        yield return new WaitForSeconds(0.5f - andomDelay);
+        yield return new WaitForSeconds(0.5f - randomDelay);
 
         transform.DOScale(Vector3.zero, 0.5f).SetEase(Ease.InBack);
 

@@ -71,17 +71,17 @@ public class LevelObjectives : MonoBehaviour
     {
         var prefabgo = (GameObject) Instantiate(Resources.Load("Prefabs/LevelObjective"));
         prefabgo.transform.SetParent(transform);
-        var level = prefabgo.GetComponent<LevelObjective>();
+        var levelObjective = prefabgo.GetComponent<LevelObjective>();
         // Set must run before the level-start copy is made, because SetObjective copies the sprite
         // that Set assigns.
-        level.Set(spriteId, objective);
+        levelObjective.Set(spriteId, objective);
         prefabgo.transform.SetParent(ObjectivesPanel.transform);
         
         Objectives.Add(prefabgo.GetComponent<LevelObjective>());
 
-        var prefabg0 = (GameObject) Instantiate(Resources.Load("Prefabs/LevelStartObjective"));
-        prefabg0.transform.SetParent(ObjectivesLevelStart.transform);
-        prefabg0.GetComponent<LevelStartObjective>().SetObjective(prefabgo.GetComponent<LevelObjective>());
+        var startPrefabgo = (GameObject) Instantiate(Resources.Load("Prefabs/LevelStartObjective"));
+        startPrefabgo.transform.SetParent(ObjectivesLevelStart.transform);
+        startPrefabgo.GetComponent<LevelStartObjective>().SetObjective(prefabgo.GetComponent<LevelObjective>());
         // Spacing is recomputed on every add from the current child count: 24 after the first
         // goal, 77 after the second, and back to 24 from the third on. Only a final count of
         // exactly two keeps the wide gap.

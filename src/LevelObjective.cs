@@ -84,11 +84,11 @@ public class LevelObjective : MonoBehaviour, IPointerEnterHandler, IPointerExitH
             spriteName = "token_special_2";
         else if (_objective == Board.board.Objectives.SpecialToken)
             spriteName = "token_special_1";
-        var sprite2 = Board.board.getTokenSprite(spriteName);
+        var sprite = Board.board.getTokenSprite(spriteName);
         
         Objective = _objective;
         Objective.LevelObjective = this;                                  
-        ObjectiveSprite.sprite = sprite2;
+        ObjectiveSprite.sprite = sprite;
         // Starting at the remaining count makes the widget show the goal number at once instead of
         // counting up from zero.
         Value = Objective.Qtde - Objective.QtdeCompleted;

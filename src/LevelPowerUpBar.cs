@@ -80,11 +80,11 @@ public class LevelPowerUpBar : MonoBehaviour
                 if (TokenEmFoco.Info.TipoToken == TipoToken.Token && TokenEmFoco.PresoPattern == TabObstacle.None)
                 {
                     var tabs = Board.board.Tabs;
-                    var bound = tabs.GetUpperBound(0);
-                    var upperBound = tabs.GetUpperBound(1);
-                    for (var x = tabs.GetLowerBound(0); x <= bound; x++)
+                    var upperBoundX = tabs.GetUpperBound(0);
+                    var upperBoundY = tabs.GetUpperBound(1);
+                    for (var x = tabs.GetLowerBound(0); x <= upperBoundX; x++)
                     {
-                        for (var y = tabs.GetLowerBound(1); y <= upperBound; y++)
+                        for (var y = tabs.GetLowerBound(1); y <= upperBoundY; y++)
                         {
                             var tab = tabs[x,y];
                             if (tab.IsInvisible())

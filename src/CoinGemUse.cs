@@ -24,24 +24,24 @@ public class CoinGemUse : MonoBehaviour
 
     public static void SpawnInCity(float coin,float gem,Vector3 position)
     {
-        CoinGemUse label = PoolManager.Pools["Global"].Spawn("prefab_coingemuse", position, Quaternion.identity).GetComponent<CoinGemUse>();
-        label.Animate(coin,gem);
-        label.gameObject.layer = LayerMask.NameToLayer("CityGrid");
-        label.transform.GetChild(0).gameObject.layer = LayerMask.NameToLayer("CityGrid");
-        label.transform.GetChild(0).GetChild(0).gameObject.layer = LayerMask.NameToLayer("CityGrid");
-        label.transform.localEulerAngles = new Vector3(30, 45, 0);
+        CoinGemUse coinGemUse = PoolManager.Pools["Global"].Spawn("prefab_coingemuse", position, Quaternion.identity).GetComponent<CoinGemUse>();
+        coinGemUse.Animate(coin,gem);
+        coinGemUse.gameObject.layer = LayerMask.NameToLayer("CityGrid");
+        coinGemUse.transform.GetChild(0).gameObject.layer = LayerMask.NameToLayer("CityGrid");
+        coinGemUse.transform.GetChild(0).GetChild(0).gameObject.layer = LayerMask.NameToLayer("CityGrid");
+        coinGemUse.transform.localEulerAngles = new Vector3(30, 45, 0);
 
         MasterAudio.PlaySound("sfx-coins");
     }
 
     public static void Spawn(float coin, float gem, Vector3 position)
     {
-        CoinGemUse label = PoolManager.Pools["Global"].Spawn("prefab_coingemuse", position, Quaternion.identity).GetComponent<CoinGemUse>();
-        label.Animate(coin,gem);
-        label.gameObject.layer = LayerMask.NameToLayer("UIGlobal");
-        label.transform.GetChild(0).gameObject.layer = LayerMask.NameToLayer("UIGlobal");
-        label.transform.GetChild(0).GetChild(0).gameObject.layer = LayerMask.NameToLayer("UIGlobal");
-        label.transform.localEulerAngles = new Vector3(0, 0, 0);
+        CoinGemUse coinGemUse = PoolManager.Pools["Global"].Spawn("prefab_coingemuse", position, Quaternion.identity).GetComponent<CoinGemUse>();
+        coinGemUse.Animate(coin,gem);
+        coinGemUse.gameObject.layer = LayerMask.NameToLayer("UIGlobal");
+        coinGemUse.transform.GetChild(0).gameObject.layer = LayerMask.NameToLayer("UIGlobal");
+        coinGemUse.transform.GetChild(0).GetChild(0).gameObject.layer = LayerMask.NameToLayer("UIGlobal");
+        coinGemUse.transform.localEulerAngles = new Vector3(0, 0, 0);
 
         MasterAudio.PlaySound("sfx-coins");
     }

@@ -15,7 +15,7 @@ public class ObjectiveCompleted : MonoBehaviour
     public TextMeshProUGUI labelQtde;
     public int Total;
 
-    public void Show(Sprite sprite, float delay, int total, int coin, string name = "")
+    public void Show(Sprite sprite, float delay, int total, int coin, string sfx = "")
     {
         spriteObjective.sprite = sprite;
         gameObject.transform.localScale = new Vector3(0, 0, 1);

@@ -248,12 +248,12 @@ public class formLevelCompleted : MonoBehaviour {
 		
         _canAnimateLevelGems = true;
 
-		float levelTime = 0f;
-        while (levelTime < 1)
+		float timeLerp = 0f;
+        while (timeLerp < 1)
         {
-            levelTime = Mathf.Clamp(levelTime + Time.deltaTime * Turbo, 0f, 1f);
+            timeLerp = Mathf.Clamp(timeLerp + Time.deltaTime * Turbo, 0f, 1f);
             // Scales the seconds played; for example, 125 s shows as 2:05 when the lerp reaches 1.
-            var t = TimeSpan.FromSeconds(Board.board.Statistics.TimePlaying * levelTime);
+            var t = TimeSpan.FromSeconds(Board.board.Statistics.TimePlaying * timeLerp);
 			lbTime.text = string.Format("{0}:{1:D2}", t.Minutes, t.Seconds);
             MasterAudio.PlaySound("sfx-results-number-increase");
             yield return null;
@@ -261,12 +261,12 @@ public class formLevelCompleted : MonoBehaviour {
 
         yield return new WaitForSeconds(.3f / Turbo);
 
-        float movements = 0;
-		while (movements < 1)
+        float movementsLerp = 0;
+		while (movementsLerp < 1)
 		{
-            movements = Mathf.Clamp(movements + Time.deltaTime * Turbo, 0, 1f);
+            movementsLerp = Mathf.Clamp(movementsLerp + Time.deltaTime * Turbo, 0, 1f);
 			// On the final frame the exact count is shown instead of a rounded product.
-			lbMovements.text = movements < 1 ? Mathf.RoundToInt(Board.board.Statistics.MovementsOnLevelCompleted * movements).ToString() : Board.board.Statistics.MovementsOnLevelCompleted.ToString();
+			lbMovements.text = movementsLerp < 1 ? Mathf.RoundToInt(Board.board.Statistics.MovementsOnLevelCompleted * movementsLerp).ToString() : Board.board.Statistics.MovementsOnLevelCompleted.ToString();
             MasterAudio.PlaySound("sfx-results-number-increase");
             yield return null;
 		}
@@ -275,11 +275,11 @@ public class formLevelCompleted : MonoBehaviour {
 		// both rewards stay zero in those cases.
 		if (RemainingMovesCoinReward > 0 || RemainingMovesGemReward > 0)
 		{
-			movements = 0;
-			while (movements < 1)
+			movementsLerp = 0;
+			while (movementsLerp < 1)
 			{
-				movements = Mathf.Clamp(movements + Time.deltaTime * Turbo, 0, 1f);
-				lbRemainingMovements.text = movements < 1 ? Mathf.RoundToInt(Board.board.Statistics.MovementsLeftOnLevelCompleted * movements).ToString() : Board.board.Statistics.MovementsLeftOnLevelCompleted.ToString();
+				movementsLerp = Mathf.Clamp(movementsLerp + Time.deltaTime * Turbo, 0, 1f);
+				lbRemainingMovements.text = movementsLerp < 1 ? Mathf.RoundToInt(Board.board.Statistics.MovementsLeftOnLevelCompleted * movementsLerp).ToString() : Board.board.Statistics.MovementsLeftOnLevelCompleted.ToString();
                 MasterAudio.PlaySound("sfx-results-number-increase");
                 yield return null;
 			}
@@ -305,11 +305,11 @@ public class formLevelCompleted : MonoBehaviour {
 
 		if (RemainingTimeCoinReward > 0 || RemainingTimeGemReward > 0)
 		{
-			levelTime = 0;
-			while (levelTime < 1)
+			timeLerp = 0;
+			while (timeLerp < 1)
 			{
-				levelTime = Mathf.Clamp(levelTime + Time.deltaTime * Turbo, 0, 1f);
-				var t = TimeSpan.FromSeconds(Board.board.Statistics.TimeLeftOnLevelCompleted * levelTime);
+				timeLerp = Mathf.Clamp(timeLerp + Time.deltaTime * Turbo, 0, 1f);
+				var t = TimeSpan.FromSeconds(Board.board.Statistics.TimeLeftOnLevelCompleted * timeLerp);
 				lbRemainingTime.text = string.Format("{0}:{1:D2}", t.Minutes, t.Seconds);
                 MasterAudio.PlaySound("sfx-results-number-increase");
                 yield return null;

@@ -988,10 +988,9 @@ public class LevelInterface : MonoBehaviour
     {
         foreach (Token token in Board.board.TokenList)
         {
-            Component comp = token;
-            comp.gameObject.layer = LayerMask.NameToLayer("Board");
+            token.gameObject.layer = LayerMask.NameToLayer("Board");
 
-            foreach (Transform transform in comp.transform.GetComponentsInChildren<Transform>())
+            foreach (Transform transform in token.transform.GetComponentsInChildren<Transform>())
             {
                 transform.gameObject.layer = LayerMask.NameToLayer("Board");
             }

@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using DG.Tweening;
+using GridFramework.Grids;
 using Newtonsoft.Json.Linq;
 using TMPro;
 using UnityEngine;
@@ -55,10 +56,10 @@ public static partial class Scenes
         uiCamera.transform.position = new Vector3(Screen.width / 2f, Screen.height / 2f, -10);
         uiCamera.orthographicSize = Screen.height / 2f;
 
-        var gf = b.Obj("RectGfGrid", typeof(RectGfGrid));
+        var gf = b.Obj("RectGrid", typeof(RectGrid));
         gf.tag = "Grid";
         gf.transform.position = CityOrigin;
-        gf.GetComponent<RectGfGrid>().spacing = new Vector3(128, 1, 128);
+        gf.GetComponent<RectGrid>().spacing = new Vector3(128, 1, 128);
         var gridObject = b.Obj("CityGrid", typeof(CityGrid));
         gridObject.tag = "CityGrid";
         gridObject.transform.position = CityOrigin;

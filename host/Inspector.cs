@@ -11,13 +11,14 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using GridFramework.Grids;
 using UnityEngine;
 
 public static class Inspector
 {
     static readonly HashSet<Type> FoundAtRunTime = new HashSet<Type>
     {
-        typeof(CityGridCell), typeof(CityItem), typeof(CityGrid), typeof(RectGfGrid), typeof(CityCardBuy), typeof(ConstructionEffect),
+        typeof(CityGridCell), typeof(CityItem), typeof(CityGrid), typeof(RectGrid), typeof(CityCardBuy), typeof(ConstructionEffect),
         typeof(LevelButton), typeof(crosspromotion_avatar), typeof(Board), typeof(BoardEditor), typeof(BoardTab), typeof(Token),
         typeof(PowerUp), typeof(PowerUpUse), typeof(LevelObjective)
     };

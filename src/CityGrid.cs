@@ -10,6 +10,7 @@
  */
 using System.Collections.Generic;
 using System.Linq;
+using GridFramework.Grids;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.U2D;
@@ -76,7 +77,7 @@ public class CityGrid : MonoBehaviour
     /// Receives CTileToPointTo from the DraggingCityItem setter and is read for its pan state.
     /// </summary>
     public CameraZoom CameraZoom;
-    public RectGfGrid RectGfGrid;
+    public RectGrid RectGfGrid;
 
     public GameSpriteAtlas SpriteAtlas;
     public Sprite Even;

@@ -23,7 +23,7 @@ public class GridSnap : MonoBehaviour
     public Vector2 GridSize;
     public SpriteRenderer GridSprite;
     public CityGrid CityGrid;
-    public RectGfGrid GfGfGrid;
+    public RectGrid GfGfGrid;
     public CityItem CityItem;
     Vector2 oldPosition;
     public CityGridCell GridCell;
@@ -45,7 +45,7 @@ public class GridSnap : MonoBehaviour
             return;
         }
 
-        GfGfGrid = GameObject.FindGameObjectWithTag("Grid").GetComponent<RectGfGrid>();
+        GfGfGrid = GameObject.FindGameObjectWithTag("Grid").GetComponent<RectGrid>();
         Rectangular.AlignTransform(GfGfGrid, transform);
         oldPosition = transform.position;
     }
@@ -119,7 +119,7 @@ public class GridSnap : MonoBehaviour
     public void GetGridPositionFromPosition()
     {
         if (!GfGfGrid)
-            GfGfGrid = GameObject.FindGameObjectWithTag("Grid").GetComponent<RectGfGrid>();
+            GfGfGrid = GameObject.FindGameObjectWithTag("Grid").GetComponent<RectGrid>();
         GridPosition = GfGfGrid.WorldToGrid(transform.position);
         GridPosition = new Vector3(GridPosition.x, 0, GridPosition.z);
         GridIntPos = new Vector3Int(GridPosition);
@@ -158,7 +158,7 @@ public class GridSnap : MonoBehaviour
         if (!Application.isPlaying)
         {
             if (!GfGfGrid)
-                GfGfGrid = GameObject.FindGameObjectWithTag("Grid").GetComponent<RectGfGrid>();
+                GfGfGrid = GameObject.FindGameObjectWithTag("Grid").GetComponent<RectGrid>();
 
             CityGrid = GameObject.FindGameObjectWithTag("CityGrid").GetComponent<CityGrid>();
             if (CityItem)

@@ -77,7 +77,7 @@ public class CityGrid : MonoBehaviour
     /// Receives CTileToPointTo from the DraggingCityItem setter and is read for its pan state.
     /// </summary>
     public CameraZoom CameraZoom;
-    public RectGrid RectGfGrid;
+    public RectGrid RectGrid;
 
     public GameSpriteAtlas SpriteAtlas;
     public Sprite Even;

@@ -175,7 +175,7 @@ public class CityInterface : MonoBehaviour {
   /// </summary>
   public CityItem BuyItem(CityStoreItem cityStoreItem, CityGridCell cell, bool instantly = false, bool select = false,
     CityGridCell closerOf = null) {
-    var item = Instantiate(cityStoreItem.Prefab, Vector3.zero, Quaternion.identity, CityGrid.RectGfGrid.transform)
+    var item = Instantiate(cityStoreItem.Prefab, Vector3.zero, Quaternion.identity, CityGrid.RectGrid.transform)
       .GetComponent<CityItem>();
     if (!instantly) {
       item.StoreCard.TotalThisItem--;

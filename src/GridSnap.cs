@@ -23,7 +23,7 @@ public class GridSnap : MonoBehaviour
     public Vector2 GridSize;
     public SpriteRenderer GridSprite;
     public CityGrid CityGrid;
-    public RectGrid GfGfGrid;
+    public RectGrid RectGrid;
     public CityItem CityItem;
     Vector2 oldPosition;
     public CityGridCell GridCell;
@@ -45,8 +45,8 @@ public class GridSnap : MonoBehaviour
             return;
         }
 
-        GfGfGrid = GameObject.FindGameObjectWithTag("Grid").GetComponent<RectGrid>();
-        Rectangular.AlignTransform(GfGfGrid, transform);
+        RectGrid = GameObject.FindGameObjectWithTag("Grid").GetComponent<RectGrid>();
+        Rectangular.AlignTransform(RectGrid, transform);
         oldPosition = transform.position;
     }
 
@@ -111,16 +111,16 @@ public class GridSnap : MonoBehaviour
     /// </summary>
     public void SnapFromWorld()
     {
-        Rectangular.AlignTransform(GfGfGrid, transform);
+        Rectangular.AlignTransform(RectGrid, transform);
         transform.localPosition = new Vector3(transform.localPosition.x, 0, transform.localPosition.z);
         GetGridPositionFromPosition();
     }
 
     public void GetGridPositionFromPosition()
     {
-        if (!GfGfGrid)
-            GfGfGrid = GameObject.FindGameObjectWithTag("Grid").GetComponent<RectGrid>();
-        GridPosition = GfGfGrid.WorldToGrid(transform.position);
+        if (!RectGrid)
+            RectGrid = GameObject.FindGameObjectWithTag("Grid").GetComponent<RectGrid>();
+        GridPosition = RectGrid.WorldToGrid(transform.position);
         GridPosition = new Vector3(GridPosition.x, 0, GridPosition.z);
         GridIntPos = new Vector3Int(GridPosition);
         SnapFromGrid();
@@ -157,8 +157,8 @@ public class GridSnap : MonoBehaviour
         // snapping.
         if (!Application.isPlaying)
         {
-            if (!GfGfGrid)
-                GfGfGrid = GameObject.FindGameObjectWithTag("Grid").GetComponent<RectGrid>();
+            if (!RectGrid)
+                RectGrid = GameObject.FindGameObjectWithTag("Grid").GetComponent<RectGrid>();
 
             CityGrid = GameObject.FindGameObjectWithTag("CityGrid").GetComponent<CityGrid>();
             if (CityItem)
@@ -168,7 +168,7 @@ public class GridSnap : MonoBehaviour
             }
         }
 
-        transform.position = GfGfGrid.GridToWorld(GridPosition);
+        transform.position = RectGrid.GridToWorld(GridPosition);
         GridIntPos = new Vector3Int(GridPosition);
         Place();
     }

@@ -53,7 +53,7 @@ public class CameraZoom : MonoBehaviour
     /// </summary>
     public float zoomDistance;
 
-    internal CityGrid isoManagerScript;
+    internal CityGrid cityGrid;
     bool moving;
 
     internal Vector3 myPosLocalT;
@@ -111,7 +111,7 @@ public class CameraZoom : MonoBehaviour
     void Start()
     {
         //pegando componentes
-        isoManagerScript = CityInterface.instance.CityGrid;
+        cityGrid = CityInterface.instance.CityGrid;
 
 
         //pegando metodos dos componentes
@@ -178,7 +178,7 @@ public class CameraZoom : MonoBehaviour
     /// </summary>
     void On_Drag(Gesture gesture)
     {
-        if (isoManagerScript.MovingItem)
+        if (cityGrid.MovingItem)
             return;
 
         SwipeVector = new Vector2(-gesture.deltaPosition.normalized.x, -gesture.deltaPosition.normalized.y);
@@ -193,7 +193,7 @@ public class CameraZoom : MonoBehaviour
     /// </summary>
     void On_Swipe(Gesture gesture)
     {
-        if (isoManagerScript.MovingItem)
+        if (cityGrid.MovingItem)
             return;
 
         SwipeVector = new Vector2(-gesture.swipeVector.normalized.x, -gesture.swipeVector.normalized.y);
@@ -326,7 +326,7 @@ public class CameraZoom : MonoBehaviour
 
         // Panning is off while an item is dragged, and the inertia is zeroed so the camera does
         // not resume moving after the drop.
-        if (!isoManagerScript.DraggingCityItem)
+        if (!cityGrid.DraggingCityItem)
         {
             UpdateCameraMovement();
         }

@@ -59,8 +59,7 @@ public static class CityGridCellRoads
         // The incoming type is written to Info before any matching, because every helper compares
         // neighbours against this cell's Info.RoadType; the finally block later uses this value to
         // find neighbours of a different type.
-        string oldRoadType = roadtype;
-        cityGridCell.Info.RoadType = oldRoadType;
+        cityGridCell.Info.RoadType = roadtype;
 
         //remove the current road cell neighbours updated
         if (roadtype == "")
@@ -443,7 +442,7 @@ public static class CityGridCellRoads
                 // sprites too.
                 foreach (CityGridCell gridCell in cityGridCell.allNeighbords)
                 {
-                    if (gridCell && gridCell.Info.RoadType != "" && gridCell.Info.RoadType != oldRoadType)
+                    if (gridCell && gridCell.Info.RoadType != "" && gridCell.Info.RoadType != roadtype)
                     {
                         gridCell.UpdateRoad(false, roadtype: gridCell.Info.RoadType);
                     }

@@ -59,29 +59,29 @@ public class frameBuyItem : MonoBehaviour
 
     public void Buy()
     {
-        var v = CityInterface.instance.CityGrid.SelectedCityItem;
+        var cityItem = CityInterface.instance.CityGrid.SelectedCityItem;
 
         // If the purchase fails, nothing else runs, so the item stays selected and unplaced.
-        if (!Main.main.player.Buy(btBuyItem, CityInterface.instance.CityGrid.SelectedCityItem.transform.position, v.CityStoreItem.PriceCoin, v.CityStoreItem.PriceGem, true))
+        if (!Main.main.player.Buy(btBuyItem, CityInterface.instance.CityGrid.SelectedCityItem.transform.position, cityItem.CityStoreItem.PriceCoin, cityItem.CityStoreItem.PriceGem, true))
             return;
 
         CityInterface.instance.ShowInterface();
         // The effect's offset and scale come from the store item's flipped or normal construction
         // settings.
         if (CityInterface.instance.CityGrid.SelectedCityItem.Flipped)
-            ConstructionEffect.Spawn(v, v.SpriteRenderer, GameUtils.Translate(v.transform.position, v.CityStoreItem.ConstructFlippedPos), v.CityStoreItem.ConstructFlippedScale);
+            ConstructionEffect.Spawn(cityItem, cityItem.SpriteRenderer, GameUtils.Translate(cityItem.transform.position, cityItem.CityStoreItem.ConstructFlippedPos), cityItem.CityStoreItem.ConstructFlippedScale);
         else
-            ConstructionEffect.Spawn(v, v.SpriteRenderer, GameUtils.Translate(v.transform.position, v.CityStoreItem.ConstructNormalPos), v.CityStoreItem.ConstructNormalScale);
+            ConstructionEffect.Spawn(cityItem, cityItem.SpriteRenderer, GameUtils.Translate(cityItem.transform.position, cityItem.CityStoreItem.ConstructNormalPos), cityItem.CityStoreItem.ConstructNormalScale);
 
-        Main.main.player.SaveData.CheckTask(v.CityStoreItem.ItemName, 1);
-        v.StoreCard.TotalThisItem += 1;
+        Main.main.player.SaveData.CheckTask(cityItem.CityStoreItem.ItemName, 1);
+        cityItem.StoreCard.TotalThisItem += 1;
 
         // Links the cell to the bought item before the item is placed and its grid position is
         // saved.
-        v.GridSnap.GridCell.BoughtCityItem = v;
-        v.GridSnap.Place();
-        v.GridSnap.SavePosOnGrid();
-        v.DeSelect(true);
+        cityItem.GridSnap.GridCell.BoughtCityItem = cityItem;
+        cityItem.GridSnap.Place();
+        cityItem.GridSnap.SavePosOnGrid();
+        cityItem.DeSelect(true);
         Main.main.Save();
     }
 

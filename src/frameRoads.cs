@@ -98,8 +98,8 @@ public class frameRoads : MonoBehaviour
         // selection is never charged.
         if (CityInterface.instance.CityGrid.MultipleSelection.Count > 0 && Main.main.player.Buy(Confirm.rectTransform(), Confirm.transform.position, Coins, Gems, false))
         {
-            foreach (var gridInfo in CityInterface.instance.CityGrid.MultipleSelection)
-                gridInfo.ConfirmBuy();
+            foreach (var cell in CityInterface.instance.CityGrid.MultipleSelection)
+                cell.ConfirmBuy();
 
             // Clearing the selection after committing keeps those cells out of any later
             // CancelBuy.
@@ -114,8 +114,8 @@ public class frameRoads : MonoBehaviour
 
     public void CancelBuy()
     {
-        foreach (var gridInfo in CityInterface.instance.CityGrid.MultipleSelection)
-            gridInfo.CancelBuy();
+        foreach (var cell in CityInterface.instance.CityGrid.MultipleSelection)
+            cell.CancelBuy();
 
         CityInterface.instance.CityGrid.UpdateRoadTracks();
         CityInterface.instance.CityGrid.MultipleSelection.Clear();

@@ -294,11 +294,11 @@ public class CityGridCell : MonoBehaviour
         {
             // Both flags also require IsEmpty, so a cell with a road, water or a building is never
             // added, whatever the mode.
-            bool countsAsVerifiedRoad = CityInterface.instance.CityGrid.CurrentGridOperation ==
+            bool canAddRoad = CityInterface.instance.CityGrid.CurrentGridOperation ==
                                         GridMode.CreatingRoad && this.Info.RoadType != "s";
-            bool removingGridCellToRoad = CityInterface.instance.CityGrid.CurrentGridOperation ==
+            bool canRemoveRoad = CityInterface.instance.CityGrid.CurrentGridOperation ==
                                           GridMode.RemovingRoad && this.Info.RoadType != "";
-            return this.IsEmpty && (countsAsVerifiedRoad || removingGridCellToRoad);
+            return this.IsEmpty && (canAddRoad || canRemoveRoad);
         }
     }
 

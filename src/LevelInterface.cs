@@ -288,7 +288,7 @@ public class LevelInterface : MonoBehaviour
         LevelStartText.gameObject.GetComponent<TextAnimation>().PlayAnim(1);
 
 
-        MasterAudio.PlaySound("sfx_levelstartnow", 1.0f, null, 0.0f, null, default(double?), false, false);
+        MasterAudio.PlaySound("sfx_levelstartnow");
 
         // Playing and CanShowHelp change only in OnComplete, so FixedUpdate's end checks and help
         // timers stay idle for the whole intro. The overlay's grandparent is then turned off.
@@ -328,7 +328,7 @@ public class LevelInterface : MonoBehaviour
                 ()=> 
                 {
                     LevelStartText.gameObject.SetActive(true); 
-                    MasterAudio.PlaySound("sfx_levelstartnow", 1.0f, null, 0.0f, null, default(double?), false, false);
+                    MasterAudio.PlaySound("sfx_levelstartnow");
                 }
             );
             
